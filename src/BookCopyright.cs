@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class BookCopyright : MonoBehaviour
+{
+
+    void Awake()
+    {
+        // Subscribes in Awake but unsubscribes in OnDisable, so after re-enabling the label no
+        // longer updates.
+        GameEventManager.OnGameEvent += HandleOnGameEvent;
+    }
+
+    void OnDisable()
+    {
+        GameEventManager.OnGameEvent -= HandleOnGameEvent;
+    }
+
+    void HandleOnGameEvent(GameEvent gameEvent)
+    {
+        switch (gameEvent.Type)
+        {
+            case Utils.GameEventType.BookUnlocked:
+
+                // Context must be a ColorBookDefinition; any other value throws on the cast.
+                this.OnBookSelected((ColorBookDefinition)gameEvent.Context);
+
+                break;
+        }
+    }
+
+    void OnBookSelected(ColorBookDefinition book)
+    {
+        this.gameObject.GetComponent<Text>().text = book.BookCopyright;
+    }
+}

@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using BelveVik.Utils;
+
+/// <summary>
+/// Builds one button per available book, highlights the selected one and stores its selection. With
+/// three books or fewer the buttons are rebuilt each time the object is enabled.
+/// </summary>
+public class BookSelectionScroll : MonoBehaviour
+{
+    [SerializeField]
+    private ScrollRect scrollRect;
+    [SerializeField]
+    private RectTransform contentScroll;
+    [SerializeField]
+    private Text bannerText;
+    [SerializeField]
+    private Text copyright;
+
+    private MainScreen mainScreen;
+
+    private bool tripleThreat;
+    private bool firstRun = true;
+
+    public List<Button> BookButtons { get; private set; }
+
+    private Button lastBookSelected;
+
+    public Button LastBookSelected { get { return lastBookSelected; } }
+
+    private void Awake()
+    {
+        copyright.text = string.Empty; //clean copyright on scene loads/fillscreen 
+
+        List<ColorBookDefinition> colorBooks = Director.Instance.ColorBooksDatabase.ColorBooks;
+
+        mainScreen = CanvasManager.GetView(Views.Main) as MainScreen;
+
+        var available = 0;
+        for (int i = 0; i < colorBooks.Count; ++i)
+        {
+            ColorBookDefinition colorBook = colorBooks[i];
+            var isAvailable = Director.AppConfig.GetBookAvailability(colorBook.BookId);
+
+            if (isAvailable)
+            {
+                available++;
+            }
+        }
+
+        // With three books or fewer the list is filled in OnEnable and torn down in OnDisable;
+        // with more, it is built once here.
+        tripleThreat = available <= 3;
+
+        if (!tripleThreat)
+        {
+            FillScrollButtons();
+
+            // Needs at least one available book: BookButtons[0] throws on an empty list, and Find
+            // returns null if the stored name no longer matches a button.
+            lastBookSelected = Director.UserSettingsManager.LastBookSelected != null
+                ? BookButtons.Find(x => x.name == Director.UserSettingsManager.LastBookSelected)
+                : BookButtons[0];
+
+            SelectBook(lastBookSelected);
+        }
+    }
+    private void OnEnable()
+    {
+        GameEventManager.OnGameEvent += HandleOnEnterBookSelectionState;
+
+        if (tripleThreat)
+        {
+            FillScrollButtons();
+            // The saved book is restored only the first time; later enables rebuild the buttons
+            // without selecting again.
+            if (firstRun)
+            {
+                lastBookSelected = Director.UserSettingsManager.LastBookSelected != null
+                ? BookButtons.Find(x => x.name == Director.UserSettingsManager.LastBookSelected)
+                : BookButtons[0];
+
+                SelectBook(lastBookSelected);
+
+                firstRun = false;
+            }
+        }
+
+    }
+
+    private void OnDisable()
+    {
+        GameEventManager.OnGameEvent -= HandleOnEnterBookSelectionState;
+
+        if (tripleThreat)
+        {
+            // The infinite scroll is reset before its children are destroyed, so that it does not
+            // keep destroyed buttons.
+            scrollRect.gameObject.GetComponent<UI_InfiniteScroll>().Reset(true);
+            RemoveScrollButtons();
+        }
+    }
+
+    private void RemoveScrollButtons()
+    {
+        for (int i = contentScroll.childCount - 1; i >= 0; i--)
+        {
+            // DestroyImmediate, so the children are gone before the next fill adds new ones.
+            DestroyImmediate(contentScroll.transform.GetChild(i).gameObject);
+        }
+    }
+
+    private void FillScrollButtons()
+    {
+        BookButtons = new List<Button>();
+
+        List<ColorBookDefinition> colorBooks = Director.Instance.ColorBooksDatabase.ColorBooks;
+
+        if (tripleThreat)
+        {
+            HorizontalLayoutGroup layoutElement = contentScroll.GetComponent<HorizontalLayoutGroup>();
+            layoutElement.enabled = true;
+            layoutElement.spacing = 100;
+            contentScroll.GetComponent<LayoutElement>().enabled = true;
+            contentScroll.GetComponent<ContentSizeFitter>().enabled = true;
+        }
+
+        for (int i = 0; i < colorBooks.Count; ++i)
+        {
+            ColorBookDefinition colorBook = colorBooks[i];
+            var isAvailable = Director.AppConfig.GetBookAvailability(colorBook.BookId);
+
+            if (!isAvailable)
+            {
+                continue;
+            }
+
+            var buttonObj = Instantiate(Resources.Load("Prefabs/UI/ExampleButton")) as GameObject;
+            Button bttnComp = buttonObj.GetComponent<Button>();
+
+            // The button's name is the book id, which is how selections are matched and stored.
+            bttnComp.name = colorBooks[i].BookId;
+            bttnComp.GetComponent<Vuetton>().OnPointerDownAction = () =>
+            {
+                SelectBook(bttnComp);
+
+                copyright.text = string.Empty;
+
+                contentScroll.GetComponent<MoveScrollEffect>().StopMovingScroll();
+
+            };
+
+            if (tripleThreat)
+            {
+                buttonObj.transform.GetChild(0).GetComponent<AspectRatioFitter>().aspectMode = AspectRatioFitter.AspectMode.EnvelopeParent;
+            }
+
+            bttnComp.interactable = isAvailable;
+            bttnComp.image.sprite = colorBooks[i].Cover;
+
+            buttonObj.transform.SetParent(contentScroll.transform, false);
+
+            BookButtons.Add(bttnComp);
+        }
+        float space = 10;
+        float scale = 1.2f;
+        // Uses the count of all books, including unavailable ones. Example: a 200-unit height with
+        // 4 books gives (240+10)*4-10 = 990.
+        contentScroll.sizeDelta = new Vector2((contentScroll.rect.height * scale + space) * colorBooks.Count - space, 0f);
+
+        scrollRect.gameObject.GetComponent<UI_InfiniteScroll>().Init();
+
+    }
+
+    private void HandleOnEnterBookSelectionState(GameEvent gEvent)
+    {
+        if (gEvent.Type == GameEventType.InitProgress)
+        {
+            // Resyncs the remembered button with the database's current book when progress is
+            // initialised.
+            Button lastBook = BookButtons.Find(x => x.name == Director.Instance.ColorBooksDatabase.CurrentColorBook.BookId);
+            lastBookSelected = lastBook;
+        }
+    }
+
+    public void SelectBook(Button book)
+    {
+        Director.Instance.ColorBooksDatabase.SelectColorBook(book.name);
+        mainScreen.PunchScalePlayButton();
+        book.GetComponent<Image>().color = Color.white;
+        book.gameObject.GetComponent<HighLightMainScrollElement>().HightLightElement();
+
+
+        Director.SoundManager.PlayCurrentIPMusic();
+    }
+
+    private void OnBookSelected(ColorBookDefinition book)
+    {
+        if (bannerText == null)
+        {
+            Text[] texts = this.gameObject.GetComponentsInChildren<Text>();
+            bannerText = texts[0];
+        }
+        bannerText.text = "SELECT YOUR BOOK BELOW";
+
+    }
+
+    private void ResetBooksAlpha()
+    {
+        foreach (var book in BookButtons)
+        {
+            book.GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+        }
+
+        HighLightMainScrollElement.CleanHighLight();
+    }
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// All behaviour comes from OrientationListener.
+/// </summary>
+public class RotateOnOrientationChange : OrientationListener {
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+using DG.Tweening;
+
+public class UIEffectsManager : MonoBehaviour {
+
+    public enum UIEffect
+    {
+        Pumping,
+        ComeInFromTop,
+    }
+    [SerializeField] 
+    AnimationCurve curve;
+    [SerializeField]
+    UIEffect effect;
+	void Start () {
+
+        switch(effect)
+        {
+            case UIEffect.Pumping:
+                // Loops forever, scaling between the start size and 0.9 following the curve.
+                this.transform.DOScale(0.9f, 0.5f).SetEase(curve).SetLoops(-1, LoopType.Yoyo);
+                break;
+            case UIEffect.ComeInFromTop:
+                Vector3 finalTransform = this.transform.localPosition;
+                // The start is set 500 below in local units, but DOMove moves in world space
+                // toward the original local position, so the two match only when the parent has no
+                // offset or scale.
+                this.transform.localPosition -= new Vector3(0, 500, 0);
+                this.transform.DOMove(finalTransform, 1.0f).SetEase(Ease.InOutExpo);
+                break;
+        }
+        
+    }
+	
+	
+}

@@ -190,7 +190,7 @@ public class ARKeepTrackedObject : MonoBehaviour
                     Texture2D extractedTexture = ExtractTexture();
                     colorModel.ApplyTexture(extractedTexture);
 
-					GameEventManager.Emit<GameEventType,ColorModel>(GameEventType.ModelLoaded, colorModel);
+					GameEventManager.Emit(GameEventType.ModelLoaded, colorModel);
 
                     // Don't have destroy scan, so we destroy to avoid problems with the gyroscope
                     GameObject scanHelperGO = GameObject.Find("ScanHelper(Clone)");
@@ -247,7 +247,7 @@ public class ARKeepTrackedObject : MonoBehaviour
                 Utils.AddScannedCharacterToCanvas(_marker.name, extractedTexture, pivot.gameObject);
 
                 canvasGizmo.Init(pivot.transform.GetChild(0).gameObject, extractedTexture);
-                GameEventManager.Emit<GameEventType, ColorModel>(GameEventType.ModelLoaded, colorModel);
+                GameEventManager.Emit(GameEventType.ModelLoaded, colorModel);
 
                 // Don't have destroy scan, so we destroy to avoid problems with the gyroscope
                 GameObject scanHelperGO = GameObject.Find("ScanHelper(Clone)");

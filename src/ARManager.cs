@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using VideoRecorder;
 
 public class ARManager : MonoBehaviour
 {

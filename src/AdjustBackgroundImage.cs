@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BelveVik.Utils;
 
 public class AdjustBackgroundImage : MonoBehaviour {
 

@@ -116,3 +116,44 @@ internal class AssetBundleHeader {
 		public uint size;
 	}
 }
+
+/// <summary>
+/// Big-endian and null-terminated reads for the bundle header.
+/// </summary>
+internal static class BinaryReaderExtensions {
+	/// <summary>
+	/// Reads up to maxLength characters, stopping at the null terminator, which is consumed.
+	/// </summary>
+	public static string ReadNullTerminatedString(BinaryReader reader, int maxLength) {
+		var text = new System.Text.StringBuilder();
+		for (int i = 0; i <= maxLength; i++) {
+			byte b = reader.ReadByte();
+			if (b == 0) {
+				break;
+			}
+			text.Append((char)b);
+		}
+		return text.ToString();
+	}
+
+	public static uint ReadUInt32BE(BinaryReader reader) {
+		byte[] bytes = reader.ReadBytes(4);
+		return (uint)(bytes[0] << 24 | bytes[1] << 16 | bytes[2] << 8 | bytes[3]);
+	}
+}
+
+/// <summary>
+/// Big-endian and null-terminated writes for the bundle header.
+/// </summary>
+internal static class BinaryWriterExtensions {
+	public static void WriteNullTerminatedString(BinaryWriter writer, string value) {
+		foreach (char c in value) {
+			writer.Write((byte)c);
+		}
+		writer.Write((byte)0);
+	}
+
+	public static void WriteBE(BinaryWriter writer, uint value) {
+		writer.Write(new byte[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value });
+	}
+}

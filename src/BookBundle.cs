@@ -49,7 +49,7 @@ public class BookBundle : StoreItem
     public void OnClick()
     {
 
-        if(currentState == Utils.StoreItemState.Locked)
+        if(currentState == StoreScreen.ItemState.locked)
         {
             CodePopup ip = CanvasManager.PopupHolder.ShowPopup<CodePopup>();
 

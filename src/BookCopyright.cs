@@ -20,7 +20,7 @@ public class BookCopyright : MonoBehaviour
     {
         switch (gameEvent.Type)
         {
-            case Utils.GameEventType.BookUnlocked:
+            case GameEventType.BookUnlocked:
 
                 // Context must be a ColorBookDefinition; any other value throws on the cast.
                 this.OnBookSelected((ColorBookDefinition)gameEvent.Context);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using BelveVik.Utils;
 
 /// <summary>
 /// Builds one button per available book, highlights the selected one and stores its selection. With

@@ -93,7 +93,7 @@ public class CanvasBackground : MonoBehaviour {
 
     ColorBookDefinition lastLoadedBook;
 	private void HandleOnGameEvent (GameEvent gameEvent) {
-		if(gameEvent.Type == GameEventTypes.BookUnlocked && CanvasManager.CurrentView.ViewId == Views.Main) {
+		if(gameEvent.Type == GameEventType.BookUnlocked && CanvasManager.CurrentView.ViewId == Views.Main) {
 			ColorBookDefinition book = gameEvent.Context as ColorBookDefinition;
 						// Skips the swap when the unlocked book is already the one shown.
 						if(book!=lastLoadedBook && Director.UserSettingsManager.FirstTimeUserExperience)

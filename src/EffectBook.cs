@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using BelveVik.Utils;
 
 public class EffectBook : MonoBehaviour {
 

@@ -3,10 +3,7 @@ using UnityEngine.UI;
 using DG.Tweening;
 using System;
 using System.Collections;
-using AssetBundles;
-using Prime31;
 using System.Collections.Generic;
-using ArabicSupport;
 
 /// <summary>
 /// First-run tutorial view. Flow: camera permission, then the practice page tracking, the gestures

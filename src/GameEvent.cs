@@ -26,3 +26,34 @@ public class GameEvent
 		return string.Format("[GameEvent: {0}]", Type);
 	}
 }
+
+public enum GameEventType
+{
+	ARMarkerFound,
+	ARMarkerLost,
+	AchievementConfirmed,
+	AchievementUnlocked,
+	BackgroundSelected,
+	BookSelected,
+	BookUnlocked,
+	CharacterInteraction,
+	ColorBookLoaded,
+	FilterSelected,
+	InitProgress,
+	ModelLoaded,
+	ModelMove,
+	ModelRemoved,
+	ModelRotate,
+	ModelScale,
+	ModelTouched,
+	OnButtonPress,
+	PageScanned,
+	ParticlesChanged,
+	SaveUserData,
+	ScreenshotPrepared,
+	ScreenshotSaved,
+	TextureExtracted,
+	TrackingFound,
+	TutorialCompleted,
+	TutorialSkipped
+}

@@ -27,7 +27,7 @@ public class GyroscopeManager : MonoBehaviour
 	private CharacterGizmo characterGizmo;
 	private bool isPaused;
 
-	public void StartMonitor(Transform camera, float angle, float resetTime)
+	public void StartMonitor(Transform camera, float angle, float resetTime = 1f)
 	{
 		if (characterGizmo == null) {
 			// Requires this exact scene path; a missing object makes the lookup throw.

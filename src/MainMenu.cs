@@ -123,3 +123,5 @@ public class MainMenu : MonoBehaviour
         CanvasBundle.SetActive(activate? true : false);
     }
 }
+
+public enum AspectRatio { Portrait, Landscape }

@@ -39,9 +39,9 @@ public class PageSelectScreen : View
             if (NativePermissionChecker.instance.hasCameraPermission)
             {
                 CanvasManager.CanvasBackground.RemoveMainMenuModels();
-                CanvasManager.FadeInSceneTransition(fadeTime: 1f, timeout: 0.5f, onStart:
-                    null, fadeOutAction:
-                    null, onFinished: SceneController.Instance.LoadPlayScreen);
+                CanvasManager.FadeInSceneTransition(fadeInDuration: 1f, fadeOutDuration: 0.5f, onSceneFadeStarted:
+                    null, onSceneFadeTransition:
+                    null, onSceneFadeEnded: SceneController.Instance.LoadPlayScreen);
             }
             else
             {
@@ -220,9 +220,9 @@ public class PageSelectScreen : View
 
         if (savedModelButton.IsUnlocked)
         {
-            CanvasManager.FadeInSceneTransition(fadeTime: 1f, timeout: 0.5f, onStart:
-                null, fadeOutAction:
-                null, onFinished: SceneController.Instance.LoadPlayScreen);
+            CanvasManager.FadeInSceneTransition(fadeInDuration: 1f, fadeOutDuration: 0.5f, onSceneFadeStarted:
+                null, onSceneFadeTransition:
+                null, onSceneFadeEnded: SceneController.Instance.LoadPlayScreen);
             targetSavedCharacter = savedModelButton;
             // Waits for the play scene first and only then for AR to start, so the model is loaded
             // into a play screen that exists. This lambda is added again on each click and is

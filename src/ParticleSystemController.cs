@@ -5,7 +5,6 @@
  */
 using UnityEngine;
 using DG.Tweening;
-using Virterix.Coroutines;
 
 /// <summary>
 /// Basic calls to the Particle system

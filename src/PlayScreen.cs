@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
+using VideoRecorder;
 
 /// <summary>
 /// Main AR play screen. Owns the right-hand action panel, photo and video capture, model loading

@@ -75,9 +75,9 @@ public class StoreBook : StoreItem
     {
         if (comingSoonLabel.activeInHierarchy) return;
 
-        // Only unlocked or na books open the BoughtBook view; the purchase handler is removed
+        // Only locked or unlocked books open the BoughtBook view; the purchase handler is removed
         // first so a later purchase does not reach this entry.
-        if (currentState == StoreScreen.ItemState.na || currentState == StoreScreen.ItemState.unlocked)
+        if (currentState == StoreScreen.ItemState.locked || currentState == StoreScreen.ItemState.unlocked)
         {
             Director.IAPController.OnPurchaseSuccess -= AutoRestorePurchase;
 

@@ -119,3 +119,7 @@ public class TaskManager : MonoBehaviour
 		}
 	}
 }
+
+public enum ProcessArea { Update, Load, PostProcess }
+
+public enum ProcessStatus { OnStandby, InProcess, JobDone }

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.CodeDom.Compiler;
 using DG.Tweening;
 using UnityEngine.UI;
-using SimpleJSON;
 using UnityEngine.Networking;
 
 public static class Utils

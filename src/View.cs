@@ -142,3 +142,15 @@ public abstract class View : MonoBehaviour
         }
     }
 }
+
+public enum Views
+{
+	SplashScreen,
+	Loading,
+	Main,
+	PageSelect,
+	Play,
+	Store,
+	BoughtBook,
+	FTUE
+}

@@ -45,3 +45,5 @@ public class WindowChange : UIBehaviour {
       
     }
 }
+
+public delegate void OnWindowResize();

@@ -9,6 +9,7 @@
 using System;
 using UnityEngine;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 public class openGLCapture
 {

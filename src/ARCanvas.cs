@@ -4,8 +4,11 @@ using UnityEngine;
 /// Fills the screen with a photo sprite seen by its own camera, and turns that camera to match the
 /// last screen orientation.
 /// </summary>
-public class PhotoBackground : MonoBehaviour
+public class ARCanvas : MonoBehaviour
 {
+    public static ARCanvas Instance { get; private set; }
+    public SpriteRenderer Background { get { return spriteRenderer; } }
+
     [SerializeField]
     private Camera cam;
     [SerializeField]
@@ -14,6 +17,7 @@ public class PhotoBackground : MonoBehaviour
 
     private void Awake()
     {
+        Instance = this;
         spriteRenderer = spriteRenderer ?? GetComponent<SpriteRenderer>();
         Clear();
     }
@@ -25,6 +29,11 @@ public class PhotoBackground : MonoBehaviour
         spriteRenderer.sprite = sprite;
 
         SetBackgroundTransform();
+    }
+
+    public void SetBackground(Sprite sprite)
+    {
+        if (sprite == null) Clear(); else Init(sprite);
     }
 
     public void Clear()

@@ -20,15 +20,41 @@ public static partial class Scenes
 			|| (CanvasManager.Instance != null && CanvasManager.CurrentView != null && CanvasManager.CurrentView.ViewId == Views.Main);
 	}
 
-	static void BuildPageSelect()
+	/// <summary>A scene object under parent (null: a root) carrying those components.</summary>
+	static GameObject Node(string name, GameObject parent, params System.Type[] components)
 	{
+		var go = new GameObject(name);
+		if (parent != null)
+		{
+			go.transform.SetParent(parent.transform, false);
+		}
+		foreach (System.Type t in components)
+		{
+			go.AddComponent(t);
+		}
+		return go;
 	}
 
-	static void BuildPlayScreen()
+	/// <summary>Sets a serialized field (any access level, inherited too) as the scene's inspector did.</summary>
+	static void Set(object target, string field, object value)
 	{
+		System.Reflection.FieldInfo f = null;
+		for (System.Type t = target.GetType(); f == null && t != null; t = t.BaseType)
+		{
+			f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+		}
+		f.SetValue(target, value);
 	}
 
-	static void BuildFTUE()
+	/// <summary>A view object (CanvasGroup, the view component, a "Content" child) with its id,
+	/// content and canvas group set as the scene set them.</summary>
+	static T NewView<T>(string name, GameObject parent, Views id) where T : View
 	{
+		GameObject go = Node(name, parent, typeof(CanvasGroup));
+		T view = go.AddComponent<T>();
+		Set(view, "viewId", id);
+		Set(view, "content", Node("Content", go));
+		Set(view, "canvasGroup", go.GetComponent<CanvasGroup>());
+		return view;
 	}
 }

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
+using UnityEngine.Purchasing;
 
 /// <summary>
 /// Store item that unlocks several books. It is shown only when every book in it is available and
@@ -43,7 +44,32 @@ public class BookBundle : StoreItem
 
     void OnEnable()
     {
+        Director.IAPController.OnPurchaseSuccess += OnPurchaseSuccess;
+        Director.IAPController.OnPurchaseFail += OnPurchaseFail;
         RefresItem();
+    }
+
+    void OnDisable()
+    {
+        Director.IAPController.OnPurchaseSuccess -= OnPurchaseSuccess;
+        Director.IAPController.OnPurchaseFail -= OnPurchaseFail;
+    }
+
+    /// <summary>
+    /// Only this bundle's product counts; a failure has no product, and while the store view shows
+    /// the bundle's is the only purchase that can be under way.
+    /// </summary>
+    void OnPurchaseSuccess(string id)
+    {
+        if (id == productID)
+        {
+            HandleEvent(StoreScreen.EventCases.OnPurchaseSuccess);
+        }
+    }
+
+    void OnPurchaseFail(PurchaseFailureReason reason)
+    {
+        HandleEvent(StoreScreen.EventCases.OnPurchaseFail);
     }
 
     public void OnClick()

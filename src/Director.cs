@@ -85,6 +85,7 @@ public class Director : MonoBehaviour
 		new Vector3(0f, 0f, 180f),
 		new Vector3(0f, 0f, 270f)
 	};
+	[SerializeField]
 	private string bookImagesUrl = "https://content.example/test/coloralive/BookImages";
 
 	/// <summary>

@@ -236,6 +236,39 @@ public class IAPController : Singleton<IAPController>, IStoreListener
 		}
 	}
 
+	/// <summary>
+	/// Asks the store for the purchases made before; each one found comes back through
+	/// ProcessPurchase, then the restore events tell how it ended.
+	/// </summary>
+	public void RestorePurchases()
+	{
+		if (!IsInitialized())
+		{
+			if (_onRestoreTransactionFail != null)
+			{
+				_onRestoreTransactionFail();
+			}
+			return;
+		}
+
+		if (_onRestorePurchasesInitiated != null)
+		{
+			_onRestorePurchasesInitiated();
+		}
+
+		extensions.GetExtension<IAppleExtensions>().RestoreTransactions(result =>
+		{
+			if (result && _onRestoreTransactionSuccess != null)
+			{
+				_onRestoreTransactionSuccess();
+			}
+			else if (!result && _onRestoreTransactionFail != null)
+			{
+				_onRestoreTransactionFail();
+			}
+		});
+	}
+
 	public void OnPurchaseClicked(string productID)
 	{
 		BuyProductWithID(productID);

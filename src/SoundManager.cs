@@ -23,6 +23,7 @@ public class SoundManager : Singleton<SoundManager>
 
     public void PlayButton()
     {
+        button.Play();
     }
 
     public void PlayAppearSFX()

@@ -97,6 +97,7 @@ public class StoreScreen : View
         // These are assigned again on every Show, so each button keeps exactly one handler.
         nextShelfButton.OnPointerClickAction = () => { GoToNextShelf(); };
         previousShelfButton.OnPointerClickAction = () => { GoToPreviousShelf(); };
+        restorePurchasesButton.OnPointerClickAction = () => { RestorePurchases(); };
 		
 		if(Director.IAPController.IsInitialized())
         {
@@ -355,7 +356,33 @@ public class StoreScreen : View
     
     public void RestorePurchases()
     {
-    }   
+        Director.IAPController.OnRestoreTransactionSuccess += OnRestoreTransactionSuccess;
+        Director.IAPController.OnRestoreTransactionFail += OnRestoreTransactionFail;
+        Director.IAPController.RestorePurchases();
+    }
+
+    private void OnRestoreTransactionSuccess()
+    {
+        ShowRestoreResult(Localization.GetText("Your purchases have been restored."));
+    }
+
+    private void OnRestoreTransactionFail()
+    {
+        ShowRestoreResult(Localization.GetText("Unable to restore your purchases, please try again."));
+    }
+
+    /// <summary>
+    /// Books that came back are already unlocked by their store entries; the panel stays until its
+    /// button is pressed.
+    /// </summary>
+    private void ShowRestoreResult(string message)
+    {
+        restorePurchasesResultMsgText.text = message;
+        restorePurchasesResultBttn.onClick.RemoveAllListeners();
+        restorePurchasesResultBttn.onClick.AddListener(() => restorePurchasesResultMsg.SetActive(false));
+        restorePurchasesResultMsg.SetActive(true);
+        RefreshStore();
+    }
 
     private void RefreshStore()
     {

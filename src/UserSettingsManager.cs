@@ -189,6 +189,7 @@ public class UserSettingsManager
                 Director.SavedModelsManager.SaveColorModel(id,id, book.FreeColoredModelTexture);
             }
             SaveUserData();
+            GameEventManager.Emit(GameEventType.BookUnlocked, book);
         }
         else
         {

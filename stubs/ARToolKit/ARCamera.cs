@@ -4,6 +4,7 @@
 // centre, its up along +z, at the height where the projection's field of view spans the page.
 using UnityEngine;
 
+[RequireComponent(typeof(Camera))]
 public class ARCamera : MonoBehaviour
 {
 	public bool UpdateTracking()

@@ -1,6 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a billing stand-in. Initialising lists the
 // products the code configured (no price is known, so the price string is empty); every purchase is
-// answered unpaid (OnPurchaseFailed, PaymentDeclined). Only a test may set
+// answered unpaid (OnPurchaseFailed, PaymentDeclined) and a restore finds nothing. Only a test may set
 // StandardPurchasingModule.PaysForTests, which makes a purchase pay (ProcessPurchase).
 using System;
 using System.Collections;
@@ -33,6 +33,16 @@ namespace UnityEngine.Purchasing
 
 	public interface IExtensionProvider
 	{
+		T GetExtension<T>() where T : IStoreExtension;
+	}
+
+	public interface IStoreExtension
+	{
+	}
+
+	public interface IAppleExtensions : IStoreExtension
+	{
+		void RestoreTransactions(Action<bool> callback);
 	}
 
 	public interface IMicrosoftConfiguration
@@ -133,7 +143,7 @@ namespace UnityEngine.Purchasing
 		}
 	}
 
-	internal class Store : IStoreController, IExtensionProvider
+	internal class Store : IStoreController, IExtensionProvider, IAppleExtensions
 	{
 		private readonly IStoreListener listener;
 
@@ -144,6 +154,14 @@ namespace UnityEngine.Purchasing
 		}
 
 		public ProductCollection products { get; private set; }
+
+		public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
+
+		// Nothing was paid for, so the restore finds nothing and ends well on a later frame.
+		public void RestoreTransactions(Action<bool> callback)
+		{
+			StoreRunner.Later(() => callback(true));
+		}
 
 		public void InitiatePurchase(Product product)
 		{

@@ -190,6 +190,14 @@ namespace UnityEngine.StandIn
 
 		internal static void Clear()
 		{
+			// The session ends: what it loaded is gone, as for a new start of the app.
+			foreach (Object asset in cache.Values)
+			{
+				if (asset != null)
+				{
+					asset.destroyed = true;
+				}
+			}
 			cache.Clear();
 			AssetBundle.loaded.Clear();
 		}

@@ -280,12 +280,20 @@ namespace UnityEngine.StandIn
 			}
 		}
 
-		/// <summary>What a scene would hold in an empty serialized field of type t; null to leave it empty.</summary>
+		/// <summary>What a scene would hold in an empty serialized field of type t; null to leave it empty. An
+		/// object or component field takes the owner's child named after the field when it has one (its last
+		/// component of that type).</summary>
 		static object Make(Type t, string name, Component owner, List<Component> chain, int depth)
 		{
 			if (t == typeof(string))
 			{
 				return "";
+			}
+			Transform named = t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) ? owner.transform.Find(name) : null;
+			object own = named == null ? null : t == typeof(GameObject) ? named.gameObject : (object)named.gameObject.comps.FindLast(t.IsInstanceOfType);
+			if (own != null)
+			{
+				return own;
 			}
 			if (t == typeof(GameObject))
 			{
@@ -424,7 +432,7 @@ namespace UnityEngine.StandIn
 
 		/// <summary>Sets target's members from a JSON object: serialized fields only for JsonUtility; for the
 		/// Resources data (assets) any field or settable property by name, and a string for an asset field
-		/// is that asset's Resources path.</summary>
+		/// is that asset's Resources path, an object an asset made inline (a Mesh, a ScriptableObject).</summary>
 		internal static void ReadInto(object target, JsonObject json, bool assets)
 		{
 			foreach (KeyValuePair<string, JsonNode> kv in json)
@@ -476,6 +484,12 @@ namespace UnityEngine.StandIn
 			}
 			if (typeof(Object).IsAssignableFrom(t))
 			{
+				if (assets && kind == JsonValueKind.Object && !t.IsAbstract && t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t))
+				{
+					object made = New(t);
+					ReadInto(made, n.AsObject(), true);
+					return made;
+				}
 				return assets && kind == JsonValueKind.String ? Assets.Load(n.GetValue<string>(), t) : existing;
 			}
 			Type e = ElementType(t);

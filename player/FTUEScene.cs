@@ -1,0 +1,116 @@
+// The "FTUE" scene as its scene file held it: the tutorial canvas (CanvasManager with the one FTUE
+// view, top bar, top corner, popup holder, flash, permission panels, click blocker), the menu
+// backdrop whose camera carries the gestures, the AR camera rig, the screenshot, gizmo and
+// voice-over objects.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+	static void BuildFTUE()
+	{
+		GameObject canvas = Node("Canvas", null, typeof(Canvas), typeof(GraphicRaycaster), typeof(CanvasManager));
+		CanvasManager manager = canvas.GetComponent<CanvasManager>();
+		FTUE ftue = NewView<FTUE>("FTUE", canvas, Views.FTUE);
+		GameObject content = Content(ftue);
+
+		// Practice page: the holder moves along the pivots; the tracked page is a button, its frame child 0.
+		GameObject holder = Wire(ftue, "holder", content);
+		Wire(ftue, "page", holder, typeof(Image));
+		GameObject trackedPage = Wire(ftue, "trackedPage", holder, typeof(Image), typeof(Button));
+		Node("Frame", trackedPage, typeof(Image)).GetComponent<Image>().enabled = false;
+		Vector3[] path = { new Vector3(-110f, 40f, 0f), new Vector3(95f, -20f, 0f), Vector3.zero };
+		var pivots = new Transform[path.Length];
+		for (int i = 0; i < path.Length; i++)
+		{
+			pivots[i] = Node("Pivot" + i, content).transform;
+			pivots[i].localPosition = path[i];
+		}
+		Set(ftue, "pivotsHolder", pivots);
+		GameObject message = Wire(ftue, "trackPageMessagePanel", content, typeof(Image));
+		Wire(ftue, "trackPageMessageLabel", message);
+		message.SetActive(false);
+		Wire(ftue, "succeed", content, typeof(Image)).SetActive(false);
+		Wire(ftue, "modelHolder", content);
+		Set(ftue, "model", Resources.Load<GameObject>("FTUEModel/FTUEZombieDog").GetComponent<ColorModel>());
+		Set(ftue, "textureToApply", Resources.Load<Texture2D>("[ColorBooks]/PageColored"));
+		Set(ftue, "cameraEffect", Resources.Load<GameObject>("Effects/Sparkles"));
+
+		// Gestures: four checks and the Next button.
+		GameObject gestures = Wire(ftue, "gestures", content);
+		foreach (string check in new[] { "Action", "Resize", "Move", "Rotate" })
+		{
+			Label(Wire(ftue, "gestures" + check + "Check", gestures, typeof(Image)), check);
+		}
+		Label(Wire(ftue, "gesturesNextButton", Wire(ftue, "gesturesNextPanel", gestures), typeof(Image)), "Next").transform.parent.gameObject.SetActive(false);
+		gestures.SetActive(false);
+
+		// Selfie: the photo button on the right panel; the "awesome" text is child 0 of the post-selfie panel.
+		Wire(ftue, "topPanel", content);
+		Wire(ftue, "bottomPanel", content);
+		Label(Wire(ftue, "takePhotoButton", Wire(ftue, "rightPanel", content), typeof(Image)), "Photo").transform.parent.gameObject.SetActive(false);
+		GameObject selfie = Wire(ftue, "takeSelfie", content);
+		Wire(ftue, "takeSelfieHand", selfie, typeof(Image));
+		Wire(ftue, "takeSelfieBackground", selfie, typeof(Image));
+		GameObject post = Wire(ftue, "postSelfie", selfie);
+		Node("Awesome", post, typeof(Text)).GetComponent<Text>().text = "AWESOME!";
+		Wire(ftue, "postSelfieButton", post, typeof(Image));
+		post.SetActive(false);
+		selfie.SetActive(false);
+
+		// End: the end message (image, text child) and the end button share a holder shown at the end.
+		Label(Wire(ftue, "skipButton", content, typeof(Image)), "Skip");
+		GameObject end = Node("End", content);
+		Label(Wire(ftue, "messageEnd", end, typeof(Image)), "You finished the tutorial!").SetActive(false);
+		Label(Wire(ftue, "end", end, typeof(Image)), "End");
+		end.SetActive(false);
+		Set(manager, "views", new List<View> { ftue });
+
+		TopBarPanel top = Node("TopBarPanel", canvas, typeof(TopBarPanel)).GetComponent<TopBarPanel>();
+		GameObject bar = Wire(top, "content", top.gameObject);
+		Wire(top, "backButton", bar, typeof(Image));
+		Wire(top, "newAchievementNotification", Wire(top, "achievementsButton", bar, typeof(Image)));
+		GameObject corner = Node("TopCorner", canvas);
+		Node("Banner", corner, typeof(Image));
+		Node("Corner", corner, typeof(Image));
+		Node("Darkened", corner, typeof(Image));
+		Set(manager, "topCorner", corner);
+		PopupHolder popups = Node("PopupHolder", canvas, typeof(PopupHolder)).GetComponent<PopupHolder>();
+		GameObject shown = Wire(popups, "content", popups.gameObject);
+		Wire(popups, "currentPopupHolder", shown);
+		Wire(popups, "messageText", Wire(popups, "messageBanner", shown, typeof(Image)));
+		FlashEffect flash = Node("FlashEffect", canvas, typeof(Image), typeof(CanvasGroup), typeof(FlashEffect)).GetComponent<FlashEffect>();
+		Set(flash, "canvasGroup", flash.GetComponent<CanvasGroup>());
+		flash.gameObject.SetActive(false);
+		NativePermissionChecker permissions = Node("NativePermissionChecker", canvas, typeof(NativePermissionChecker)).GetComponent<NativePermissionChecker>();
+		foreach (string msg in new[] { "msgNeedCameraPanel", "msgCloseAppPanel", "msgNeedCameraRollMsg", "msgNeedMicMsg" })
+		{
+			GameObject panel = Wire(permissions, msg, permissions.gameObject, typeof(Image));
+			Label(Node("NextButton", panel, typeof(Image), typeof(Vuetton)), "Next");
+			panel.SetActive(false);
+		}
+		Set(manager, "clickBlocker", Node("ClickBlocker", canvas, typeof(Image)));
+
+		// The backdrop's camera carries the gestures and sees the tutorial model 10 units ahead.
+		CanvasBackground backdrop = Node("CanvasBackground", null, typeof(Canvas), typeof(CanvasBackground)).GetComponent<CanvasBackground>();
+		Set(backdrop, "canvas", backdrop.GetComponent<Canvas>());
+		GameObject camera = Wire(backdrop, "backgroundCamera", backdrop.gameObject, typeof(ModelGestures));
+		camera.transform.position = new Vector3(0f, 0f, -10f);
+		Set(camera.GetComponent<ModelGestures>(), "cam", camera.GetComponent<Camera>());
+
+		// The AR rig: the tutorial's camera swap turns the rear camera to the front one.
+		GameObject ar = Node("ARToolKit", null, typeof(ARController), typeof(SetCameraParams), typeof(SelfieModeController));
+		ar.GetComponent<SetCameraParams>().isFront = false;
+		VoiceOver voice = Node("Managers", null, typeof(ScreenshotController), typeof(ModelSetter), typeof(VoiceOver), typeof(AudioSource)).GetComponent<VoiceOver>();
+		Set(voice, "VOSFX", voice.GetComponent<AudioSource>());
+		Set(voice, "VOclips", System.Array.ConvertAll(new int[12], i => AudioClip.Create("VO", 44100, 1, 44100, false)));
+
+		foreach (GameObject root in new[] { canvas, backdrop.gameObject, ar, voice.gameObject })
+		{
+			Engine.FillSerializedFields(root);
+		}
+		Unfill(permissions, "playScreen");
+	}
+}

@@ -1,7 +1,7 @@
-// The "FTUE" scene as its scene file held it: the tutorial canvas (CanvasManager with the one FTUE
-// view, top bar, top corner, popup holder, flash, permission panels, click blocker), the menu
-// backdrop whose camera carries the gestures, the AR camera rig, the screenshot, gizmo and
-// voice-over objects.
+// The "FTUE" scene as its scene file held it: the device and back-key listeners, the tutorial canvas
+// (CanvasManager with the one FTUE view, top bar, top corner, popup holder, flash, permission panels,
+// click blocker), the menu backdrop whose camera carries the tutorial's gestures, the AR rig kept
+// across scenes, the screenshot taker and the voice-over.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -11,6 +11,8 @@ public static partial class Scenes
 {
 	static void BuildFTUE()
 	{
+		Node("DeviceManager", null, typeof(DeviceManager));
+		Node("AndroidButtonListener", null, typeof(AndroidButtonListener));
 		GameObject canvas = Node("Canvas", null, typeof(Canvas), typeof(GraphicRaycaster), typeof(CanvasManager));
 		CanvasManager manager = canvas.GetComponent<CanvasManager>();
 		FTUE ftue = NewView<FTUE>("FTUE", canvas, Views.FTUE);
@@ -66,6 +68,16 @@ public static partial class Scenes
 		Label(Wire(ftue, "messageEnd", end, typeof(Image)), "You finished the tutorial!").SetActive(false);
 		Label(Wire(ftue, "end", end, typeof(Image)), "End");
 		end.SetActive(false);
+		// The end options, where-to-get and sample-pages panels.
+		foreach (string[] p in new[] { new[] { "endPanel", "keepPlayingButtonNHB", "scanNewPage", "whereBuyButton" }, new[] { "whereCanIGetPanel", "whereCanIGetStoreButton", "whereCanIGetSampleButton" }, new[] { "printPages", "dogPage", "catPage", "dogButton", "catButton", "exitButton" } })
+		{
+			GameObject options = Wire(ftue, p[0], content);
+			for (int i = 1; i < p.Length; i++)
+			{
+				Wire(ftue, p[i], options, typeof(Image));
+			}
+			options.SetActive(false);
+		}
 		Set(manager, "views", new List<View> { ftue });
 
 		TopBarPanel top = Node("TopBarPanel", canvas, typeof(TopBarPanel)).GetComponent<TopBarPanel>();
@@ -79,8 +91,11 @@ public static partial class Scenes
 		Set(manager, "topCorner", corner);
 		PopupHolder popups = Node("PopupHolder", canvas, typeof(PopupHolder)).GetComponent<PopupHolder>();
 		GameObject shown = Wire(popups, "content", popups.gameObject);
+		Wire(popups, "background", shown);
 		Wire(popups, "currentPopupHolder", shown);
-		Wire(popups, "messageText", Wire(popups, "messageBanner", shown, typeof(Image)));
+		GameObject banner = Wire(popups, "messageBanner", shown, typeof(Image));
+		Wire(popups, "messageText", banner);
+		Wire(popups, "messageTapToCloseArea", banner, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(popups.CloseMessage);
 		FlashEffect flash = Node("FlashEffect", canvas, typeof(Image), typeof(CanvasGroup), typeof(FlashEffect)).GetComponent<FlashEffect>();
 		Set(flash, "canvasGroup", flash.GetComponent<CanvasGroup>());
 		flash.gameObject.SetActive(false);
@@ -99,18 +114,19 @@ public static partial class Scenes
 		GameObject camera = Wire(backdrop, "backgroundCamera", backdrop.gameObject, typeof(ModelGestures));
 		camera.transform.position = new Vector3(0f, 0f, -10f);
 		Set(camera.GetComponent<ModelGestures>(), "cam", camera.GetComponent<Camera>());
+		camera.GetComponent<ModelGestures>().enabled = false;
 
-		// The AR rig: the tutorial's camera swap turns the rear camera to the front one.
-		GameObject ar = Node("ARToolKit", null, typeof(ARController), typeof(SetCameraParams), typeof(SelfieModeController));
-		ar.GetComponent<SetCameraParams>().isFront = false;
-		VoiceOver voice = Node("Managers", null, typeof(ScreenshotController), typeof(ModelSetter), typeof(VoiceOver), typeof(AudioSource)).GetComponent<VoiceOver>();
+		// The AR rig kept across scenes (built here on a first run); the screenshot taker and the voice-over.
+		ARRig();
+		VoiceOver voice = Node("Managers", null, typeof(ScreenshotController), typeof(VoiceOver), typeof(AudioSource)).GetComponent<VoiceOver>();
 		Set(voice, "VOSFX", voice.GetComponent<AudioSource>());
 		Set(voice, "VOclips", System.Array.ConvertAll(new int[12], i => AudioClip.Create("VO", 44100, 1, 44100, false)));
 
-		foreach (GameObject root in new[] { canvas, backdrop.gameObject, ar, voice.gameObject })
+		foreach (GameObject root in new[] { canvas, backdrop.gameObject, voice.gameObject })
 		{
 			Engine.FillSerializedFields(root);
 		}
 		Unfill(permissions, "playScreen");
+		Unfill(popups, "popups");
 	}
 }

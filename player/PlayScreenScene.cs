@@ -4,7 +4,7 @@
 // permission panels, flash and click blocker), the menu backdrop, the photo background (ARCanvas),
 // the colour extractor and the device and back-key listeners. ARRig() is the AR part that the app's
 // first scene held and kept across scenes.
-using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -15,11 +15,14 @@ public static partial class Scenes
 	static void BuildPlayScreen()
 	{
 		ARRig();
+		List<GameObject> kept = Engine.RootObjects();
 		Node("DeviceManager", null, typeof(DeviceManager));
+		Node("ScreenshotController", null, typeof(ScreenshotController));
 		Node("AndroidButtonListener", null, typeof(AndroidButtonListener));
 		Node("TargetExtractor", null, typeof(TargetExtractor));
 		GameObject photo = Node("ARCanvas", null, typeof(SpriteRenderer), typeof(ARCanvas));
 		Wire(photo.GetComponent<ARCanvas>(), "cam", photo, typeof(Camera));
+		Set(photo.GetComponent<ARCanvas>(), "spriteRenderer", photo.GetComponent<SpriteRenderer>());
 
 		GameObject canvas = Node("Canvas", null, typeof(Canvas), typeof(GraphicRaycaster), typeof(CanvasManager));
 		CanvasManager manager = canvas.GetComponent<CanvasManager>();
@@ -29,7 +32,8 @@ public static partial class Scenes
 		Wire(play, "touchArea", main, typeof(Image));
 		GameObject top = Wire(play, "topPanel", main);
 		Wire(play, "bookLogo", top);
-		Wire(play, "scanEffectSwitchButton", top, typeof(Image));
+		EvmevanButton effectSwitch = Wire(play, "scanEffectSwitchButton", top, typeof(Image)).GetComponent<EvmevanButton>();
+		Set(effectSwitch, "button", effectSwitch.GetComponent<Button>());
 		GameObject right = Wire(play, "rightPanel", main);
 		Set(play, "rightPanelHiddenPositionX", 300f);
 		Label(Wire(play, "switchCameraButton", right, typeof(Image), typeof(Button)), "Selfie");
@@ -58,7 +62,8 @@ public static partial class Scenes
 		Wire(play, "particlePlacer", content);
 		FailsafeController failsafe = Wire(play, "failsafeController", content).GetComponent<FailsafeController>();
 		Set(failsafe, "playScreen", play);
-		Set(manager, "views", new System.Collections.Generic.List<View> { play });
+		Set(manager, "views", new List<View> { play });
+		Set(manager, "currentView", play);
 
 		TopBarPanel bar = Node("TopBarPanel", canvas, typeof(TopBarPanel)).GetComponent<TopBarPanel>();
 		GameObject barContent = Wire(bar, "content", bar.gameObject);
@@ -95,7 +100,7 @@ public static partial class Scenes
 		Set(backdrop, "canvas", backdrop.GetComponent<Canvas>());
 		Wire(backdrop, "bookCover", backdrop.gameObject, typeof(CanvasGroup));
 
-		foreach (GameObject root in Engine.RootObjects())
+		foreach (GameObject root in Engine.RootObjects().FindAll(r => !kept.Contains(r)))
 		{
 			Engine.FillSerializedFields(root);
 		}
@@ -134,13 +139,14 @@ public static partial class Scenes
 		Set(tutorials, "addElementDoubleScrollFirstContent", contents[1]);
 		Set(tutorials, "addElementDoubleScrollSecondContent", contents[2]);
 		Set(tutorials, "bottomPanel", m);
-		GameObject holder = Wire(tutorials, "messageHolder", tutorials.gameObject);
+		// (FTUE) The tutorial overlay (a dimming image) holds the message with its Next and Skip buttons.
+		GameObject overlay = Wire(tutorials, "bottomPanelExplanationFTUE", tutorials.gameObject, typeof(Image));
+		GameObject holder = Wire(tutorials, "messageHolder", overlay);
 		Wire(tutorials, "label", holder);
 		Label(Wire(tutorials, "nextButton", holder, typeof(Image)), "Next");
 		Label(Wire(tutorials, "skipButton", holder, typeof(Image)), "Skip");
 		Wire(tutorials, "hand", holder, typeof(Image), typeof(Canvas));
-		Wire(tutorials, "bottomPanelExplanationFTUE", tutorials.gameObject).SetActive(false);
-		holder.SetActive(false);
+		overlay.SetActive(false);
 	}
 
 	/// <summary>An element scroll with its content and one template button; returns the content.</summary>
@@ -159,7 +165,8 @@ public static partial class Scenes
 		return content.transform;
 	}
 
-	/// <summary>The AR part of the app's first scene, kept across scenes (built once): the AR controller
+	/// <summary>The AR part of the app's first scene, kept across scenes (built once, by the first scene that
+	/// needs it): the AR controller
 	/// with the camera switch, the AR origin, selfie mode and the video recorder; the AR camera (the
 	/// Director's) with the model gestures and the recording camera; the tracked scene with the two
 	/// model pivots and the character pointers; the first-reposition countdown.</summary>
@@ -173,6 +180,9 @@ public static partial class Scenes
 		ARCamera arCamera = UnityEngine.Object.FindObjectOfType<ARCamera>() ?? Node("ARCamera", ar, typeof(ARCamera)).GetComponent<ARCamera>();
 		Camera cam = arCamera.GetComponent<Camera>();
 		Set(arCamera.gameObject.AddComponent<ModelGestures>(), "cam", cam);
+		// (FTUE) The rig starts on the rear camera, its gestures off until the play view turns them on.
+		ar.GetComponent<SetCameraParams>().isFront = false;
+		arCamera.GetComponent<ModelGestures>().enabled = false;
 		GameObject record = Node("RecordCamera", arCamera.gameObject, typeof(Camera), typeof(AndroidRecorder), typeof(ConfigRecordCamera));
 		record.tag = "RecordCamera";
 		record.GetComponent<Camera>().enabled = false;
@@ -188,10 +198,27 @@ public static partial class Scenes
 		setter.gizmoCharacter = Gizmo(Node("CharacterGizmo", gizmos, typeof(CharacterGizmo)), gizmos);
 		setter.gizmoCharacterSecondModel = Gizmo(Node("CharacterGizmo2", gizmos, typeof(CharacterGizmo)), gizmos);
 		FirstRepositionCountdown countdown = Node("CanvasFirstRepositionCountdown", scene, typeof(Canvas), typeof(FirstRepositionCountdown)).GetComponent<FirstRepositionCountdown>();
-		Wire(countdown, "countdown", countdown.gameObject).SetActive(false);
+		GameObject ring = Node("Countdown", countdown.gameObject);
+		Set(countdown, "countdown", ring);
+		Wire(countdown, "fillCountdown", ring);
+		Wire(countdown, "textCountdown", ring);
+		ring.SetActive(false);
 		Engine.FillSerializedFields(ar);
 		Engine.FillSerializedFields(arCamera.gameObject);
 		Engine.FillSerializedFields(scene);
+		// The camera effects' load-time particles come from a prefab, not from a child that their clean-up destroys.
+		GameObject extra = (GameObject)Get(Director.CameraEffects, "extraParticles");
+		if (extra != null && extra.transform.parent == Director.CameraEffects.transform)
+		{
+			UnityEngine.Object.DestroyImmediate(extra);
+			Set(Director.CameraEffects, "extraParticles", Resources.Load<GameObject>("Effects/Stars"));
+		}
+		foreach (CharacterGizmo g in new[] { setter.gizmoCharacter, setter.gizmoCharacterSecondModel })
+		{
+			UnityEngine.Object.DestroyImmediate(g.model3d);
+			Unfill(g, "camera");
+			g.texture = null;
+		}
 	}
 
 	/// <summary>A character pointer: the off-screen arrow, the character's picture and the countdown ring.</summary>
@@ -199,8 +226,13 @@ public static partial class Scenes
 	{
 		CharacterGizmo gizmo = go.GetComponent<CharacterGizmo>();
 		Set(gizmo, "canvasRectTransform", canvas.transform);
+		((RectTransform)canvas.transform).sizeDelta = new Vector2(1080f, 1920f);
+		((RectTransform)Wire(gizmo, "rectLimitPosition", go).transform).sizeDelta = new Vector2(1000f, 1840f);
+		((RectTransform)Wire(gizmo, "rectLimitFade", go).transform).sizeDelta = new Vector2(900f, 1700f);
 		gizmo.gizmoImage = Node("Pointer", go, typeof(Image)).GetComponent<Image>();
 		gizmo.modelImage = Node("Character", gizmo.gizmoImage.gameObject, typeof(Image)).GetComponent<Image>();
+		Wire(gizmo, "fillCountdown", gizmo.gizmoImage.gameObject);
+		Wire(gizmo, "textCountdown", gizmo.gizmoImage.gameObject);
 		gizmo.gizmoImage.gameObject.SetActive(false);
 		return gizmo;
 	}

@@ -74,7 +74,7 @@ namespace DG.Tweening
 				complete = true;
 				delayedCall?.Invoke();
 				onComplete?.Invoke();
-				Kill();
+				this.Kill();
 			}
 		}
 
@@ -128,15 +128,6 @@ namespace DG.Tweening
 			Goto(duration * loops);
 		}
 
-		public void Kill(bool complete = false)
-		{
-			if (complete && loops >= 0)
-			{
-				Complete();
-			}
-			active = false;
-		}
-
 		public void Rewind(bool includeDelay = true)
 		{
 			if (!active)
@@ -186,6 +177,23 @@ namespace DG.Tweening
 
 	public class Tweener : Tween
 	{
+	}
+
+	// DOTween's controls are extension methods: on a null tween Kill does nothing.
+	public static class TweenExtensions
+	{
+		public static void Kill(this Tween t, bool complete = false)
+		{
+			if (t == null)
+			{
+				return;
+			}
+			if (complete && t.loops >= 0)
+			{
+				t.Complete();
+			}
+			t.active = false;
+		}
 	}
 
 	public static class TweenSettingsExtensions

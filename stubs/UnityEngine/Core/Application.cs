@@ -82,7 +82,8 @@ namespace UnityEngine
 		/// <summary>Nothing is drawn here, so the file written at the end of the frame is a blank screen-sized PNG.</summary>
 		public static void CaptureScreenshot(string filename)
 		{
-			screenshots.Add(Path.Combine(persistentDataPath, filename));
+			// On a phone the name is appended to the persistent data path, a leading "/" included.
+			screenshots.Add(Path.Combine(persistentDataPath, filename.TrimStart('/')));
 		}
 
 		internal static void TakeScreenshots()

@@ -60,11 +60,15 @@ namespace UnityEngine.StandIn
 		public static void Reset()
 		{
 			PlayerPrefs.Flush();
-			foreach (GameObject g in objects.ToArray())
+			// What the teardown itself makes (a tween runner woken by an OnDisable) goes too.
+			for (int pass = 0; pass < 3 && objects.Exists(g => !g.destroyed); pass++)
 			{
-				if (!g.destroyed && g.transform.parentT == null)
+				foreach (GameObject g in objects.ToArray())
 				{
-					DestroyNow(g);
+					if (!g.destroyed && g.transform.parentT == null)
+					{
+						DestroyNow(g);
+					}
 				}
 			}
 			objects.Clear();
@@ -83,6 +87,60 @@ namespace UnityEngine.StandIn
 			Time.Clear();
 			Application.Clear();
 			Assets.Clear();
+			ResetAppStatics();
+		}
+
+		/// <summary>The app's own statics (in the assemblies that use the engine, tests aside) start again as a new
+		/// run of the app has them: emptied, then set by their type's static initializer.</summary>
+		static void ResetAppStatics()
+		{
+			string engine = typeof(Engine).Assembly.GetName().Name;
+			bool dataFolder = Directory.Exists(DataPath);
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				AssemblyName[] refs = a.IsDynamic ? new AssemblyName[0] : a.GetReferencedAssemblies();
+				if (!Array.Exists(refs, r => r.Name == engine) || Array.Exists(refs, r => r.Name.StartsWith("xunit")))
+				{
+					continue;
+				}
+				foreach (Type t in a.GetTypes())
+				{
+					if (t.ContainsGenericParameters || t.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false))
+					{
+						continue;
+					}
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if (!f.IsLiteral && !f.IsInitOnly)
+						{
+							f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+						}
+					}
+					if (t.TypeInitializer != null)
+					{
+						// Reflection runs a type initializer once only; a call to its code runs it again.
+						var run = new System.Reflection.Emit.DynamicMethod("cctor", typeof(void), Type.EmptyTypes, t.Module, true);
+						System.Reflection.Emit.ILGenerator il = run.GetILGenerator();
+						il.Emit(System.Reflection.Emit.OpCodes.Ldc_I8, t.TypeInitializer.MethodHandle.GetFunctionPointer().ToInt64());
+						il.Emit(System.Reflection.Emit.OpCodes.Conv_I);
+						il.EmitCalli(System.Reflection.Emit.OpCodes.Calli, CallingConventions.Standard, typeof(void), Type.EmptyTypes, null);
+						il.Emit(System.Reflection.Emit.OpCodes.Ret);
+						try
+						{
+							((Action)run.CreateDelegate(typeof(Action)))();
+						}
+						catch (Exception e)
+						{
+							Debug.LogException(e);
+						}
+					}
+				}
+			}
+			// An initializer asking for persistentDataPath makes the data folder: one the session had not is left as it was.
+			if (!dataFolder && Directory.Exists(DataPath) && Directory.GetFileSystemEntries(DataPath).Length == 0)
+			{
+				Directory.Delete(DataPath);
+			}
 		}
 
 		public static void RegisterScene(string name, Action build)
@@ -124,6 +182,7 @@ namespace UnityEngine.StandIn
 				RunCoroutines(false);
 				RunInvokes();
 				RunAll("LateUpdate");
+				Camera.UpdateVisibility();
 				RunCoroutines(true);
 				Application.TakeScreenshots();
 				RunDestroys();
@@ -548,7 +607,8 @@ namespace UnityEngine.StandIn
 				object y = e.Current;
 				co.until = null;
 				co.atEndOfFrame = false;
-				co.readyFrame = Time.frameCount + 1;
+				// A yield made between frames (a tap, a call) belongs to the coming frame: it resumes the one after.
+				co.readyFrame = Time.frameCount + (inFrame ? 1 : 2);
 				switch (y)
 				{
 					case WaitForEndOfFrame _:

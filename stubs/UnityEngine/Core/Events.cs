@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners.
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners (those bound to
+// an object of a copied hierarchy follow it into the copy).
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -9,6 +10,9 @@ namespace UnityEngine.Events
 
 	public abstract class UnityEventBase
 	{
+		/// <summary>Instantiate's copy: a call bound to an object of the copied hierarchy (a button bound to
+		/// its own component, as a scene binds it) goes to that object's copy; other listeners stay behind.</summary>
+		internal abstract void CopyBound(UnityEventBase source, Dictionary<Object, Object> map);
 	}
 
 	public abstract class UnityEventOf<TAction> : UnityEventBase where TAction : System.Delegate
@@ -28,6 +32,17 @@ namespace UnityEngine.Events
 		public void RemoveAllListeners()
 		{
 			listeners.Clear();
+		}
+
+		internal override void CopyBound(UnityEventBase source, Dictionary<Object, Object> map)
+		{
+			foreach (TAction call in ((UnityEventOf<TAction>)source).listeners)
+			{
+				if (call.Target is Object target && map.TryGetValue(target, out Object copy))
+				{
+					listeners.Add((TAction)System.Delegate.CreateDelegate(typeof(TAction), copy, call.Method));
+				}
+			}
 		}
 	}
 

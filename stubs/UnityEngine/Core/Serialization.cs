@@ -185,9 +185,11 @@ namespace UnityEngine.StandIn
 				}
 				return list;
 			}
-			if (v is Events.UnityEventBase)
+			if (v is Events.UnityEventBase events)
 			{
-				return Activator.CreateInstance(t, true);
+				var copy = (Events.UnityEventBase)Activator.CreateInstance(t, true);
+				copy.CopyBound(events, map);
+				return copy;
 			}
 			if (depth < 10 && IsPlain(t))
 			{

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's Camera: projection, view and the screen/viewport/world conversions with
 // Unity's formulas (camera looks down -z of its view space; screen is Screen's size or the target texture's).
-// Nothing is drawn; onPreRender/onPostRender are raised for each enabled camera once a frame.
+// Nothing is drawn; onPreRender/onPostRender are raised for each enabled camera once a frame, and renderers
+// hear OnBecameVisible/OnBecameInvisible when the cameras start or stop seeing them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -182,6 +183,59 @@ namespace UnityEngine
 
 		// Nothing is drawn.
 		public void Render() { }
+
+		static readonly HashSet<Renderer> seen = new HashSet<Renderer>();
+
+		// Each frame: a renderer that some enabled camera starts or stops seeing (its bounds in the view, its
+		// layer in the culling mask) gets OnBecameVisible / OnBecameInvisible.
+		internal static void UpdateVisibility()
+		{
+			Camera[] cams = allCameras;
+			foreach (Renderer r in FindObjectsOfType<Renderer>())
+			{
+				bool visible = r.enabled && System.Array.Exists(cams, c => c.Sees(r));
+				if (visible != seen.Contains(r))
+				{
+					if (visible)
+					{
+						seen.Add(r);
+					}
+					else
+					{
+						seen.Remove(r);
+					}
+					r.gameObject.SendMessage(visible ? "OnBecameVisible" : "OnBecameInvisible", SendMessageOptions.DontRequireReceiver);
+				}
+			}
+			seen.RemoveWhere(r => r == null);
+		}
+
+		// The bounds' corners seen in front of the camera span a box that overlaps the view (or straddle the camera).
+		bool Sees(Renderer r)
+		{
+			if ((cullingMask & (1 << r.gameObject.layer)) == 0)
+			{
+				return false;
+			}
+			Bounds b = r.bounds;
+			Vector2 lo = Vector2.one * float.MaxValue, hi = Vector2.one * float.MinValue;
+			bool front = false, behind = false;
+			for (int i = 0; i < 8; i++)
+			{
+				Vector3 v = WorldToViewportPoint(b.center + Vector3.Scale(b.extents, new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1)));
+				if (v.z < nearClipPlane)
+				{
+					behind = true;
+				}
+				else if (v.z <= farClipPlane)
+				{
+					front = true;
+					lo = Vector2.Min(lo, v);
+					hi = Vector2.Max(hi, v);
+				}
+			}
+			return front && (behind || (hi.x >= 0f && lo.x <= 1f && hi.y >= 0f && lo.y <= 1f));
+		}
 
 		internal static void RaiseRenderCallbacks()
 		{

@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// What a user of the player does: starts it (as Boot.Start does, with a device setting made
+/// before the first frame when asked), runs commands, looks at the screen.
+/// </summary>
+public static class Use
+{
+	/// <summary>A user who has done the tutorial before (and, when asked, downloaded the content).</summary>
+	public static void Returning(bool downloaded = true)
+	{
+		PlayerPrefs.SetString("UserSettings", JsonUtility.ToJson(new UserSettings { FirstTimeUserExperience = true, InitialDownloadComplete = downloaded }));
+		PlayerPrefs.Save();
+	}
+
+	/// <summary>Boot.Start with the device set by before() ahead of the first frame; runs until settled.</summary>
+	public static bool Start(Action before)
+	{
+		Engine.Reset();
+		before();
+		Scenes.Register();
+		Engine.LoadFirstScene(Boot.FirstScene);
+		return Engine.RunUntil(Scenes.Settled, 60f);
+	}
+
+	/// <summary>A returning user's start, the safe-area prompt of the main view closed.</summary>
+	public static void Menu()
+	{
+		Returning();
+		Boot.Start();
+		Run("wait 1");
+		Assert.True(Tap(Prompt() + "/buttonsHolder/Button1"));
+		Run("wait 1");
+	}
+
+	public static void Run(params string[] lines)
+	{
+		foreach (string line in lines)
+		{
+			Commands.Run(line);
+		}
+	}
+
+	public static bool Tap(string path)
+	{
+		GameObject go = Commands.Find(path);
+		bool tapped = go != null && UITap.Tap(go);
+		Engine.Frame();
+		return tapped;
+	}
+
+	public const string Popups = "Canvas/PopupHolder/content/currentPopupHolder/";
+
+	public static string Prompt()
+	{
+		return Popups + "PromptPopup(Clone)";
+	}
+
+	public static string Text(string path)
+	{
+		return Commands.Find(path)?.GetComponent<Text>()?.text;
+	}
+
+	public static bool Shown(string path)
+	{
+		return Commands.Find(path) != null;
+	}
+
+	public static T Field<T>(object target, string name)
+	{
+		return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+	}
+}
+
+[Collection("ContentServer")]
+public class StartTests : Session
+{
+	[Fact]
+	public void J1_StartShowsSplashAndFillingLoadBarThenTutorialOnFirstRunElseMainView()
+	{
+		var seen = new List<Views>();
+		Action record = () => CanvasManager.OnViewChanged += v => seen.Add(v.ViewId);
+		Assert.True(Use.Start(record));
+		Assert.Equal("FTUE", SceneManager.GetActiveScene().name);
+		Assert.Equal(new[] { Views.SplashScreen, Views.Loading }, seen.Take(2));
+		Assert.NotNull(Director.AchievementsDatabase);
+		Assert.Equal(5, Director.Instance.ColorBooksDatabase.ColorBooks.Count);
+
+		Director.UserSettingsManager.FirstTimeUserExperience = true;
+		GameEventManager.Emit(GameEventType.SaveUserData);
+		seen.Clear();
+		Assert.True(Use.Start(record));
+		Assert.Equal(new[] { Views.SplashScreen, Views.Loading, Views.Main }, seen);
+		Assert.Equal(1f, ((LoadingScreen)CanvasManager.GetView(Views.Loading)).LoadingProgressBar.FillBarProgress);
+		Assert.True(Director.UserSettingsManager.InitialDownloadComplete);
+	}
+
+	[Fact]
+	public void J2_ServedAppConfigIsAppliedAndCachedAndTheCacheServesOffline()
+	{
+		Use.Returning();
+		Boot.Start();
+		string cache = Path.Combine(DataDir, "AppConfig.json");
+		Assert.Contains("\"frozen\":0", File.ReadAllText(cache));
+		Assert.True(Director.AppConfig.GetBookAvailability("avengers"));
+		Assert.False(Director.AppConfig.GetBookAvailability("frozen"));
+		Assert.Equal(Scenes.ContentServer, PlayerPrefs.GetString("DynamicCDNServerURL"));
+		Assert.Equal(Scenes.ContentServer + "/SplashImage/SplashImage.png", Director.AppConfig.remoteSplashScreenURL);
+		Assert.True(File.Exists(Path.Combine(DataDir, "SplashScreen", "SplashScreen.png")));
+
+		File.WriteAllText(cache, File.ReadAllText(cache).Replace("\"avengers\":1", "\"avengers\":0"));
+		Assert.True(Use.Start(() => Application.internetReachability = NetworkReachability.NotReachable));
+		Assert.False(Director.AppConfig.GetBookAvailability("avengers"));
+		Assert.True(Director.AppConfig.GetBookAvailability("skylanders"));
+		Assert.Null(Commands.Find("Canvas/Main/Content/bScroll/scrollRect/contentScroll/avengers"));
+	}
+
+	[Fact]
+	public void J3_FirstRunDownloadsEveryServedBundleCountingThemOnTheBadge()
+	{
+		var badge = new HashSet<string>();
+		Assert.True(Use.Start(() => Engine.FrameEnded += () =>
+		{
+			string text = Use.Text("Canvas/DownloadInfo/content/downloadStatus");
+			if (text != null)
+			{
+				badge.Add(text);
+			}
+		}));
+		string[] served = File.ReadAllLines(Path.Combine(DataDir, "AssetBundles", "ABManifest.json")).Where(l => l.Contains("\"Name\"")).ToArray();
+		string[] bundles = Directory.GetFiles(Path.Combine(DataDir, "AssetBundles", "LoadedBundles"), "*.unity3d");
+		Assert.Equal(11, served.Length);
+		Assert.Equal(served.Length, bundles.Length);
+		Assert.Contains("1/11", badge);
+		Assert.Contains("10/11", badge);
+		Assert.Contains("\"Downloaded\": true", File.ReadAllText(Path.Combine(DataDir, "AssetBundles", "DownloadedABManifest.json")));
+	}
+
+	[Fact]
+	public void J3_OnMobileDataTheFirstRunAsksForWifiBeforeDownloading()
+	{
+		Assert.False(Use.Start(() => Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork));
+		Assert.StartsWith("A Wi-Fi Internet connection is required", Use.Text(Use.Prompt() + "/text"));
+		Assert.Empty(Directory.GetFiles(Path.Combine(DataDir, "AssetBundles", "LoadedBundles")));
+
+		Use.Run("network wifi");
+		Assert.True(Use.Tap(Use.Prompt() + "/buttonsHolder/Button1"));
+		Assert.True(Engine.RunUntil(Scenes.Settled, 60f));
+		Assert.Equal(11, Directory.GetFiles(Path.Combine(DataDir, "AssetBundles", "LoadedBundles")).Length);
+	}
+
+	[Fact]
+	public void J4_UnlockedBooksTutorialsScansAndAchievementsSurviveARestart()
+	{
+		Use.Menu();
+		ColorBookDefinition book = Director.Instance.ColorBooksDatabase.GetColorBookById("avengers");
+		Director.UserSettingsManager.UnlockBook(book);
+		Director.UserSettingsManager.CompletedTutorials[2] = true;
+		GameEventManager.Emit(GameEventType.PageScanned, book.ColorPages[0]);
+
+		Boot.Start();
+		UserSettingsManager settings = Director.UserSettingsManager;
+		Assert.Equal(new[] { "avengers" }, settings.UnlockedBooks);
+		Assert.True(settings.CompletedTutorials[2]);
+		Assert.Equal(new[] { book.ColorPages[0].BundleFilename }, settings.ScannedPages);
+		Assert.Contains("scan1Pages", settings.UnlockedAchievements);
+		Assert.NotEmpty(settings.UnlockedBackgrounds);
+	}
+
+	[Fact]
+	public void J5_AchievementsUnlockShowTheNotificationAndBadgeAndListByGroup()
+	{
+		Use.Menu();
+		GameEventManager.Emit(GameEventType.TutorialCompleted);
+		Use.Run("wait 2");
+		Assert.Contains("completedTutorial", Director.UserSettingsManager.UnlockedAchievements);
+		Assert.Equal(Director.AchievementsDatabase.Achievements.Find(a => a.AchievementId == "completedTutorial").Description, Use.Text("Canvas/AchievementNotification/panel/achievementTitle"));
+
+		GameEventManager.Emit(GameEventType.PageScanned, Director.Instance.ColorBooksDatabase.GetColorBookById("zombies").ColorPages[0]);
+		Assert.Contains("scan1Pages", Director.UserSettingsManager.UnlockedAchievements);
+		Assert.Contains("scanFirstPage_zombies", Director.UserSettingsManager.UnlockedAchievements);
+		Assert.DoesNotContain("scan8Pages", Director.UserSettingsManager.UnlockedAchievements);
+
+		Use.Run("tap Canvas/Main/Content/playButton", "wait 2");
+		Assert.True(Use.Shown("Canvas/TopBarPanel/content/achievementsButton/newAchievementNotification"));
+		Assert.True(Use.Tap("Canvas/TopBarPanel/content/achievementsButton"));
+		Use.Run("wait 1");
+		Assert.False(Use.Shown("Canvas/TopBarPanel/content/achievementsButton/newAchievementNotification"));
+		var popup = UnityEngine.Object.FindObjectOfType<AchievementsPopup>();
+		AchievementElement[] listed = popup.GetComponentsInChildren<AchievementElement>();
+		Assert.Equal("General", Use.Field<Text>(popup, "currentAchievementsGroupTitle").text);
+		Assert.Equal(Director.AchievementsDatabase.AchievementsGroups[0].Achievements.Count, listed.Length);
+		Assert.True(listed.Single(a => a.name == "scan1Pages").Unlocked);
+		AchievementElement locked = listed.Single(a => a.name == "scan8Pages");
+		Assert.False(locked.Unlocked);
+		Assert.NotNull(Use.Field<Image>(locked, "icon").material);
+	}
+
+	[Fact]
+	public void J6_TextsComeFromTheTermsAndTheLanguageChanges()
+	{
+		Use.Menu();
+		Assert.Equal("Download Book", Localization.GetText("Download Book"));
+		Assert.Equal("No such term", Localization.GetText("No such term"));
+		Assert.Equal("PLAY", Use.Text("Canvas/Main/Content/playButton/Label"));
+
+		Use.Run("call ChangeLanguage.Change es");
+		Assert.Equal("es", I2.Loc.LocalizationManager.CurrentLanguageCode);
+		Assert.Equal("JUGAR", Use.Text("Canvas/Main/Content/playButton/Label"));
+		Assert.Equal("Sí", Localization.GetText("Yes"));
+		Assert.Equal("For Parents", Use.Text("Canvas/Main/Content/bottomRectTransform/forParentsButton/Label"));
+	}
+
+	[Fact]
+	public void J7_ViewsTopBarPopupsAndTheBackKeyNavigate()
+	{
+		Use.Menu();
+		Assert.False(Use.Shown("Canvas/TopBarPanel/content"));
+		Use.Run("tap Canvas/Main/Content/playButton");
+		Assert.True(Use.Field<AudioSource>(Director.SoundManager, "button").isPlaying);
+		Use.Run("wait 2");
+		Assert.Equal(Views.PageSelect, CanvasManager.CurrentView.ViewId);
+		Assert.False(Use.Shown("Canvas/Main"));
+		Assert.True(Use.Shown("Canvas/TopBarPanel/content/backButton"));
+		Assert.True(Use.Shown("Canvas/TopCorner/Corner"));
+
+		Use.Run("key Escape", "wait 2");
+		Assert.Equal(Views.Main, CanvasManager.CurrentView.ViewId);
+		Assert.False(Use.Shown("Canvas/TopBarPanel/content"));
+
+		Use.Run("tap Canvas/Main/Content/helpButton", "wait 1", "tap Canvas/Main/Content/bottomRectTransform/forParentsButton", "wait 1");
+		Assert.False(Use.Shown(Use.Popups + "HelpPopup(Clone)"));
+		Assert.True(Use.Shown(Use.Popups + "AgeGatePopup(Clone)"));
+		Use.Run("key Escape", "wait 1");
+		Assert.Null(CanvasManager.PopupHolder.CurrentPopup);
+
+		Use.Run("key Escape", "wait 1");
+		Assert.True(Use.Shown(Use.Prompt() + "/buttonsHolder/Button2"));
+		Assert.False(Application.quitRequested);
+		Assert.True(Use.Tap(Use.Prompt() + "/buttonsHolder/Button1"));
+		Assert.True(Application.quitRequested);
+	}
+}

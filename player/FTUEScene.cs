@@ -78,6 +78,10 @@ public static partial class Scenes
 			}
 			options.SetActive(false);
 		}
+		// The sample pages: each preview is named after its page file on the content server, each print button follows it.
+		var print = ((GameObject)Get(ftue, "printPages")).AddComponent<PrintPageFTUE>();
+		Set(print, "images", new List<Image> { Node("Zombies001", (GameObject)Get(ftue, "dogPage"), typeof(Image)).GetComponent<Image>(), Node("Zombies002", (GameObject)Get(ftue, "catPage"), typeof(Image)).GetComponent<Image>() });
+		Set(print, "printButtons", new List<Button> { ((GameObject)Get(ftue, "dogButton")).AddComponent<Button>(), ((GameObject)Get(ftue, "catButton")).AddComponent<Button>() });
 		Set(manager, "views", new List<View> { ftue });
 
 		TopBarPanel top = Node("TopBarPanel", canvas, typeof(TopBarPanel)).GetComponent<TopBarPanel>();

@@ -656,6 +656,7 @@ public class FTUE : View
         // the end message.
         messageEnd.transform.GetComponent<Image>().DOColor(Color.white, 0);
         messageEnd.transform.GetComponentInChildren<Text>().DOColor(Color.white, 0);
+        StartCoroutine(SkipMessageEnd());
 
         // Tapping the end button fades the message and then tears down tracking and gestures
         // before loading page selection.

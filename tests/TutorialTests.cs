@@ -37,10 +37,10 @@ public class TutorialTests : Session
 		Assert.Equal("WOW!!", Use.Text(Ftue + "trackPageMessagePanel/trackPageMessageLabel"));
 	}
 
-	[Fact]
-	public void J33_FirstRunTutorialWelcomesScansTeachesGesturesTakesASelfieThenTheMainFlowFollowsForGood()
+	/// <summary>The practice page, the four gestures and the selfie, up to the end message.</summary>
+	static void ToEndMessage(string dir)
 	{
-		Practice(DataDir);
+		Practice(dir);
 		// Tap, drag, swipe beside the character, pinch: Next shows only once all four are done.
 		Use.Run("touch 540 1150 began", "touch 540 1150 ended", "wait 1", "touch 540 1150 began", "touch 640 1250 moved", "wait 1", "touch 640 1250 ended");
 		Use.Run("touch 100 300 began", "touch 200 300 moved", "touch 300 300 moved", "touch 300 300 ended", "wait 1");
@@ -52,6 +52,12 @@ public class TutorialTests : Session
 		Assert.True(Use.Tap(Use.Popups + "PhotoResultsPopup(Clone)/closeButton"));
 		Use.Run("wait 5");
 		Assert.True(Use.Shown(Ftue + "End/messageEnd"));
+	}
+
+	[Fact]
+	public void J33_FirstRunTutorialWelcomesScansTeachesGesturesTakesASelfieThenTheMainFlowFollowsForGood()
+	{
+		ToEndMessage(DataDir);
 		Assert.True(Use.Tap(Ftue + "End/end"));
 		Assert.True(Engine.RunUntil(InMain, 10f));
 		UserSettings saved = Saved();
@@ -61,6 +67,24 @@ public class TutorialTests : Session
 
 		Boot.Start();
 		Assert.True(InMain());
+	}
+
+	[Fact]
+	public void J18_LeftAloneTheEndMessageGivesWayToTheSamplePagesWhichDownloadAndPrint()
+	{
+		ToEndMessage(DataDir);
+		Use.Run("wait 6");
+		Assert.True(Use.Tap(Ftue + "endPanel/whereBuyButton"));
+		Assert.True(Use.Tap(Ftue + "whereCanIGetPanel/whereCanIGetSampleButton"));
+		Use.Run("wait 3");
+		string file = Path.Combine(DataDir, "Pages", "HQ", "Zombies002.jpeg");
+		Assert.True(File.Exists(file));
+		Assert.True(Use.Shown(Ftue + "printPages/catPage/Zombies002"));
+		var log = new StringWriter();
+		System.Console.SetOut(log);
+		Use.Run("tap " + Ftue + "printPages/catButton");
+		System.Console.SetOut(new StreamWriter(System.Console.OpenStandardOutput()) { AutoFlush = true });
+		Assert.Contains("Android: print " + file, log.ToString());
 	}
 
 	[Fact]

@@ -115,6 +115,7 @@ public class TutorialTests : Session
 		Use.Run("wait 8");
 		Assert.True(Use.Tap(Ftue + "skipButton"));
 		Assert.True(Engine.RunUntil(InMain, 10f));
+		Assert.NotNull(Object.FindObjectOfType<BookSelectionScroll>().LastBookSelected);
 		Assert.True(Saved().FirstTimeUserExperience);
 		Assert.Empty(Saved().UnlockedAchievements);
 		Assert.True(File.Exists(Path.Combine(DataDir, "SavedModels", "Zombies005", SavedModelsManager.TEXTURE_FILENAME)));

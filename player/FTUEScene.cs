@@ -88,28 +88,12 @@ public static partial class Scenes
 		GameObject bar = Wire(top, "content", top.gameObject);
 		Wire(top, "backButton", bar, typeof(Image));
 		Wire(top, "newAchievementNotification", Wire(top, "achievementsButton", bar, typeof(Image)));
-		GameObject corner = Node("TopCorner", canvas);
-		Node("Banner", corner, typeof(Image));
-		Node("Corner", corner, typeof(Image));
-		Node("Darkened", corner, typeof(Image));
-		Set(manager, "topCorner", corner);
-		PopupHolder popups = Node("PopupHolder", canvas, typeof(PopupHolder)).GetComponent<PopupHolder>();
-		GameObject shown = Wire(popups, "content", popups.gameObject);
-		Wire(popups, "background", shown);
-		Wire(popups, "currentPopupHolder", shown);
-		GameObject banner = Wire(popups, "messageBanner", shown, typeof(Image));
-		Wire(popups, "messageText", banner);
-		Wire(popups, "messageTapToCloseArea", banner, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(popups.CloseMessage);
+		TopCorner(manager, canvas);
+		PopupHolder popups = Popups(canvas);
 		FlashEffect flash = Node("FlashEffect", canvas, typeof(Image), typeof(CanvasGroup), typeof(FlashEffect)).GetComponent<FlashEffect>();
 		Set(flash, "canvasGroup", flash.GetComponent<CanvasGroup>());
 		flash.gameObject.SetActive(false);
-		NativePermissionChecker permissions = Node("NativePermissionChecker", canvas, typeof(NativePermissionChecker)).GetComponent<NativePermissionChecker>();
-		foreach (string msg in new[] { "msgNeedCameraPanel", "msgCloseAppPanel", "msgNeedCameraRollMsg", "msgNeedMicMsg" })
-		{
-			GameObject panel = Wire(permissions, msg, permissions.gameObject, typeof(Image));
-			Label(Node("NextButton", panel, typeof(Image), typeof(Vuetton)), "Next");
-			panel.SetActive(false);
-		}
+		NativePermissionChecker permissions = Permissions(canvas);
 		Set(manager, "clickBlocker", Node("ClickBlocker", canvas, typeof(Image)));
 
 		// The backdrop's camera carries the gestures and sees the tutorial model 10 units ahead.

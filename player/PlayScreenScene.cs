@@ -70,26 +70,10 @@ public static partial class Scenes
 		Label(Wire(bar, "backButton", barContent, typeof(Image)), "Back");
 		Wire(bar, "newAchievementNotification", Label(Wire(bar, "achievementsButton", barContent, typeof(Image)), "Achievements"));
 		Set(play, "topBarPanel", bar.gameObject);
-		GameObject corner = Node("TopCorner", canvas);
-		Node("Banner", corner, typeof(Image));
-		Node("Corner", corner, typeof(Image));
-		Node("Darkened", corner, typeof(Image));
-		Set(manager, "topCorner", corner);
+		TopCorner(manager, canvas);
 
-		PopupHolder popups = Node("PopupHolder", canvas, typeof(PopupHolder)).GetComponent<PopupHolder>();
-		GameObject shown = Wire(popups, "content", popups.gameObject);
-		Wire(popups, "background", shown);
-		Wire(popups, "currentPopupHolder", shown);
-		GameObject banner = Wire(popups, "messageBanner", shown, typeof(Image));
-		Wire(popups, "messageText", banner);
-		Wire(popups, "messageTapToCloseArea", banner, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(popups.CloseMessage);
-		NativePermissionChecker permissions = Node("NativePermissionChecker", canvas, typeof(NativePermissionChecker)).GetComponent<NativePermissionChecker>();
-		foreach (string msg in new[] { "msgNeedCameraPanel", "msgCloseAppPanel", "msgNeedCameraRollMsg", "msgNeedMicMsg" })
-		{
-			GameObject msgPanel = Wire(permissions, msg, permissions.gameObject, typeof(Image));
-			Label(Node("NextButton", msgPanel, typeof(Image), typeof(Vuetton)), "Next");
-			msgPanel.SetActive(false);
-		}
+		PopupHolder popups = Popups(canvas);
+		NativePermissionChecker permissions = Permissions(canvas);
 		Set(permissions, "playScreen", play);
 		GameObject flash = Node("Flash", canvas, typeof(CanvasGroup), typeof(Image), typeof(FlashEffect));
 		Set(flash.GetComponent<FlashEffect>(), "canvasGroup", flash.GetComponent<CanvasGroup>());

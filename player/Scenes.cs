@@ -3,6 +3,7 @@
 // the engine stand-in fills the rest (Engine.FillSerializedFields).
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
@@ -56,5 +57,41 @@ public static partial class Scenes
 		Set(view, "content", Node("Content", go));
 		Set(view, "canvasGroup", go.GetComponent<CanvasGroup>());
 		return view;
+	}
+
+	/// <summary>The popup holder of a scene's canvas: its shown content and the message banner.</summary>
+	static PopupHolder Popups(GameObject canvas)
+	{
+		PopupHolder popups = Node("PopupHolder", canvas, typeof(PopupHolder)).GetComponent<PopupHolder>();
+		GameObject shown = Wire(popups, "content", popups.gameObject);
+		Wire(popups, "background", shown);
+		Wire(popups, "currentPopupHolder", shown);
+		GameObject banner = Wire(popups, "messageBanner", shown, typeof(Image));
+		Wire(popups, "messageText", banner);
+		Wire(popups, "messageTapToCloseArea", banner, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(popups.CloseMessage);
+		return popups;
+	}
+
+	/// <summary>The permission checker of a scene's canvas with its four message panels.</summary>
+	static NativePermissionChecker Permissions(GameObject canvas)
+	{
+		NativePermissionChecker permissions = Node("NativePermissionChecker", canvas, typeof(NativePermissionChecker)).GetComponent<NativePermissionChecker>();
+		foreach (string msg in new[] { "msgNeedCameraPanel", "msgCloseAppPanel", "msgNeedCameraRollMsg", "msgNeedMicMsg" })
+		{
+			GameObject panel = Wire(permissions, msg, permissions.gameObject, typeof(Image));
+			Label(Node("NextButton", panel, typeof(Image), typeof(Vuetton)), "Next");
+			panel.SetActive(false);
+		}
+		return permissions;
+	}
+
+	/// <summary>The top corner: banner background, the part shown and hidden, the darkened image (in that child order).</summary>
+	static void TopCorner(CanvasManager manager, GameObject canvas)
+	{
+		GameObject corner = Node("TopCorner", canvas);
+		Node("Banner", corner, typeof(Image));
+		Node("Corner", corner, typeof(Image));
+		Node("Darkened", corner, typeof(Image));
+		Set(manager, "topCorner", corner);
 	}
 }

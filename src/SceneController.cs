@@ -85,13 +85,13 @@ public class SceneController : MonoBehaviour {
                 
         }
 
-        // Handlers for the PlayScreen scene are one-shot: they are cleared after the first
-        // PlayScreen load.
         // The play scene starts AR: the book's markers load, then the play view shows.
         if (scene.name == "PlayScreen") {
             ARManager.Instance.InitializeAR();
         }
 
+        // Handlers for the PlayScreen scene are one-shot: they are cleared after the first
+        // PlayScreen load.
         if (scene.name == "PlayScreen" && _onPlayScreenLoaded != null) {
             _onPlayScreenLoaded();
             _onPlayScreenLoaded = null;

@@ -38,51 +38,6 @@ namespace UnityEngine
 		public static Color Lerp(Color x, Color y, float t) { return LerpUnclamped(x, y, Mathf.Clamp01(t)); }
 		public static Color LerpUnclamped(Color x, Color y, float t) { return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
 
-		public static void RGBToHSV(Color c, out float h, out float s, out float v)
-		{
-			float max = c.maxColorComponent, min = Mathf.Min(Mathf.Min(c.r, c.g), c.b), d = max - min;
-			v = max;
-			s = max > 0f ? d / max : 0f;
-			if (d <= 0f)
-			{
-				h = 0f;
-				return;
-			}
-			if (max == c.r)
-			{
-				h = (c.g - c.b) / d;
-			}
-			else if (max == c.g)
-			{
-				h = 2f + (c.b - c.r) / d;
-			}
-			else
-			{
-				h = 4f + (c.r - c.g) / d;
-			}
-			h /= 6f;
-			if (h < 0f)
-			{
-				h += 1f;
-			}
-		}
-
-		public static Color HSVToRGB(float h, float s, float v)
-		{
-			float hh = Mathf.Repeat(h, 1f) * 6f;
-			int i = Mathf.FloorToInt(hh) % 6;
-			float f = hh - Mathf.Floor(hh), p = v * (1f - s), q = v * (1f - s * f), t = v * (1f - s * (1f - f));
-			switch (i)
-			{
-				case 0: return new Color(v, t, p);
-				case 1: return new Color(q, v, p);
-				case 2: return new Color(p, v, t);
-				case 3: return new Color(p, q, v);
-				case 4: return new Color(t, p, v);
-				default: return new Color(v, p, q);
-			}
-		}
-
 		public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
 		public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
 		public static Color operator *(Color x, Color y) { return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }

@@ -31,6 +31,11 @@ public static class Commands
 				Console.WriteLine(go != null && UITap.Tap(go) ? "tapped " + a[1] : "nothing to tap at " + a[1]);
 				Engine.Frame();
 				break;
+			case "type":
+				go = Find(a[1]);
+				Console.WriteLine(UITap.Type(go, string.Join(" ", a.Skip(2))) ? "typed into " + a[1] : "nothing to type into at " + a[1]);
+				Engine.Frame();
+				break;
 			case "call":
 				Call(a[1], a.Skip(2).ToArray());
 				Engine.Frame();
@@ -90,10 +95,32 @@ public static class Commands
 		return true;
 	}
 
-	/// <summary>The active object at a hierarchy path ("Canvas/Main/Play"), as GameObject.Find sees it.</summary>
+	/// <summary>The active object at a hierarchy path ("Canvas/Main/Play"), as GameObject.Find sees it; a part
+	/// "Name[n]" is the n-th (from 0) of the active siblings of that name.</summary>
 	public static GameObject Find(string path)
 	{
-		return GameObject.Find(path);
+		int bracket = path.IndexOf('[');
+		if (bracket < 0)
+		{
+			return GameObject.Find(path);
+		}
+		int slash = path.LastIndexOf('/', bracket);
+		GameObject go = slash < 0 ? null : GameObject.Find(path.Substring(0, slash));
+		if (slash >= 0 && go == null)
+		{
+			return null;
+		}
+		foreach (string part in path.Substring(slash + 1).Split('/'))
+		{
+			string[] named = part.TrimEnd(']').Split('[');
+			var siblings = go != null ? go.transform.Cast<Transform>().Select(t => t.gameObject) : Engine.RootObjects();
+			go = siblings.Where(g => g.activeInHierarchy && g.name == named[0]).ElementAtOrDefault(named.Length > 1 ? int.Parse(named[1]) : 0);
+			if (go == null)
+			{
+				return null;
+			}
+		}
+		return go;
 	}
 
 	/// <summary>Calls a public method on the live component of that type, as a button bound in the scene does.</summary>

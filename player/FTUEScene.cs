@@ -1,7 +1,7 @@
 // The "FTUE" scene as its scene file held it: the device and back-key listeners, the tutorial canvas
-// (CanvasManager with the one FTUE view, top bar, top corner, popup holder, flash, permission panels,
-// click blocker), the menu backdrop whose camera carries the tutorial's gestures, the AR rig kept
-// across scenes, the screenshot taker and the voice-over.
+// (CanvasManager with the one FTUE view, top bar, top corner, achievement notification, popup holder,
+// flash, permission panels, click blocker), the menu backdrop whose camera carries the tutorial's
+// gestures, the AR rig kept across scenes, the screenshot taker and the voice-over.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -89,6 +89,7 @@ public static partial class Scenes
 		Wire(top, "backButton", bar, typeof(Image));
 		Wire(top, "newAchievementNotification", Wire(top, "achievementsButton", bar, typeof(Image)));
 		TopCorner(manager, canvas);
+		Notification(canvas);
 		PopupHolder popups = Popups(canvas);
 		FlashEffect flash = Node("FlashEffect", canvas, typeof(Image), typeof(CanvasGroup), typeof(FlashEffect)).GetComponent<FlashEffect>();
 		Set(flash, "canvasGroup", flash.GetComponent<CanvasGroup>());

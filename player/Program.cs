@@ -10,11 +10,18 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		Boot.Start();
 		TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
+		// The network lines that come before any other command set the device before the start.
+		var before = new System.Collections.Generic.List<string>();
 		string line;
-		while ((line = input.ReadLine()) != null && Commands.Run(line) && !Application.quitRequested)
+		while ((line = input.ReadLine()) != null && (line.Trim() == "" || line.Trim().StartsWith("#") || line.Trim().StartsWith("network ")))
 		{
+			before.Add(line);
+		}
+		Boot.Start(() => before.ForEach(l => Commands.Run(l)));
+		while (line != null && Commands.Run(line) && !Application.quitRequested)
+		{
+			line = input.ReadLine();
 		}
 		Engine.Reset();
 		return 0;
@@ -28,11 +35,13 @@ public static class Boot
 {
 	public const string FirstScene = "PageSelect";
 
-	public static void Start()
+	/// <summary>Starts with the device set by before() ahead of the first frame; true once settled.</summary>
+	public static bool Start(Action before = null)
 	{
 		Engine.Reset();
+		before?.Invoke();
 		Scenes.Register();
 		Engine.LoadFirstScene(FirstScene);
-		Engine.RunUntil(() => Scenes.Settled(), 60f);
+		return Engine.RunUntil(() => Scenes.Settled(), 60f);
 	}
 }

@@ -72,6 +72,18 @@ public static partial class Scenes
 		return popups;
 	}
 
+	/// <summary>The achievement-unlocked notification of a scene's canvas: its panel with icon, title, bonus text and button.</summary>
+	static void Notification(GameObject canvas)
+	{
+		AchievementUnlockedNotification notice = Node("AchievementNotification", canvas, typeof(AchievementUnlockedNotification)).GetComponent<AchievementUnlockedNotification>();
+		Set(notice, "rectTransform", notice.transform);
+		GameObject panel = Wire(notice, "panel", notice.gameObject, typeof(Image));
+		Wire(notice, "achievementIcon", panel);
+		Wire(notice, "achievementTitle", panel);
+		Wire(notice, "bonusDescription", panel);
+		Label(Wire(notice, "bonusButton", panel, typeof(Image)), "Bonus");
+	}
+
 	/// <summary>The permission checker of a scene's canvas with its four message panels.</summary>
 	static NativePermissionChecker Permissions(GameObject canvas)
 	{

@@ -33,7 +33,14 @@ public class ARCanvas : MonoBehaviour
 
     public void SetBackground(Sprite sprite)
     {
-        if (sprite == null) Clear(); else Init(sprite);
+        if (sprite == null)
+        {
+            Clear();
+        }
+        else
+        {
+            Init(sprite);
+        }
     }
 
     public void Clear()

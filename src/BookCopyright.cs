@@ -20,7 +20,7 @@ public class BookCopyright : MonoBehaviour
     {
         switch (gameEvent.Type)
         {
-            case GameEventType.BookUnlocked:
+            case GameEventType.BookSelected:
 
                 // Context must be a ColorBookDefinition; any other value throws on the cast.
                 this.OnBookSelected((ColorBookDefinition)gameEvent.Context);

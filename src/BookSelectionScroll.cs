@@ -146,6 +146,7 @@ public class BookSelectionScroll : MonoBehaviour
             bttnComp.GetComponent<Vuetton>().OnPointerDownAction = () =>
             {
                 SelectBook(bttnComp);
+                lastBookSelected = bttnComp;
 
                 copyright.text = string.Empty;
 

@@ -93,9 +93,9 @@ public class CanvasBackground : MonoBehaviour {
 
     ColorBookDefinition lastLoadedBook;
 	private void HandleOnGameEvent (GameEvent gameEvent) {
-		if(gameEvent.Type == GameEventType.BookUnlocked && CanvasManager.CurrentView.ViewId == Views.Main) {
+		if(gameEvent.Type == GameEventType.BookSelected && CanvasManager.CurrentView.ViewId == Views.Main) {
 			ColorBookDefinition book = gameEvent.Context as ColorBookDefinition;
-						// Skips the swap when the unlocked book is already the one shown.
+						// Skips the swap when the selected book is already the one shown.
 						if(book!=lastLoadedBook && Director.UserSettingsManager.FirstTimeUserExperience)
 							ChangeBackgroundModel (book);
 		}

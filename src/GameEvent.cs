@@ -35,7 +35,6 @@ public enum GameEventType
 	AchievementUnlocked,
 	BackgroundSelected,
 	BookSelected,
-	BookUnlocked,
 	CharacterInteraction,
 	ColorBookLoaded,
 	FilterSelected,

@@ -145,7 +145,7 @@ public class IAPController : Singleton<IAPController>, IStoreListener
 					{ (string)products[p]["appleAppStoreID"], AppleAppStore.Name },
 
 					// Definition of ID that Microsoft store sees
-					{ (string)products[p]["windowsStoreID"], WinRT.Name }
+					{ (string)products[p]["appleAppStoreID"], WinRT.Name }
 
 					// Add similar stores as above like Samsung Galaxy Store, Amazon Windows Store, etc...
 				});

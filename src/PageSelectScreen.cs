@@ -51,6 +51,13 @@ public class PageSelectScreen : View
         };
     }
 
+    private void OnDisable()
+    {
+        // The handler is added from a lambda in OnSavedCharacterButton, so removing it here keeps
+        // a disabled screen from loading a model into the play screen.
+        ARManager.OnARInitialized -= LoadModelOnPlayScreen;
+    }
+
     public override void Show()
     {
         base.Show();
@@ -217,9 +224,13 @@ public class PageSelectScreen : View
                 null, onSceneFadeTransition:
                 null, onSceneFadeEnded: SceneController.Instance.LoadPlayScreen);
             targetSavedCharacter = savedModelButton;
-            // The scene controller outlives the scene load and loads the model once AR has started
-            // in the play scene.
-            SceneController.Instance.LoadModelOnPlayScreen(savedModelButton.ModelData.ColorModelId);
+            // Waits for the play scene first and only then for AR to start, so the model is loaded
+            // into a play screen that exists. This lambda is added again on each click and is
+            // never removed here.
+            SceneController.OnPlayScreenLoaded += () =>
+            {
+                ARManager.OnARInitialized += LoadModelOnPlayScreen;
+            };
         }
         else
         {
@@ -231,6 +242,16 @@ public class PageSelectScreen : View
             scanPageToUnlockMessage.gameObject.SetActive(true);
             scanPageToUnlockMessage.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack);
         }
+    }
+
+    private void LoadModelOnPlayScreen()
+    {
+        // Finds the play view again when the reference taken in Start is null, for example after a
+        // scene load.
+        pS = pS ?? CanvasManager.GetView(Views.Play) as PlayScreen;
+        pS.LoadSavedModel(targetSavedCharacter.ModelData);
+        // Unsubscribes so the model loads once per AR start and not again on later ones.
+        ARManager.OnARInitialized -= LoadModelOnPlayScreen;
     }
 
     protected override IEnumerator ShowAnimation()

@@ -189,7 +189,6 @@ public class UserSettingsManager
                 Director.SavedModelsManager.SaveColorModel(id,id, book.FreeColoredModelTexture);
             }
             SaveUserData();
-            GameEventManager.Emit(GameEventType.BookUnlocked, book);
         }
         else
         {

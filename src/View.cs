@@ -145,12 +145,12 @@ public abstract class View : MonoBehaviour
 
 public enum Views
 {
-	SplashScreen,
-	Loading,
-	Main,
-	PageSelect,
-	Play,
-	Store,
-	BoughtBook,
-	FTUE
+    SplashScreen,
+    Loading,
+    Main,
+    PageSelect,
+    Play,
+    Store,
+    BoughtBook,
+    FTUE
 }

@@ -11,13 +11,13 @@ public class EventBusTests
 		GameEventManager.OnGameEvent += handler;
 		GameEventManager.OnGameEvent += handler;
 
-		GameEventManager.Emit(GameEventType.BookUnlocked, "book");
+		GameEventManager.Emit(GameEventType.BookSelected, "book");
 		GameEventManager.Emit(GameEventType.PageScanned, "page", 3);
 		GameEventManager.OnGameEvent -= handler;
 		GameEventManager.Emit(GameEventType.ModelLoaded);
 
 		Assert.Equal(2, heard.Count);
-		Assert.Equal(GameEventType.BookUnlocked, heard[0].Type);
+		Assert.Equal(GameEventType.BookSelected, heard[0].Type);
 		Assert.Equal("book", heard[0].Context);
 		Assert.Equal(3, heard[1].Values[0]);
 	}

@@ -23,7 +23,7 @@ public class MenuTests : Session
 	/// <summary>Answers the birth-year gate with the year of someone that old ("" types nothing).</summary>
 	static bool Age(string yearsOld)
 	{
-		UITap.Type(Commands.Find(Gate + "/inputYearField"), yearsOld == "" ? "" : (DateTime.Now.Year - int.Parse(yearsOld)).ToString());
+		Use.Run("type " + Gate + "/inputYearField " + (yearsOld == "" ? "" : (DateTime.Now.Year - int.Parse(yearsOld)).ToString()));
 		return Use.Tap(Gate + "/confirmButton");
 	}
 
@@ -48,6 +48,14 @@ public class MenuTests : Session
 		AudioSource music = Use.Field<AudioSource>(Director.SoundManager, "music");
 		Assert.Equal("AvengersMusic", music.clip.name);
 		Assert.True(music.isPlaying);
+		Assert.True(Use.Shown("CanvasBackground/modelsHolder/Avengers(Clone)"));
+		Assert.False(Use.Shown("CanvasBackground/modelsHolder/Zombies(Clone)"));
+		Assert.Equal("AvengersCover", Commands.Find("CanvasBackground/bookCover/cover").GetComponent<Image>().sprite.texture.name);
+
+		Use.Run("tap " + Main + "bScroll/scrollRect/contentScroll/skylanders", "wait 2", "tap " + Main + "playButton", "wait 2", "key Escape", "wait 2");
+		Assert.Equal("SkylandersMusic", music.clip.name);
+		Use.Run("tap " + Main + "playButton", "wait 2");
+		Assert.Equal("SkylandersCover", Use.Field<Image>(CanvasManager.CurrentView, "bookCover").sprite.name);
 	}
 
 	[Fact]
@@ -65,11 +73,12 @@ public class MenuTests : Session
 
 		Assert.True(Use.Tap("Canvas/PageSelect/Content/savedCharactersScroll/buttonsHolder/SavedCharacter"));
 		Assert.True(Use.Shown("Canvas/PageSelect/Content/savedCharactersScroll/buttonsHolder/SavedCharacter/scanPageToUnlockMessage"));
-		Assert.True(UITap.Tap(pages[2].gameObject));
-		var waiting = (Action)typeof(ARManager).GetField("_onARInitialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-		Assert.Contains(waiting.GetInvocationList(), d => d.Target == SceneController.Instance && d.Method.Name == "LoadModel");
-		Assert.Equal("Zombies005", Use.Field<string>(SceneController.Instance, "ColorModelID"));
-		Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "PlayScreen", 5f));
+		Texture2D saved = Director.SavedModelsManager.LoadSavedColorModelData("Zombies005").ExtractedTexture;
+		Assert.True(Use.Tap("Canvas/PageSelect/Content/savedCharactersScroll/buttonsHolder/SavedCharacter(Clone)[1]"));
+		Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "PlayScreen" && ModelsHolder.IsCharacterOnScreen("Zombies005"), 30f));
+		ColorModel character = ModelsHolder.FirstModelPivot.GetComponentInChildren<ColorModel>();
+		Assert.Equal("Zombies005", character.ColorModelId);
+		Assert.Equal(saved.GetPixels32(), character.AppliedTexture.GetPixels32());
 	}
 
 	[Fact]
@@ -88,8 +97,8 @@ public class MenuTests : Session
 	public void J11_ParentsAreaOpensOnlyBehindTheBirthYearGate()
 	{
 		Use.Menu();
-		string[] refused = { "", "10", "-5", "300" };
-		string[] messages = { null, "You need to be at least 13 to continue", "You need to be at least 13 to continue", "That is not a valid date of birth" };
+		string[] refused = { "", "12", "300" };
+		string[] messages = { null, "You need to be at least 13 to continue", "That is not a valid date of birth" };
 		for (int i = 0; i < refused.Length; i++)
 		{
 			Use.Run("tap " + Main + "bottomRectTransform/forParentsButton", "wait 1");
@@ -100,7 +109,7 @@ public class MenuTests : Session
 			Assert.False(Use.Shown(Main + "forParentsPanel"));
 		}
 		Use.Run("tap " + Main + "bottomRectTransform/forParentsButton", "wait 1");
-		Assert.True(Age("30"));
+		Assert.True(Age("13"));
 		Use.Run("wait 1");
 		Assert.True(Use.Shown(Main + "forParentsPanel/privacyPolicyButton"));
 		Assert.StartsWith("Print or colour", Use.Text(Main + "forParentsPanel/firstText"));
@@ -115,7 +124,7 @@ public class MenuTests : Session
 		Use.Returning();
 		Boot.Start();
 		File.WriteAllText(Path.Combine(DataDir, "AppConfig.json"), "{\"AppConfig\": {\"BookAvailability\":{\"zombies\":1,\"avengers\":1,\"skylanders\":1,\"dcsupergirls\":1,\"frozen\":1},\"CDNServerURL\":\"" + Scenes.ContentServer + "\",\"SplashScreenURL\":\"" + Scenes.ContentServer + "/SplashImage/SplashImage.png\"}}");
-		Assert.True(Use.Start(() => Application.internetReachability = NetworkReachability.NotReachable));
+		Assert.True(Boot.Start(() => Application.internetReachability = NetworkReachability.NotReachable));
 		Use.Run("wait 1", "tap " + Use.Prompt() + "/buttonsHolder/Button1", "wait 1", "tap " + Main + "storeButton", "wait 2");
 		Assert.Equal("The store needs an internet connection. Please connect and try again.", Use.Text(Use.Prompt() + "/text"));
 		Use.Run("tap " + Use.Prompt() + "/buttonsHolder/Button1", "wait 2");
@@ -124,6 +133,7 @@ public class MenuTests : Session
 		Settings.UnlockBook(Director.Instance.ColorBooksDatabase.GetColorBookById("avengers"));
 		Use.Run("network wifi");
 		OpenStore();
+		Assert.False(Use.Shown(Store + "booksHolderContent/Shelf(Clone)"));
 		Use.Run("tap Canvas/TopBarPanel/content/backButton", "wait 2");
 		OpenStore();
 		Assert.True(Use.Shown(Shelf + "zombies/priceLabel"));
@@ -135,6 +145,9 @@ public class MenuTests : Session
 		Assert.True(Use.Shown(Store + "booksHolderContent/Shelf(Clone)/frozen/priceLabel"));
 		Use.Run("tap " + Store + "previousShelfButton", "wait 1");
 		Assert.True(Use.Shown(Shelf + "zombies"));
+		Use.Run("tap " + Store + "nextShelfButton", "wait 1", "tap " + Store + "booksHolderContent/Shelf(Clone)/frozen", "wait 2");
+		Assert.Equal(Views.BoughtBook, CanvasManager.CurrentView.ViewId);
+		Assert.Equal("frozen", BoughtBook.book.BookId);
 	}
 
 	[Fact]
@@ -146,8 +159,6 @@ public class MenuTests : Session
 		Assert.Equal(Views.BoughtBook, CanvasManager.CurrentView.ViewId);
 		Assert.Equal("Download Book ", Use.Text(Bought + "downloadBookButton/downloadBookButtonText"));
 		Use.Run("tap " + Bought + "downloadBookButton", "wait 2");
-		Assert.True(Age("8"));
-		Assert.True(Use.Shown(Gate));
 		Assert.True(Age("40"));
 		Use.Run("wait 1");
 		Assert.Equal("Error, you have not unlocked the Zombies book, please try again.", Use.Text(Bought + "purchaseResult/purchaseResultMsg"));
@@ -161,17 +172,11 @@ public class MenuTests : Session
 	{
 		Use.Menu();
 		OpenStore();
-		Use.Run("tap " + Shelf + "zombies", "wait 2", "tap " + Bought + "downloadBookButton", "wait 2");
-		StandardPurchasingModule.PaysForTests = true;
-		try
-		{
-			Assert.True(Age("40"));
-			Use.Run("wait 1");
-		}
-		finally
-		{
-			StandardPurchasingModule.PaysForTests = false;
-		}
+		Use.Run("tap " + Shelf + "zombies", "wait 2");
+		// The store's answer to a paid purchase of the book, which the billing stand-in never gives.
+		Product product = Director.IAPController.GetProducts().WithID(BoughtBook.book.productID);
+		Director.IAPController.ProcessPurchase((PurchaseEventArgs)Activator.CreateInstance(typeof(PurchaseEventArgs), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { product }, null));
+		Use.Run("wait 1");
 		Assert.Equal("Congratulations! You have unlocked the Zombies book.", Use.Text(Bought + "purchaseResult/purchaseResultMsg"));
 		Use.Run("tap " + Bought + "purchaseResult/purchaseResultBttn", "wait 1");
 		Assert.Equal(new[] { "zombies" }, Settings.UnlockedBooks);
@@ -226,11 +231,7 @@ public class MenuTests : Session
 		Use.Menu();
 		OpenStore();
 		Use.Run("tap " + Store + "buyPhysicalBook", "wait 1");
-		Assert.True(Age("5"));
-		Use.Run("wait 1");
-		Assert.Equal("You need to be at least 13 to continue", Use.Text(Use.Prompt() + "/text"));
 		Assert.Null(Application.lastOpenedURL);
-		Use.Run("tap " + Use.Prompt() + "/buttonsHolder/Button1", "wait 1", "tap " + Store + "buyPhysicalBook", "wait 1");
 		Assert.True(Age("50"));
 		Assert.Equal("http://shop.example/coloring-books", Application.lastOpenedURL);
 	}

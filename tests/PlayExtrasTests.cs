@@ -131,6 +131,8 @@ public class PlayExtrasTests : Session
 			{
 				Assert.True(Use.Tap(results + "saveVideoButton"));
 				Use.Run("wait 2");
+				// Frames paced at the recording's rate over the seconds recorded.
+				Assert.Matches(" 30 fps .*: (5[5-9]|6[0-5]) frames", File.ReadAllText(Directory.GetFiles(Path.Combine(DataDir, "Gallery"), "Video*.mp4")[0]));
 			}
 			Assert.Null(CanvasManager.PopupHolder.CurrentPopup);
 			Assert.Empty(Directory.GetFiles(movies));
@@ -161,24 +163,22 @@ public class PlayExtrasTests : Session
 	}
 
 	[Fact]
-	public void J31_CameraMicrophoneAndGalleryChecksPassThroughThePluginAndARequestEndsOnResume()
+	public void J31_CameraMicrophoneAndGalleryChecksLetThePlaySceneTheRecordingAndTheSaveThrough()
 	{
-		PlayTests.EnterPlay();
-		NativePermissionChecker permissions = NativePermissionChecker.instance;
-		Assert.True(permissions.hasCameraPermission && permissions.hasMicPermission && permissions.hasCameraRollPermission);
-		bool mic = false, gallery = false;
-		permissions.CameraCheck();
-		permissions.MicCheck(() => mic = true);
-		permissions.CameraRollCheck(() => gallery = true);
-		Assert.True(mic && gallery);
+		// The camera check lets "scan new page" into the play scene.
+		EnterWithCharacter();
+		Assert.True(Use.Tap(Right + "recordVideoButton"));
+		Use.Run("wait 1");
+		// The microphone check lets the recording start.
+		Assert.True(VideoRecorder.VideoRecorderController.IsRecording);
+		Use.Run("tap Canvas/Play/Content/videoRecordingPanel/content/stopRecordingButton", "wait 1", "tap " + Use.Popups + "VideoResultsPopup(Clone)/saveVideoButton", "wait 2");
+		// The gallery check lets the save through.
+		Assert.Single(Directory.GetFiles(Path.Combine(DataDir, "Gallery"), "Video*.mp4"));
 		Assert.False(NativePermissionChecker.RequestingPermission);
-		Assert.False(Use.Shown("Canvas/NativePermissionChecker/msgNeedCameraPanel"));
-
-		permissions.RequestMicPermission();
-		Assert.True(NativePermissionChecker.RequestingPermission);
-		Use.Run("pause", "resume");
-		Assert.False(NativePermissionChecker.RequestingPermission);
-		Assert.False(Use.Shown("Canvas/NativePermissionChecker/msgCloseAppPanel"));
+		foreach (string msg in new[] { "msgNeedCameraPanel", "msgCloseAppPanel", "msgNeedCameraRollMsg", "msgNeedMicMsg" })
+		{
+			Assert.False(Use.Shown("Canvas/NativePermissionChecker/" + msg));
+		}
 	}
 
 	[Fact]

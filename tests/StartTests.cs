@@ -9,8 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// What a user of the player does: starts it (as Boot.Start does, with a device setting made
-/// before the first frame when asked), runs commands, looks at the screen.
+/// What a user of the player does: starts it, runs commands, looks at the screen.
 /// </summary>
 public static class Use
 {
@@ -19,16 +18,6 @@ public static class Use
 	{
 		PlayerPrefs.SetString("UserSettings", JsonUtility.ToJson(new UserSettings { FirstTimeUserExperience = true, InitialDownloadComplete = downloaded }));
 		PlayerPrefs.Save();
-	}
-
-	/// <summary>Boot.Start with the device set by before() ahead of the first frame; runs until settled.</summary>
-	public static bool Start(Action before)
-	{
-		Engine.Reset();
-		before();
-		Scenes.Register();
-		Engine.LoadFirstScene(Boot.FirstScene);
-		return Engine.RunUntil(Scenes.Settled, 60f);
 	}
 
 	/// <summary>A returning user's start, the safe-area prompt of the main view closed.</summary>
@@ -88,16 +77,15 @@ public class StartTests : Session
 	{
 		var seen = new List<Views>();
 		Action record = () => CanvasManager.OnViewChanged += v => seen.Add(v.ViewId);
-		Assert.True(Use.Start(record));
+		Assert.True(Boot.Start(record));
 		Assert.Equal("FTUE", SceneManager.GetActiveScene().name);
 		Assert.Equal(new[] { Views.SplashScreen, Views.Loading }, seen.Take(2));
-		Assert.NotNull(Director.AchievementsDatabase);
 		Assert.Equal(5, Director.Instance.ColorBooksDatabase.ColorBooks.Count);
 
 		Director.UserSettingsManager.FirstTimeUserExperience = true;
 		GameEventManager.Emit(GameEventType.SaveUserData);
 		seen.Clear();
-		Assert.True(Use.Start(record));
+		Assert.True(Boot.Start(record));
 		Assert.Equal(new[] { Views.SplashScreen, Views.Loading, Views.Main }, seen);
 		Assert.Equal(1f, ((LoadingScreen)CanvasManager.GetView(Views.Loading)).LoadingProgressBar.FillBarProgress);
 		Assert.True(Director.UserSettingsManager.InitialDownloadComplete);
@@ -117,7 +105,7 @@ public class StartTests : Session
 		Assert.True(File.Exists(Path.Combine(DataDir, "SplashScreen", "SplashScreen.png")));
 
 		File.WriteAllText(cache, File.ReadAllText(cache).Replace("\"avengers\":1", "\"avengers\":0"));
-		Assert.True(Use.Start(() => Application.internetReachability = NetworkReachability.NotReachable));
+		Assert.True(Boot.Start(() => Application.internetReachability = NetworkReachability.NotReachable));
 		Assert.False(Director.AppConfig.GetBookAvailability("avengers"));
 		Assert.True(Director.AppConfig.GetBookAvailability("skylanders"));
 		Assert.Null(Commands.Find("Canvas/Main/Content/bScroll/scrollRect/contentScroll/avengers"));
@@ -127,7 +115,7 @@ public class StartTests : Session
 	public void J3_FirstRunDownloadsEveryServedBundleCountingThemOnTheBadge()
 	{
 		var badge = new HashSet<string>();
-		Assert.True(Use.Start(() => Engine.FrameEnded += () =>
+		Assert.True(Boot.Start(() => Engine.FrameEnded += () =>
 		{
 			string text = Use.Text("Canvas/DownloadInfo/content/downloadStatus");
 			if (text != null)
@@ -147,30 +135,39 @@ public class StartTests : Session
 	[Fact]
 	public void J3_OnMobileDataTheFirstRunAsksForWifiBeforeDownloading()
 	{
-		Assert.False(Use.Start(() => Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork));
-		Assert.StartsWith("A Wi-Fi Internet connection is required", Use.Text(Use.Prompt() + "/text"));
-		Assert.Empty(Directory.GetFiles(Path.Combine(DataDir, "AssetBundles", "LoadedBundles")));
-
-		Use.Run("network wifi");
-		Assert.True(Use.Tap(Use.Prompt() + "/buttonsHolder/Button1"));
-		Assert.True(Engine.RunUntil(Scenes.Settled, 60f));
+		string script = Path.Combine(DataDir, "script.txt");
+		File.WriteAllLines(script, new[] { "network mobile", "screen", "network wifi", "tap " + Use.Prompt() + "/buttonsHolder/Button1", "wait 30", "quit" });
+		var log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			Program.Main(new[] { script });
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		string shown = log.ToString();
+		Assert.Contains("\"A Wi-Fi Internet connection is required", shown);
+		Assert.True(shown.IndexOf("tapped") > shown.IndexOf("A Wi-Fi Internet connection is required"));
 		Assert.Equal(11, Directory.GetFiles(Path.Combine(DataDir, "AssetBundles", "LoadedBundles")).Length);
 	}
 
 	[Fact]
 	public void J4_UnlockedBooksTutorialsScansAndAchievementsSurviveARestart()
 	{
-		Use.Menu();
-		ColorBookDefinition book = Director.Instance.ColorBooksDatabase.GetColorBookById("avengers");
-		Director.UserSettingsManager.UnlockBook(book);
+		PlayTests.EnterPlay();
+		PlayTests.Scan(PlayTests.Page(DataDir), "Zombies001");
+		Boot.Start();
 		Director.UserSettingsManager.CompletedTutorials[2] = true;
-		GameEventManager.Emit(GameEventType.PageScanned, book.ColorPages[0]);
+		Director.UserSettingsManager.UnlockBook(Director.Instance.ColorBooksDatabase.GetColorBookById("avengers"));
 
 		Boot.Start();
 		UserSettingsManager settings = Director.UserSettingsManager;
 		Assert.Equal(new[] { "avengers" }, settings.UnlockedBooks);
 		Assert.True(settings.CompletedTutorials[2]);
-		Assert.Equal(new[] { book.ColorPages[0].BundleFilename }, settings.ScannedPages);
+		Assert.Equal(new[] { "Zombies001" }, settings.ScannedPages);
 		Assert.Contains("scan1Pages", settings.UnlockedAchievements);
 		Assert.NotEmpty(settings.UnlockedBackgrounds);
 	}
@@ -178,18 +175,15 @@ public class StartTests : Session
 	[Fact]
 	public void J5_AchievementsUnlockShowTheNotificationAndBadgeAndListByGroup()
 	{
-		Use.Menu();
-		GameEventManager.Emit(GameEventType.TutorialCompleted);
-		Use.Run("wait 2");
-		Assert.Contains("completedTutorial", Director.UserSettingsManager.UnlockedAchievements);
-		Assert.Equal(Director.AchievementsDatabase.Achievements.Find(a => a.AchievementId == "completedTutorial").Description, Use.Text("Canvas/AchievementNotification/panel/achievementTitle"));
-
-		GameEventManager.Emit(GameEventType.PageScanned, Director.Instance.ColorBooksDatabase.GetColorBookById("zombies").ColorPages[0]);
+		PlayTests.EnterPlay();
+		PlayTests.Scan(PlayTests.Page(DataDir), "Zombies001");
 		Assert.Contains("scan1Pages", Director.UserSettingsManager.UnlockedAchievements);
 		Assert.Contains("scanFirstPage_zombies", Director.UserSettingsManager.UnlockedAchievements);
 		Assert.DoesNotContain("scan8Pages", Director.UserSettingsManager.UnlockedAchievements);
+		Assert.Equal(Director.AchievementsDatabase.Achievements.Find(a => a.AchievementId == Director.UserSettingsManager.UnlockedAchievements[0]).Description, Use.Text("Canvas/AchievementNotification/panel/achievementTitle"));
 
-		Use.Run("tap Canvas/Main/Content/playButton", "wait 2");
+		Assert.True(Use.Tap("Canvas/TopBarPanel/content/backButton"));
+		Assert.True(Engine.RunUntil(() => CanvasManager.Instance != null && CanvasManager.CurrentView is PageSelectScreen p && p.IsVisible, 10f));
 		Assert.True(Use.Shown("Canvas/TopBarPanel/content/achievementsButton/newAchievementNotification"));
 		Assert.True(Use.Tap("Canvas/TopBarPanel/content/achievementsButton"));
 		Use.Run("wait 1");

@@ -58,6 +58,7 @@ public class TutorialTests : Session
 	public void J33_FirstRunTutorialWelcomesScansTeachesGesturesTakesASelfieThenTheMainFlowFollowsForGood()
 	{
 		ToEndMessage(DataDir);
+		Assert.Equal("First Selfie", Use.Field<UnityEngine.UI.Text>(Object.FindObjectOfType<AchievementUnlockedNotification>(), "achievementTitle").text);
 		Assert.True(Use.Tap(Ftue + "End/end"));
 		Assert.True(Engine.RunUntil(InMain, 10f));
 		UserSettings saved = Saved();
@@ -81,9 +82,16 @@ public class TutorialTests : Session
 		Assert.True(File.Exists(file));
 		Assert.True(Use.Shown(Ftue + "printPages/catPage/Zombies002"));
 		var log = new StringWriter();
+		TextWriter console = System.Console.Out;
 		System.Console.SetOut(log);
-		Use.Run("tap " + Ftue + "printPages/catButton");
-		System.Console.SetOut(new StreamWriter(System.Console.OpenStandardOutput()) { AutoFlush = true });
+		try
+		{
+			Use.Run("tap " + Ftue + "printPages/catButton");
+		}
+		finally
+		{
+			System.Console.SetOut(console);
+		}
 		Assert.Contains("Android: print " + file, log.ToString());
 	}
 

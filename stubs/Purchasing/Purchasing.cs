@@ -1,7 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a billing stand-in. Initialising lists the
 // products the code configured (no price is known, so the price string is empty); every purchase is
-// answered unpaid (OnPurchaseFailed, PaymentDeclined) and a restore finds nothing. Only a test may set
-// StandardPurchasingModule.PaysForTests, which makes a purchase pay (ProcessPurchase).
+// answered unpaid (OnPurchaseFailed, PaymentDeclined) and a restore finds nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -103,9 +102,6 @@ namespace UnityEngine.Purchasing
 
 	public class StandardPurchasingModule
 	{
-		// Set only by tests: while true a purchase pays (ProcessPurchase) instead of failing.
-		public static bool PaysForTests;
-
 		public static StandardPurchasingModule Instance() { return new StandardPurchasingModule(); }
 	}
 
@@ -165,14 +161,7 @@ namespace UnityEngine.Purchasing
 
 		public void InitiatePurchase(Product product)
 		{
-			if (StandardPurchasingModule.PaysForTests)
-			{
-				StoreRunner.Later(() => listener.ProcessPurchase(new PurchaseEventArgs(product)));
-			}
-			else
-			{
-				StoreRunner.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
-			}
+			StoreRunner.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
 		}
 	}
 

@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine's Resources, AssetBundle (with AssetBundleCreateRequest and AssetBundleRequest)
 // and Caching.
 // Assets are files under Engine.ResourcesPath: <path>.json is a prefab ({"name","active","tag","components":
-// [{"type","fields"}],"children":[...]}) or a ScriptableObject (its fields, "type" optional); .png/.jpg is a
-// Texture2D or a Sprite; .txt/.json/.bytes asked as TextAsset is one. A .unity3d bundle holds one prefab.
+// [{"type","fields"}],"children":[...]}; a Button's "onClick" field lists its persistent calls) or a
+// ScriptableObject (its fields, "type" optional); .png/.jpg is a Texture2D or a Sprite; .txt/.json/.bytes
+// asked as TextAsset is one. A .unity3d bundle holds one prefab.
 // A loaded prefab is a template: inactive, outside the scene, cloned into it by Instantiate.
 using System;
 using System.Collections.Generic;
@@ -331,6 +332,12 @@ namespace UnityEngine.StandIn
 			foreach (KeyValuePair<object, JsonObject> f in fields)
 			{
 				Serialization.ReadInto(f.Key, f.Value, true);
+				// A button's persistent click bindings: {"target": a component type on its object, "method"}.
+				foreach (JsonNode call in f.Key is UI.Button ? f.Value["onClick"] as JsonArray ?? new JsonArray() : new JsonArray())
+				{
+					Component target = ((Component)f.Key).GetComponent(Resolve((string)call["target"]));
+					((UI.Button)f.Key).onClick.AddListener((Events.UnityAction)Delegate.CreateDelegate(typeof(Events.UnityAction), target, (string)call["method"]));
+				}
 			}
 			Engine.FillSerializedFields(root);
 			return root;

@@ -183,6 +183,7 @@ namespace UnityEngine.StandIn
 				RunInvokes();
 				RunAll("LateUpdate");
 				Camera.UpdateVisibility();
+				Camera.RaiseRenderCallbacks();
 				RunCoroutines(true);
 				Application.TakeScreenshots();
 				RunDestroys();

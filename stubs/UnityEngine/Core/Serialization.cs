@@ -239,17 +239,28 @@ namespace UnityEngine.StandIn
 					var list = current as IList;
 					if (list == null || list.Count == 0)
 					{
-						object item = typeof(Object).IsAssignableFrom(e) ? Make(e, f.Name, owner, chain, depth) : null;
-						IList made = t.IsArray ? Array.CreateInstance(e, item != null ? 1 : 0) : (IList)Activator.CreateInstance(t);
-						if (item != null && t.IsArray)
+						// Each of the owner's children named after the field, else one made as for a single field.
+						IList made = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(e));
+						foreach (Transform child in owner.transform)
 						{
-							made[0] = item;
+							object own = child.name != f.Name ? null : e == typeof(GameObject) ? child.gameObject : (object)child.gameObject.comps.FindLast(e.IsInstanceOfType);
+							if (own != null)
+							{
+								made.Add(own);
+							}
 						}
-						else if (item != null)
+						object item = made.Count == 0 && typeof(Object).IsAssignableFrom(e) ? Make(e, f.Name, owner, chain, depth) : null;
+						if (item != null)
 						{
 							made.Add(item);
 						}
-						if (list == null || item != null)
+						if (t.IsArray)
+						{
+							Array array = Array.CreateInstance(e, made.Count);
+							made.CopyTo(array, 0);
+							made = array;
+						}
+						if (list == null || made.Count > 0)
 						{
 							f.SetValue(target, made);
 						}

@@ -1,6 +1,6 @@
 // Stand-in machinery (no Unity counterpart): the hidden per-frame runner of the device and camera stand-ins.
-// Update sends OnMouseDown/OnMouseUp for touches on colliders; LateUpdate raises the cameras' render
-// callbacks and ages the one-frame input (touch phases, key presses).
+// Update sends OnMouseDown/OnMouseUp for touches on colliders; LateUpdate ages the one-frame input
+// (touch phases, key presses).
 namespace UnityEngine.StandIn
 {
 	public class DeviceRunner : MonoBehaviour
@@ -53,7 +53,6 @@ namespace UnityEngine.StandIn
 
 		void LateUpdate()
 		{
-			Camera.RaiseRenderCallbacks();
 			Input.EndFrame();
 		}
 	}

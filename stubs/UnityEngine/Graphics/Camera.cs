@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's Camera: projection, view and the screen/viewport/world conversions with
 // Unity's formulas (camera looks down -z of its view space; screen is Screen's size or the target texture's).
-// Nothing is drawn; onPreRender/onPostRender are raised for each enabled camera once a frame, and renderers
-// hear OnBecameVisible/OnBecameInvisible when the cameras start or stop seeing them.
+// Nothing is drawn; the OnPreRender/OnPostRender messages to the camera's object and onPostRender are raised
+// for each enabled camera once a frame, after LateUpdate, and renderers hear OnBecameVisible/OnBecameInvisible
+// when the cameras start or stop seeing them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,7 +15,7 @@ namespace UnityEngine
 	{
 		public delegate void CameraCallback(Camera cam);
 
-		static CameraCallback preRender, postRender;
+		public static CameraCallback onPostRender;
 
 		Matrix4x4? projection, worldToCamera;
 		float? fixedAspect;
@@ -31,18 +32,6 @@ namespace UnityEngine
 		public DepthTextureMode depthTextureMode { get; set; }
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-
-		public static CameraCallback onPreRender
-		{
-			get { return preRender; }
-			set { preRender = value; StandIn.DeviceRunner.Ensure(); }
-		}
-
-		public static CameraCallback onPostRender
-		{
-			get { return postRender; }
-			set { postRender = value; StandIn.DeviceRunner.Ensure(); }
-		}
 
 		internal static Camera[] allCameras
 		{
@@ -112,8 +101,6 @@ namespace UnityEngine
 			}
 			set { projection = value; }
 		}
-
-		public void ResetProjectionMatrix() { projection = null; }
 
 		public Matrix4x4 worldToCameraMatrix
 		{
@@ -241,8 +228,9 @@ namespace UnityEngine
 		{
 			foreach (Camera c in allCameras)
 			{
-				preRender?.Invoke(c);
-				postRender?.Invoke(c);
+				c.gameObject.SendMessage("OnPreRender", SendMessageOptions.DontRequireReceiver);
+				c.gameObject.SendMessage("OnPostRender", SendMessageOptions.DontRequireReceiver);
+				onPostRender?.Invoke(c);
 			}
 		}
 	}

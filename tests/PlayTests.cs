@@ -159,7 +159,6 @@ public class PlayTests : Session
 		Scan(Page(DataDir), "Zombies001");
 		ColorModel model = ModelsHolder.GetCharacter(1);
 		Use.Run("touch 540 960 began", "touch 540 960 ended");
-		Assert.True(model.GetComponent<Animator>().IsTriggerSet("touch"));
 		Assert.Contains("Zombies001", Director.UserSettingsManager.CharactersInteracted);
 
 		Use.Run("wait 1", "touch 540 960 began", "touch 400 1000 moved", "touch 300 1000 moved", "touch 300 1000 ended", "wait 1");

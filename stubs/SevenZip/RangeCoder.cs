@@ -24,11 +24,6 @@ namespace SevenZip.Compression.RangeCoder
 				Code = (Code << 8) | (byte)Stream.ReadByte();
 		}
 
-		public void ReleaseStream()
-		{
-			Stream = null;
-		}
-
 		public void Normalize()
 		{
 			while (Range < kTopValue)
@@ -36,25 +31,6 @@ namespace SevenZip.Compression.RangeCoder
 				Code = (Code << 8) | (byte)Stream.ReadByte();
 				Range <<= 8;
 			}
-		}
-
-		// Bits with probability one half: the range halves and the code says which half.
-		public uint DecodeDirectBits(int numTotalBits)
-		{
-			uint result = 0;
-			for (int i = 0; i < numTotalBits; i++)
-			{
-				Range >>= 1;
-				uint bit = 0;
-				if (Code >= Range)
-				{
-					Code -= Range;
-					bit = 1;
-				}
-				result = (result << 1) | bit;
-				Normalize();
-			}
-			return result;
 		}
 	}
 

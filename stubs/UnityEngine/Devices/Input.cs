@@ -27,10 +27,6 @@ namespace UnityEngine
 	{
 		public bool enabled { get; set; }
 		public Quaternion attitude { get; set; } = Quaternion.identity;
-		public Vector3 rotationRate { get; set; }
-		public Vector3 rotationRateUnbiased { get; set; }
-		public Vector3 gravity { get; set; } = new Vector3(0f, 0f, -1f);
-		public Vector3 userAcceleration { get; set; }
 	}
 
 	public static class Input
@@ -41,9 +37,6 @@ namespace UnityEngine
 
 		public static Gyroscope gyro { get; } = new Gyroscope();
 		public static DeviceOrientation deviceOrientation { get; set; } = DeviceOrientation.Portrait;
-		public static Vector3 acceleration { get; set; } = new Vector3(0f, -1f, 0f);
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool touchSupported { get { return true; } }
 
 		public static int touchCount { get { return current.Length; } }
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
@@ -64,11 +57,9 @@ namespace UnityEngine
 		}
 
 		public static bool GetMouseButtonDown(int button) { return button == 0 && AnyPhase(TouchPhase.Began); }
-		public static bool GetMouseButton(int button) { return button == 0 && AnyPhase(TouchPhase.Began, TouchPhase.Moved, TouchPhase.Stationary); }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && AnyPhase(TouchPhase.Ended, TouchPhase.Canceled); }
 
 		public static bool GetKeyDown(KeyCode key) { bool down; return keys.TryGetValue(key, out down) && down; }
-		public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
 		public static bool GetKeyUp(KeyCode key) { bool down; return keys.TryGetValue(key, out down) && !down; }
 
 		// Host: the touches of the next frame. A Moved touch without a delta gets the move from

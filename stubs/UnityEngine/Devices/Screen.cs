@@ -25,12 +25,6 @@ namespace UnityEngine
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
 		public static bool autorotateToLandscapeRight { get; set; } = true;
 
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			Screen.width = width;
-			Screen.height = height;
-		}
-
 		// The orientation shown: the one set, or under AutoRotation the device's when allowed.
 		public static ScreenOrientation orientation
 		{

@@ -9,10 +9,6 @@ namespace UnityEngine
 	{
 		public static bool supportsGyroscope { get; set; } = true;
 		public static string operatingSystem { get; set; } = "Android OS 10 / API-29";
-		public static string deviceModel { get; set; } = "StandIn Phone";
-		public static string deviceUniqueIdentifier { get; set; } = "00000000000000000000000000000001";
-		public static int systemMemorySize { get; set; } = 4096;
-		public static string graphicsDeviceName { get; set; } = "StandIn GPU";
 	}
 
 	public static class Handheld

@@ -63,14 +63,10 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { props[name] = value; }
 		public float GetFloat(string name) { return Get(name, 0f); }
 		public void SetInt(string name, int value) { props[name] = (float)value; }
-		public int GetInt(string name) { return (int)Get(name, 0f); }
-		public void SetVector(string name, Vector4 value) { props[name] = value; }
-		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public void SetMatrix(string name, Matrix4x4 value) { props[name] = value; }
 		public Matrix4x4 GetMatrix(string name) { return Get(name, Matrix4x4.identity); }
 		public void SetTexture(string name, Texture value) { props[name] = value; }
 		public Texture GetTexture(string name) { Texture t = Get<Texture>(name, null); return t == null ? null : t; }
 		public void SetTextureOffset(string name, Vector2 value) { props[name + "_ST.offset"] = value; }
-		public Vector2 GetTextureOffset(string name) { return Get(name + "_ST.offset", Vector2.zero); }
 	}
 }

@@ -3,10 +3,9 @@ namespace UnityEngine
 {
 	public class Mesh : Object
 	{
-		Vector3[] m_Vertices = new Vector3[0], m_Normals = new Vector3[0];
+		Vector3[] m_Vertices = new Vector3[0];
 		Vector2[] m_Uv = new Vector2[0], m_Uv2 = new Vector2[0];
 		Color[] m_Colors = new Color[0];
-		int[] m_Triangles = new int[0];
 
 		public Mesh()
 		{
@@ -15,22 +14,17 @@ namespace UnityEngine
 
 		public Bounds bounds { get; set; }
 		public int subMeshCount { get; set; } = 1;
-		public int vertexCount { get { return m_Vertices.Length; } }
 		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])(value ?? new Vector3[0]).Clone(); RecalculateBounds(); } }
-		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = (Vector3[])(value ?? new Vector3[0]).Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])m_Uv.Clone(); } set { m_Uv = (Vector2[])(value ?? new Vector2[0]).Clone(); } }
 		public Vector2[] uv2 { get { return (Vector2[])m_Uv2.Clone(); } set { m_Uv2 = (Vector2[])(value ?? new Vector2[0]).Clone(); } }
 		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = (Color[])(value ?? new Color[0]).Clone(); } }
-		public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = (int[])(value ?? new int[0]).Clone(); } }
 
 		public void Clear()
 		{
 			m_Vertices = new Vector3[0];
-			m_Normals = new Vector3[0];
 			m_Uv = new Vector2[0];
 			m_Uv2 = new Vector2[0];
 			m_Colors = new Color[0];
-			m_Triangles = new int[0];
 			bounds = new Bounds();
 		}
 
@@ -49,38 +43,17 @@ namespace UnityEngine
 			bounds = b;
 		}
 
-		// Area-weighted face normals summed per vertex.
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[m_Vertices.Length];
-			for (int i = 0; i + 2 < m_Triangles.Length; i += 3)
-			{
-				int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
-				Vector3 f = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
-				n[a] += f;
-				n[b] += f;
-				n[c] += f;
-			}
-			for (int i = 0; i < n.Length; i++)
-			{
-				n[i] = n[i].normalized;
-			}
-			m_Normals = n;
-		}
-
 		internal Mesh Copy()
 		{
-			return new Mesh { m_Vertices = m_Vertices, m_Normals = m_Normals, m_Uv = m_Uv, m_Uv2 = m_Uv2, m_Colors = m_Colors, m_Triangles = m_Triangles, bounds = bounds, subMeshCount = subMeshCount, name = name };
+			return new Mesh { m_Vertices = m_Vertices, m_Uv = m_Uv, m_Uv2 = m_Uv2, m_Colors = m_Colors, bounds = bounds, subMeshCount = subMeshCount, name = name };
 		}
 
 		internal void CopyTo(Mesh target)
 		{
 			target.m_Vertices = m_Vertices;
-			target.m_Normals = m_Normals;
 			target.m_Uv = m_Uv;
 			target.m_Uv2 = m_Uv2;
 			target.m_Colors = m_Colors;
-			target.m_Triangles = m_Triangles;
 			target.bounds = bounds;
 			target.subMeshCount = subMeshCount;
 		}

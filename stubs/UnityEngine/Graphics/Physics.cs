@@ -13,7 +13,6 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Vector2 textureCoord { get { return Vector2.zero; } }
 	}
 
 	public class Collider : Component
@@ -57,7 +56,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
 
 		internal override Bounds LocalBounds { get { return sharedMesh != null ? sharedMesh.bounds : base.LocalBounds; } }
 	}
@@ -65,7 +63,6 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int AllLayers = -1;
 
 		// The axis-aligned box around a local box's eight corners put through a matrix.
 		internal static Bounds WorldBox(Bounds local, Matrix4x4 m)

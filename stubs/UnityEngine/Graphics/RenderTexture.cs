@@ -12,7 +12,6 @@ namespace UnityEngine
 
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
-		bool created;
 
 		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
 		{
@@ -59,9 +58,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool Create() { created = true; return true; }
-		public void Release() { created = false; }
-		public bool IsCreated() { return created; }
+		public bool Create() { return true; }
 		public void DiscardContents() { }
 
 		internal void Fill(Color32 c)

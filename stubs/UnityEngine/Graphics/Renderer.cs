@@ -12,18 +12,6 @@ namespace UnityEngine
 		// A renderer starts with one blank material, as a scene object's renderer has one.
 		Material[] Mats { get { return mats ?? (mats = new[] { new Material(Shader.Find("Standard")) }); } }
 
-		public Material sharedMaterial
-		{
-			get { return Mats.Length > 0 ? Mats[0] : null; }
-			set { mats = new[] { value }; instanced = false; }
-		}
-
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])Mats.Clone(); }
-			set { mats = (Material[])value.Clone(); instanced = false; }
-		}
-
 		public Material[] materials
 		{
 			get

@@ -121,7 +121,6 @@ namespace UnityEngine
 		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { return Reinitialize(width, height, format, hasMipMap); }
 
 		public Color GetPixel(int x, int y) { return Texel(x, y); }
-		public Color GetPixelBilinear(float u, float v) { return Sample(u, v); }
 		public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
 
 		public Color[] GetPixels() { return GetPixels(0, 0, w, h); }

@@ -30,11 +30,6 @@ namespace UnityEngine
 			return new AnimationCurve(new Keyframe(t0, v0, 0f, s), new Keyframe(t1, v1, s, 0f));
 		}
 
-		public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1)
-		{
-			return new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-		}
-
 		// Clamped at both ends; cubic Hermite between neighbouring keys.
 		public float Evaluate(float t)
 		{

@@ -28,14 +28,7 @@ namespace UnityEngine
 			return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
 		}
 
-		public bool Intersects(Bounds b)
-		{
-			Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
-			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-		}
-
 		public Vector3 ClosestPoint(Vector3 p) { return Vector3.Min(Vector3.Max(p, min), max); }
-		public float SqrDistance(Vector3 p) { return (ClosestPoint(p) - p).sqrMagnitude; }
 
 		// Slab test; distance is 0 when the origin is inside.
 		public bool IntersectRay(Ray ray, out float distance)

@@ -56,9 +56,6 @@ namespace UnityEngine
 		public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; } }
 
 		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-		public void SetColumn(int i, Vector4 c) { this[0, i] = c.x; this[1, i] = c.y; this[2, i] = c.z; this[3, i] = c.w; }
-		public void SetRow(int i, Vector4 r) { this[i, 0] = r.x; this[i, 1] = r.y; this[i, 2] = r.z; this[i, 3] = r.w; }
 
 		public bool isIdentity { get { return this == identity; } }
 
@@ -79,16 +76,6 @@ namespace UnityEngine
 		}
 
 		public Matrix4x4 inverse { get { return Inverse(this); } }
-
-		public float determinant
-		{
-			get
-			{
-				double[] a = ToArray(this);
-				double[] inv = Cofactors(a);
-				return (float)(a[0] * inv[0] + a[1] * inv[4] + a[2] * inv[8] + a[3] * inv[12]);
-			}
-		}
 
 		// Row-major doubles.
 		static double[] ToArray(Matrix4x4 m)
@@ -144,13 +131,6 @@ namespace UnityEngine
 
 		public static Matrix4x4 Transpose(Matrix4x4 m) { return m.transpose; }
 
-		public static Matrix4x4 Translate(Vector3 v)
-		{
-			Matrix4x4 m = identity;
-			m.m03 = v.x; m.m13 = v.y; m.m23 = v.z;
-			return m;
-		}
-
 		public static Matrix4x4 Scale(Vector3 v)
 		{
 			Matrix4x4 m = identity;
@@ -180,8 +160,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
 		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
 		{
 			float cot = 1f / Mathf.Tan(fov * Mathf.Deg2Rad * 0.5f);
@@ -206,20 +184,9 @@ namespace UnityEngine
 			return m;
 		}
 
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23) / w;
-		}
-
 		public Vector3 MultiplyPoint3x4(Vector3 p)
 		{
 			return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
-		}
-
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
 		}
 
 		public Quaternion rotation

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public Rect(Rect source) : this(source.x, source.y, source.width, source.height) { }
 
 		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) { return new Rect(xmin, ymin, xmax - xmin, ymax - ymin); }
 
 		public float x { get { return m_X; } set { m_X = value; } }
 		public float y { get { return m_Y; } set { m_Y = value; } }
@@ -32,7 +31,6 @@ namespace UnityEngine
 		public void Set(float x, float y, float width, float height) { m_X = x; m_Y = y; m_Width = width; m_Height = height; }
 		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
 		public bool Contains(Vector3 p) { return Contains((Vector2)p); }
-		public bool Overlaps(Rect o) { return o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax; }
 
 		public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
 		public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }

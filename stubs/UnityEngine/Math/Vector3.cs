@@ -41,7 +41,6 @@ namespace UnityEngine
 			float m = v.magnitude;
 			return m > 1E-05f ? v / m : zero;
 		}
-		public static float Magnitude(Vector3 v) { return v.magnitude; }
 		public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
@@ -68,17 +67,11 @@ namespace UnityEngine
 			float d = Mathf.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
 			return d < 1E-15f ? 0f : Mathf.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
 		}
-		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-		{
-			return Angle(from, to) * Mathf.Sign(Dot(axis, Cross(from, to)));
-		}
 		public static Vector3 Project(Vector3 v, Vector3 n)
 		{
 			float s = Dot(n, n);
 			return s < Mathf.Epsilon ? zero : n * (Dot(v, n) / s);
 		}
-		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal) { return v - Project(v, planeNormal); }
-		public static Vector3 Reflect(Vector3 d, Vector3 n) { return -2f * Dot(n, d) * n + d; }
 		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime)
 		{
 			return SmoothDamp(current, target, ref velocity, smoothTime, Mathf.Infinity, Time.deltaTime);

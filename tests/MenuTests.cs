@@ -113,9 +113,7 @@ public class MenuTests : Session
 		Use.Run("wait 1");
 		Assert.True(Use.Shown(Main + "forParentsPanel/privacyPolicyButton"));
 		Assert.StartsWith("Print or colour", Use.Text(Main + "forParentsPanel/firstText"));
-		Assert.True(Use.Tap(Main + "forParentsPanel/privacyPolicyButton"));
-		Use.Run("wait 1");
-		Assert.Equal("http://www.toymaker.example/privacy.aspx", Application.lastOpenedURL);
+		Assert.Contains("OpenURL: http://www.toymaker.example/privacy.aspx", Use.Log(() => Use.Run("tap " + Main + "forParentsPanel/privacyPolicyButton", "wait 1")));
 	}
 
 	[Fact]
@@ -230,10 +228,8 @@ public class MenuTests : Session
 	{
 		Use.Menu();
 		OpenStore();
-		Use.Run("tap " + Store + "buyPhysicalBook", "wait 1");
-		Assert.Null(Application.lastOpenedURL);
-		Assert.True(Age("50"));
-		Assert.Equal("http://shop.example/coloring-books", Application.lastOpenedURL);
+		Assert.DoesNotContain("OpenURL", Use.Log(() => Use.Run("tap " + Store + "buyPhysicalBook", "wait 1")));
+		Assert.Contains("OpenURL: http://shop.example/coloring-books", Use.Log(() => Assert.True(Age("50"))));
 	}
 
 	[Fact]
@@ -244,25 +240,13 @@ public class MenuTests : Session
 		OpenStore();
 		Use.Run("tap " + Shelf + "zombies", "wait 2");
 		Assert.False(Use.Shown(Bought + "downloadBookButton"));
-		var log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		try
-		{
-			Use.Run("tap " + Bought + "scrollRect/buttonsHolder/Page(Clone)", "wait 2");
-			string file = Path.Combine(Application.persistentDataPath, "Pages", "HQ", "zombies", "Zombies001.jpeg");
-			Assert.True(File.Exists(file));
-			Assert.Equal(Color.white, Use.Field<Image>(CanvasManager.PopupHolder.CurrentPopup, "boughtPageImage").color);
-			Use.Run("tap " + Use.Popups + "BoughtPagePopup(Clone)/printButton", "wait 1");
-			Assert.Contains("Android: print " + file, log.ToString());
+		string file = Path.Combine(Application.persistentDataPath, "Pages", "HQ", "zombies", "Zombies001.jpeg");
+		Use.Run("tap " + Bought + "scrollRect/buttonsHolder/Page(Clone)", "wait 2");
+		Assert.True(File.Exists(file));
+		Assert.Equal(Color.white, Use.Field<Image>(CanvasManager.PopupHolder.CurrentPopup, "boughtPageImage").color);
+		Assert.Contains("Android: print " + file, Use.Log(() => Use.Run("tap " + Use.Popups + "BoughtPagePopup(Clone)/printButton", "wait 1")));
 
-			Use.Run("tap " + Bought + "scrollRect/buttonsHolder/Page(Clone)", "wait 2", "tap " + Use.Popups + "BoughtPagePopup(Clone)/sendButton", "wait 1");
-			Assert.True(Age("35"));
-			Assert.Contains("attachment=\"" + file + "\"", log.ToString());
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
+		Use.Run("tap " + Bought + "scrollRect/buttonsHolder/Page(Clone)", "wait 2", "tap " + Use.Popups + "BoughtPagePopup(Clone)/sendButton", "wait 1");
+		Assert.Contains("attachment=\"" + file + "\"", Use.Log(() => Assert.True(Age("35"))));
 	}
 }

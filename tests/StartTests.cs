@@ -63,9 +63,46 @@ public static class Use
 		return Commands.Find(path) != null;
 	}
 
+	/// <summary>What the player prints while run() runs.</summary>
+	public static string Log(Action run)
+	{
+		var log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			run();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
 	public static T Field<T>(object target, string name)
 	{
 		return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+	}
+}
+
+/// <summary>A user watching the download badge: what it shows at each frame.</summary>
+public class BadgeWatch : MonoBehaviour
+{
+	public readonly HashSet<string> Seen = new HashSet<string>();
+
+	void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
+	void LateUpdate()
+	{
+		string text = Use.Text("Canvas/DownloadInfo/content/downloadStatus");
+		if (text != null)
+		{
+			Seen.Add(text);
+		}
 	}
 }
 
@@ -114,15 +151,9 @@ public class StartTests : Session
 	[Fact]
 	public void J3_FirstRunDownloadsEveryServedBundleCountingThemOnTheBadge()
 	{
-		var badge = new HashSet<string>();
-		Assert.True(Boot.Start(() => Engine.FrameEnded += () =>
-		{
-			string text = Use.Text("Canvas/DownloadInfo/content/downloadStatus");
-			if (text != null)
-			{
-				badge.Add(text);
-			}
-		}));
+		BadgeWatch watch = null;
+		Assert.True(Boot.Start(() => watch = new GameObject("BadgeWatch").AddComponent<BadgeWatch>()));
+		HashSet<string> badge = watch.Seen;
 		string[] served = File.ReadAllLines(Path.Combine(DataDir, "AssetBundles", "ABManifest.json")).Where(l => l.Contains("\"Name\"")).ToArray();
 		string[] bundles = Directory.GetFiles(Path.Combine(DataDir, "AssetBundles", "LoadedBundles"), "*.unity3d");
 		Assert.Equal(11, served.Length);
@@ -137,18 +168,7 @@ public class StartTests : Session
 	{
 		string script = Path.Combine(DataDir, "script.txt");
 		File.WriteAllLines(script, new[] { "network mobile", "screen", "network wifi", "tap " + Use.Prompt() + "/buttonsHolder/Button1", "wait 30", "quit" });
-		var log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		try
-		{
-			Program.Main(new[] { script });
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		string shown = log.ToString();
+		string shown = Use.Log(() => Program.Main(new[] { script }));
 		Assert.Contains("\"A Wi-Fi Internet connection is required", shown);
 		Assert.True(shown.IndexOf("tapped") > shown.IndexOf("A Wi-Fi Internet connection is required"));
 		Assert.Equal(11, Directory.GetFiles(Path.Combine(DataDir, "AssetBundles", "LoadedBundles")).Length);

@@ -81,18 +81,7 @@ public class TutorialTests : Session
 		string file = Path.Combine(DataDir, "Pages", "HQ", "Zombies002.jpeg");
 		Assert.True(File.Exists(file));
 		Assert.True(Use.Shown(Ftue + "printPages/catPage/Zombies002"));
-		var log = new StringWriter();
-		TextWriter console = System.Console.Out;
-		System.Console.SetOut(log);
-		try
-		{
-			Use.Run("tap " + Ftue + "printPages/catButton");
-		}
-		finally
-		{
-			System.Console.SetOut(console);
-		}
-		Assert.Contains("Android: print " + file, log.ToString());
+		Assert.Contains("Android: print " + file, Use.Log(() => Use.Run("tap " + Ftue + "printPages/catButton")));
 	}
 
 	[Fact]

@@ -25,9 +25,6 @@ namespace UnityEngine
 	{
 		static readonly List<string> screenshots = new List<string>();
 
-		/// <summary>The last URL passed to OpenURL (for the player and the tests).</summary>
-		public static string lastOpenedURL;
-
 		/// <summary>Set when the code called Quit.</summary>
 		public static bool quitRequested;
 
@@ -68,7 +65,6 @@ namespace UnityEngine
 
 		public static void OpenURL(string url)
 		{
-			lastOpenedURL = url;
 			Console.WriteLine("OpenURL: " + url);
 		}
 
@@ -99,7 +95,6 @@ namespace UnityEngine
 		internal static void Clear()
 		{
 			screenshots.Clear();
-			lastOpenedURL = null;
 			quitRequested = false;
 			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			targetFrameRate = -1;

@@ -53,8 +53,6 @@ namespace UnityEngine.StandIn
 			set { resourcesPath = value; }
 		}
 
-		public static event Action FrameEnded;
-
 		/// <summary>Ends the session as the app's end would (PlayerPrefs are written) and clears every object,
 		/// scene, timer, cache and static subscription of the engine stand-in.</summary>
 		public static void Reset()
@@ -82,7 +80,6 @@ namespace UnityEngine.StandIn
 			activeScene = default(Scene);
 			templateDepth = deferDepth = 0;
 			inFrame = false;
-			FrameEnded = null;
 			SceneManager.Clear();
 			Time.Clear();
 			Application.Clear();
@@ -194,7 +191,6 @@ namespace UnityEngine.StandIn
 			{
 				inFrame = false;
 			}
-			FrameEnded?.Invoke();
 		}
 
 		public static void RunSeconds(float seconds)

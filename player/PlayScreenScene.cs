@@ -1,9 +1,9 @@
 // The "PlayScreen" scene as its scene file held it: the play canvas (CanvasManager with the play view:
 // its top panel, right-hand buttons, add-elements menu with its scrolls and tutorials, the hold-still
 // countdown, the recording panel, particle placer and failsafe; the top bar, top corner, achievement
-// notification, popup holder, permission panels, flash and click blocker), the menu backdrop, the photo background (ARCanvas),
-// the colour extractor and the device and back-key listeners. ARRig() is the AR part that the app's
-// first scene held and kept across scenes.
+// notification, popup holder, permission panels, flash and click blocker), the menu backdrop, the photo
+// background (ARCanvas), the colour extractor and the device and back-key listeners. ARRig() is the AR
+// part that the app's first scene held and kept across scenes.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.StandIn;

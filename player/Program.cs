@@ -13,8 +13,8 @@ public static class Program
 		TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
 		// The network lines that come before any other command set the device before the start.
 		var before = new System.Collections.Generic.List<string>();
-		string line;
-		while ((line = input.ReadLine()) != null && (line.Trim() == "" || line.Trim().StartsWith("#") || line.Trim().StartsWith("network ")))
+		string line, command;
+		while ((line = input.ReadLine()) != null && ((command = line.Trim()) == "" || command.StartsWith("#") || command.StartsWith("network ")))
 		{
 			before.Add(line);
 		}

@@ -333,10 +333,13 @@ namespace UnityEngine.StandIn
 			{
 				Serialization.ReadInto(f.Key, f.Value, true);
 				// A button's persistent click bindings: {"target": a component type on its object, "method"}.
-				foreach (JsonNode call in f.Key is UI.Button ? f.Value["onClick"] as JsonArray ?? new JsonArray() : new JsonArray())
+				if (f.Key is UI.Button button && f.Value["onClick"] is JsonArray calls)
 				{
-					Component target = ((Component)f.Key).GetComponent(Resolve((string)call["target"]));
-					((UI.Button)f.Key).onClick.AddListener((Events.UnityAction)Delegate.CreateDelegate(typeof(Events.UnityAction), target, (string)call["method"]));
+					foreach (JsonNode call in calls)
+					{
+						Component target = button.GetComponent(Resolve((string)call["target"]));
+						button.onClick.AddListener((Events.UnityAction)Delegate.CreateDelegate(typeof(Events.UnityAction), target, (string)call["method"]));
+					}
 				}
 			}
 			Engine.FillSerializedFields(root);

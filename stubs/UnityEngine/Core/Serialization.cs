@@ -243,7 +243,7 @@ namespace UnityEngine.StandIn
 						IList made = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(e));
 						foreach (Transform child in owner.transform)
 						{
-							object own = child.name != f.Name ? null : e == typeof(GameObject) ? child.gameObject : (object)child.gameObject.comps.FindLast(e.IsInstanceOfType);
+							object own = child.name != f.Name ? null : Own(e, child);
 							if (own != null)
 							{
 								made.Add(own);
@@ -303,7 +303,7 @@ namespace UnityEngine.StandIn
 				return "";
 			}
 			Transform named = t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) ? owner.transform.Find(name) : null;
-			object own = named == null ? null : t == typeof(GameObject) ? named.gameObject : (object)named.gameObject.comps.FindLast(t.IsInstanceOfType);
+			object own = named == null ? null : Own(t, named);
 			if (own != null)
 			{
 				return own;
@@ -359,6 +359,12 @@ namespace UnityEngine.StandIn
 				return made;
 			}
 			return null;
+		}
+
+		/// <summary>What a field of type t takes from that child: the object, or its last component of that type.</summary>
+		static object Own(Type t, Transform child)
+		{
+			return t == typeof(GameObject) ? child.gameObject : (object)child.gameObject.comps.FindLast(t.IsInstanceOfType);
 		}
 
 		static GameObject NewChild(Component owner, string name)

@@ -114,10 +114,10 @@ public class VideoRecordingPanel : MonoBehaviour
 
 	public void CancelVideoAndClose()
 	{
-        // The clip is discarded first, and only then is recording stopped and the panel hidden.
-        VideoRecorderController.Instance.DeleteVideo();
+        // Recording is stopped and the panel hidden first, and only then is the clip discarded.
         playScreen.ToggleUI(true);
 		StopRecording ();
+        VideoRecorderController.Instance.DeleteVideo();
 	}
 
 	public void StopRecording()

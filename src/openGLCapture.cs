@@ -76,6 +76,11 @@ public class openGLCapture
             height = 1280;
         }
 
+        // The texture of the previous recording, still the camera's target, is freed first.
+        if (captureCamera.targetTexture != null)
+        {
+            UnityEngine.Object.Destroy(captureCamera.targetTexture);
+        }
         renderTexture = new RenderTexture(width, height, 24);
         renderTexture.Create();
         // From here the camera draws into this texture instead of the screen, and this texture is

@@ -194,4 +194,23 @@ public class PlayExtrasTests : Session
 		Assert.True(CanvasManager.CurrentView.IsVisible);
 		Assert.Null(CanvasManager.PopupHolder.CurrentPopup);
 	}
+
+	[Fact]
+	public void J29_ClosingARunningRecordingStopsTheCaptureDiscardsTheClipAndTheNextFreesItsTexture()
+	{
+		EnterWithCharacter();
+		Camera record = Object.FindObjectOfType<VideoRecorder.AndroidRecorder>().GetComponent<Camera>();
+		Assert.True(Use.Tap(Right + "recordVideoButton"));
+		Use.Run("wait 2");
+		RenderTexture first = record.targetTexture;
+		string log = Use.Log(() => Use.Run("tap Canvas/Play/Content/videoRecordingPanel/content/closeButton", "wait 1"));
+		Assert.Contains("Android: video written", log);
+		Assert.False(VideoRecorder.VideoRecorderController.IsRecording);
+		Assert.Empty(Directory.GetFiles(Path.Combine(DataDir, "Movies")));
+
+		PlayTests.Scan(PlayTests.Page(DataDir), "Zombies002");
+		Assert.True(Use.Tap(Right + "recordVideoButton"));
+		Use.Run("wait 1");
+		Assert.True(first == null && record.targetTexture != null);
+	}
 }

@@ -262,4 +262,14 @@ public class StartTests : Session
 		Assert.True(Use.Tap(Use.Prompt() + "/buttonsHolder/Button1"));
 		Assert.True(Application.quitRequested);
 	}
+
+	[Fact]
+	public void J6_TheLanguageToggleSwitchesToTheNextLanguage()
+	{
+		Use.Menu();
+		new GameObject("toggle").AddComponent<I2.Loc.ToggleLanguage>();
+		Use.Run("wait 3.5");
+		Assert.Equal(I2.Loc.LocalizationManager.GetAllLanguages()[1], I2.Loc.LocalizationManager.CurrentLanguage);
+		Assert.NotEqual("PLAY", Use.Text("Canvas/Main/Content/playButton/Label"));
+	}
 }

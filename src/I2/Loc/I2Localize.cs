@@ -88,6 +88,7 @@ namespace I2.Loc
             int id = langs.IndexOf(LocalizationManager.CurrentLanguage);
             if (id<0) id=0;
             else id = (id+1) % langs.Count;
+            LocalizationManager.CurrentLanguage = langs[id];
 
             Invoke ("test", 3);
         }

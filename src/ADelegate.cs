@@ -37,9 +37,16 @@ public class ADelegate : MonoBehaviour
 		if(_job != null){
 			_job.BeginInvoke(delegate(IAsyncResult asyncResult){
 				Action method = (Action)asyncResult.AsyncState;
-				// The job, passed in as state, finishes its own call here; any exception the job
-				// threw is rethrown at this point.
-				method.EndInvoke(asyncResult);
+				// The job, passed in as state, finishes its own call here; an exception the job
+				// threw is logged, and the job still counts as done.
+				try
+				{
+					method.EndInvoke(asyncResult);
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
 				
 				end = DateTime.Now;
 				endTime = end.ToShortTimeString();

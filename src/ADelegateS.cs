@@ -56,8 +56,15 @@ public class ADelegateS : MonoBehaviour
                 Thread.Sleep(10);
             }
             else
-            {   // Let AsynchOperation do its work first.
-                _asyncMethodCaller.EndInvoke(result);
+            {   // Let AsynchOperation do its work first. An exception it threw is logged once.
+                try
+                {
+                    _asyncMethodCaller.EndInvoke(result);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
 
                 if(_onAsyncMethodDone != null){
                     _onAsyncMethodDone();

@@ -58,7 +58,7 @@ public static class Extended
         if (m == n)
         {
             // square matrix
-            trans = (T[][])arr.Clone();
+            trans = arr.Select(row => (T[])row.Clone()).ToArray();
             for (int i = 1; i < m; i++)
                 for (int j = 0; j < i; j++)
                 {
@@ -102,13 +102,13 @@ public static class Extended
         return (Rotate90(Rotate180(array)));
     }
 
-    public static void AddChild(this Transform parent, Transform child, Vector3 position = default(Vector3), Quaternion rotation = default(Quaternion))
+    public static void AddChild(this Transform parent, Transform child, Vector3 position = default(Vector3), Quaternion? rotation = null)
     {
         var scale = child.localScale;
 
         child.parent = parent;
         child.localPosition = position;
-        child.localRotation = rotation;
+        child.localRotation = rotation ?? Quaternion.identity;
 
         child.localScale = scale;
     }

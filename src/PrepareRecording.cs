@@ -36,9 +36,11 @@ public class PrepareRecording : MonoBehaviour {
 
     public void PrepareRecord() {
         
-        // The video background is searched only once. Later calls reuse the found object.
+        // The video background is searched only once. Later calls hide the found object again.
         if(this.ortographicCameraGO == null) {
             StartCoroutine(this.GetARVideoBackground());
+        } else {
+            this.ortographicCameraGO.SetActive(false);
         }
         
         Director.ARCamera.gameObject.SetActive(false);

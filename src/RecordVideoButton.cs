@@ -192,7 +192,7 @@ public class RecordVideoButton : MonoBehaviour
 	}
 	public void ResetFilters(Transform contentFilters){
 		for (int i = 0; i < contentFilters.childCount; i++) {
-			ApplyEffect(0,false);
+			ApplyEffect(i,false);
 		}
 	}
 }

@@ -1,7 +1,7 @@
 /*
  * Renders only the layers in the mask through a temporary camera at (0, 0, -10) into an offscreen
  * texture, copies a 256 by 256 region into a PNG, and writes it to the temporary cache folder as
- * snapshot.png. It then destroys the camera, so nothing stays in the scene between calls.
+ * snapshot.png. It then destroys the camera and both textures, so nothing stays between calls.
  */
 using UnityEngine;
 using System.IO;
@@ -40,5 +40,7 @@ public class SaveCharacterButton : MonoBehaviour
         cameraThumb.targetTexture = null;
         screenShot.Apply();
         Destroy(cameraThumb.gameObject);
+        Destroy(rt);
+        Destroy(screenShot);
     }
 }

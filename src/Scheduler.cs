@@ -27,9 +27,9 @@ public class Scheduler : MonoBehaviour
 
     /// <summary>
     /// Kills the given tween, then raises OnWaitEnded after time seconds through a DOTween delayed
-    /// call.
+    /// call, which is handed back in tween so that the next call can kill it.
     /// </summary>
-    public void StartWait(Tween tween, float time)
+    public void StartWait(ref Tween tween, float time)
     {
         if (tween != null)
         {

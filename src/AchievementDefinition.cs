@@ -28,11 +28,11 @@ public class AchievementDefinition
 		{
 			// "{0}" becomes TargetValue and "{n}" becomes the book's name. The book lookup only
 			// runs when BookId is set, and a book that is not loaded returns null from
-			// GetColorBookById.
+			// GetColorBookById, which drops "{n}".
 			string text = Localization.GetText(Text).Replace("{0}", TargetValue.ToString());
 			if (!string.IsNullOrEmpty(BookId))
 			{
-				text = text.Replace("{n}", Director.Instance.SimpleColorBooksDatabase.GetColorBookById(BookId).BookName);
+				text = text.Replace("{n}", Director.Instance.SimpleColorBooksDatabase.GetColorBookById(BookId)?.BookName);
 			}
 			return text;
 		}

@@ -34,9 +34,9 @@ public class AchievementUnlockedNotification : MonoBehaviour
 
 	private List<AchievementDefinition> achievementsQueue = new List<AchievementDefinition>();
 
-	private void Awake ()
+	private void OnEnable ()
 	{
-		Debug.Log ("&&&&& AchievementUnlock Awake Called");
+		Debug.Log ("&&&&& AchievementUnlock OnEnable Called");
 
 		GameEventManager.OnGameEvent += HandleOnGameEvent;
 
@@ -116,7 +116,7 @@ public class AchievementUnlockedNotification : MonoBehaviour
 		rectTransform.DOScale (Vector2.zero, 0f);
 		rectTransform.DOScale (Vector3.one, 0.5f).SetEase (Ease.OutBack).OnComplete (() => particles.gameObject.SetActive (true));
 	
-		StartCoroutine (WaitToHide ());
+		StartCoroutine ("WaitToHide");
 	}
 
 	private IEnumerator WaitToHide ()

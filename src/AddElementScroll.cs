@@ -53,7 +53,7 @@ public class AddElementScroll : MonoBehaviour {
         // are reused too; at least one template button must already exist under content.
         buttons = new List<AddElementScrollButton>(content.GetComponentsInChildren<AddElementScrollButton>(true));
 
-        currentButtonData = new List<ButtonData>(currentButtonData);
+        currentButtonData = new List<ButtonData>(buttonData);
 
         for(int i = 0; i < buttonData.Length; i++)
         {

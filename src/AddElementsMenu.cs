@@ -193,12 +193,11 @@ public class AddElementsMenu : MonoBehaviour
             playScreen = FindObjectOfType<PlayScreen>();
         }
 
-        // This subscribes in Awake but unsubscribes in OnDisable, so enabling the object again
-        // does not subscribe it again.
+        // Subscribed from Awake until the menu is destroyed, whether or not it is enabled.
         GameEventManager.OnGameEvent += HandleOnGameEvent;
     }
 
-    void OnDisable()
+    void OnDestroy()
     {
         GameEventManager.OnGameEvent -= HandleOnGameEvent;
     }
@@ -459,10 +458,10 @@ public class AddElementsMenu : MonoBehaviour
             }
         }
 
-        // Until the tutorial for this slot is completed, the tutorial model's button is moved to
-        // the front of the list. Index 0 is the first slot, so buttonNumber 1 reads
+        // Until the tutorial for this slot is completed, the tutorial model's button, if listed, is
+        // moved to the front of the list. Index 0 is the first slot, so buttonNumber 1 reads
         // CompletedTutorials[0] and 2 reads [1].
-        if (!Director.UserSettingsManager.CompletedTutorials[buttonNumber - 1])
+        if (tutorialButton != null && !Director.UserSettingsManager.CompletedTutorials[buttonNumber - 1])
         {
             AddElementScroll.ButtonData tutorialInListButton = result.Find(x => x == tutorialButton);
             result.Remove(tutorialInListButton);

@@ -226,10 +226,11 @@ public class AddElementsTutorials : MonoBehaviour
         }
 
         // The text swap waits for the fade-out, so the message changes while invisible; the
-        // closure reads currentStep when the fade ends.
+        // message is taken now, as the step may be over when the fade ends.
+        string message = currentStep.message;
         label.DOFade(0f, 0.3f).OnComplete(() =>
         {
-            label.text = currentStep.message;
+            label.text = message;
             label.DOFade(1f, 0.3f);
         });
 
@@ -237,6 +238,7 @@ public class AddElementsTutorials : MonoBehaviour
         // drawn above the overlay.
         if (firstChildCanvas != null)
         {
+            firstChildCanvas.GetComponent<Button>().onClick.RemoveListener(NextStep);
             firstChildCanvas.overrideSorting = false;
             firstChildCanvas.sortingOrder = 0;
             firstChildCanvas = null;
@@ -269,7 +271,7 @@ public class AddElementsTutorials : MonoBehaviour
             }
 
             // Removing first keeps the listener from being added twice when the same button is
-            // targeted again; clicking it advances the tutorial.
+            // targeted again; clicking it advances the tutorial, until the step ends.
             targetButton.onClick.RemoveListener(NextStep);
             targetButton.onClick.AddListener(NextStep);
             targetButtonTween = targetButton.transform.DOScale(targetButton.transform.localScale * 1.2f, 0.5f).SetEase(Ease.InOutCubic).SetLoops(-1, LoopType.Yoyo);
@@ -298,6 +300,7 @@ public class AddElementsTutorials : MonoBehaviour
 
         if (firstChildCanvas != null)
         {
+            firstChildCanvas.GetComponent<Button>().onClick.RemoveListener(NextStep);
             firstChildCanvas.overrideSorting = false;
         }
         if (firstChild != null)

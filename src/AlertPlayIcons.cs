@@ -161,7 +161,7 @@ public class AlertPlayIcons : MonoBehaviour
                 case PlayButtons.Backgrounds:
                     // Background content uses index 1, so at least two children are needed.
                     // firstChild stays unset when the list is too short.
-                    if (AddBackgroundContent.transform.childCount != 1)
+                    if (AddBackgroundContent.transform.childCount > 1)
                     {
                         firstChild = AddBackgroundContent.transform.GetChild(1).gameObject;
                     }
@@ -172,6 +172,13 @@ public class AlertPlayIcons : MonoBehaviour
                         firstChild = AddEffectsContent.transform.GetChild(0).gameObject;
                     }
                     break;
+            }
+
+            // With no element to point at, the panel closes as it does for later tutorials.
+            if (firstChild == null)
+            {
+                bottomPanelExplanationFTUE.SetActive(false);
+                yield break;
             }
 
             firstChild.GetComponent<Button>().onClick.AddListener(() => onElementSelected());
@@ -231,7 +238,7 @@ public class AlertPlayIcons : MonoBehaviour
     private void SkipTutorial()
     {
         Director.UserSettingsManager.CompletedTutorials[(int)this.buttonType] = true;
-        GameEventManager.Emit(GameEventType.TutorialSkipped, this);
+        GameEventManager.Emit(GameEventType.TutorialSkipped, this.buttonType.ToString("G"));
         this.bottomPanelExplanationFTUE.SetActive(false);
         this.skipButton.onClick.RemoveListener(this.SkipTutorial);
     }

@@ -40,9 +40,10 @@ public class ElementPickerPopup : PopupView
         int totalNeededPages = Mathf.CeilToInt(elementsToAdd.Length / 4F);
 
         // Keeps the first page and destroys the rest, and Destroy takes effect only at the end of
-        // the frame.
+        // the frame; each is taken out of the list at once so the refresh below leaves it out.
         for (int i = 1; i < this.pages.Length; i++)
         {
+            this.pages[i].transform.SetParent(null);
             Destroy(this.pages[i].gameObject);
         }
         LayoutElement page = default(LayoutElement);
@@ -51,7 +52,7 @@ public class ElementPickerPopup : PopupView
         {
             if (page == null)
             {
-                if (i < this.pages.Length)
+                if (i == 0 && i < this.pages.Length)
                 {
                     page = this.pages[i];
                 }
@@ -62,8 +63,8 @@ public class ElementPickerPopup : PopupView
                 }
             }
 
-            // Moves the next four elements onto the page's grid. When the list runs out, the page
-            // is dropped so the next pass picks or creates a new one.
+            // Moves the next four elements onto the page's grid. The page is then dropped so the
+            // next pass creates a new one.
             for (int j = count; j < count + 4; j++)
             {
                 if (j < elementsToAdd.Length)
@@ -76,9 +77,10 @@ public class ElementPickerPopup : PopupView
                     break;
                 }
             }
+            page = null;
+            count += 4;
 
-
-            // The count never changes, so this exit only happens when the list is empty.
+            // Ends once the count reaches the list's length; otherwise the page count ends the loop.
             if (count == elementsToAdd.Length)
             {
                 break;

@@ -213,9 +213,9 @@ public class FTUE : View
         }
     }
 
-    void OnDisable()
+    void OnDestroy()
     {
-        GameEventManager.OnGameEvent += HandleOnGameEvent;
+        GameEventManager.OnGameEvent -= HandleOnGameEvent;
     }
 
     void Update()

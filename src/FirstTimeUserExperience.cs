@@ -96,7 +96,14 @@ public class FirstTimeUserExperience : MonoBehaviour
 
 	IEnumerator NextStep()
 	{
-		elements[currentElementShown].GetComponent<Canvas>().overrideSorting = false;
+		// Until the current element has its Canvas, FirstCall or an earlier NextStep is still
+		// waiting for it, and this tap is ignored.
+		Canvas shown = elements[currentElementShown].GetComponent<Canvas>();
+		if (shown == null)
+		{
+			yield break;
+		}
+		shown.overrideSorting = false;
 
 		if(currentElementShown != elements.Length - 1)
 		{

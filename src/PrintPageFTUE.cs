@@ -137,7 +137,8 @@ public class PrintPageFTUE : MonoBehaviour {
 
     private void TogglePrintButtons(bool interactable) {
         foreach (var button in printButtons) {
-            button.interactable = interactable;
+            // A button turns on only once its page's high-quality file is on disk.
+            button.interactable = interactable && File.Exists(Path.Combine(highQualityPagesDir, images[printButtons.IndexOf(button)].name + ".jpeg"));
         }
     }
 }

@@ -262,4 +262,18 @@ public class StartTests : Session
 		Assert.True(Use.Tap(Use.Prompt() + "/buttonsHolder/Button1"));
 		Assert.True(Application.quitRequested);
 	}
+
+	[Fact]
+	public void J5_ANotificationTappedAwayLeavesTheNextOneItsFullTime()
+	{
+		PlayTests.EnterPlay();
+		const string panel = "Canvas/AchievementNotification/panel";
+		Use.Run("camera " + PlayTests.Page(DataDir) + " Zombies001");
+		Assert.True(Engine.RunUntil(() => Use.Shown(panel), 10f));
+		string first = Use.Text(panel + "/achievementTitle");
+		Use.Run("call AchievementUnlockedNotification.OnMouseDown");
+		Assert.True(Engine.RunUntil(() => Use.Shown(panel) && Use.Text(panel + "/achievementTitle") != first, 5f));
+		Use.Run("wait 3");
+		Assert.True(Use.Shown(panel));
+	}
 }

@@ -132,4 +132,18 @@ public class TutorialTests : Session
 		Use.Run("tap " + PlayTests.Menu + "backgroundPanelButton", "wait 1", "tap " + PlayTests.Menu + "backgroundPanelButton", "wait 1");
 		Assert.False(Use.Shown(Overlay));
 	}
+
+	[Fact]
+	public void J32_TheSecondSlotsTutorialRunsWithItsCharacterOnScreenAndASkipRightAfterAStepIsClean()
+	{
+		PlayTests.EnterPlay();
+		PlayTests.Scan(PlayTests.Page(DataDir), "Zombies002");
+		Assert.True(Use.Tap(PlayTests.Menu + "secondCharacterPanelButton"));
+		Use.Run("wait 1");
+		Assert.Equal("This menu adds a character in slot 2.", Use.Text(Overlay + "messageHolder/label"));
+		Assert.True(Use.Tap(Overlay + "messageHolder/nextButton"));
+		Assert.DoesNotContain("Exception", Use.Log(() => Use.Run("tap " + Overlay + "messageHolder/skipButton", "wait 1")));
+		Assert.False(Use.Shown(Overlay));
+		Assert.True(Director.UserSettingsManager.CompletedTutorials[1]);
+	}
 }

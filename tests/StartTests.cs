@@ -272,4 +272,18 @@ public class StartTests : Session
 		Assert.Equal(I2.Loc.LocalizationManager.GetAllLanguages()[1], I2.Loc.LocalizationManager.CurrentLanguage);
 		Assert.NotEqual("PLAY", Use.Text("Canvas/Main/Content/playButton/Label"));
 	}
+
+	[Fact]
+	public void J5_ANotificationTappedAwayLeavesTheNextOneItsFullTime()
+	{
+		PlayTests.EnterPlay();
+		const string panel = "Canvas/AchievementNotification/panel";
+		Use.Run("camera " + PlayTests.Page(DataDir) + " Zombies001");
+		Assert.True(Engine.RunUntil(() => Use.Shown(panel), 10f));
+		string first = Use.Text(panel + "/achievementTitle");
+		Use.Run("call AchievementUnlockedNotification.OnMouseDown");
+		Assert.True(Engine.RunUntil(() => Use.Shown(panel) && Use.Text(panel + "/achievementTitle") != first, 5f));
+		Use.Run("wait 3");
+		Assert.True(Use.Shown(panel));
+	}
 }

@@ -41,7 +41,8 @@ public class ColorModel : MonoBehaviour
     protected AudioSource audioSource;
 
     /// <summary>
-    /// Set when a touch animation starts and cleared by UnlockTouch two seconds later.
+    /// Set when a touch animation starts and cleared by UnlockTouch two seconds later, or when the
+    /// model is disabled, which stops UnlockTouch.
     /// </summary>
     private bool touchLocked;
 	/// <summary>
@@ -118,6 +119,7 @@ public class ColorModel : MonoBehaviour
     void OnDisable()
     {      
         audioSource.Stop();
+        touchLocked = false;
     }
 
     public virtual void PerformTouchAnimation()

@@ -9,7 +9,6 @@ public class ColorModelManager : MonoBehaviour
 
     private static ColorModelManager instance;
     private ColorBookDefinition currentPreloadedBook;
-    private Action<ColorModel> onModelLoaded;
     private List<string> modelsLoaded = new List<string>();
 
     #endregion
@@ -50,10 +49,8 @@ public class ColorModelManager : MonoBehaviour
 
     public void LoadColorModel(string name, Action<ColorModel> onModelLoaded, Action onModelStartsLoading = null, Action<float> onProgress = null)
     {
-        // Only one callback is kept, so starting a second load before the first finishes sends
-        // both results to the newer callback.
-        this.onModelLoaded = onModelLoaded;
-        StartCoroutine(BundleManager.Instance.LoadBundle(name, OnBundleLoaded, onModelStartsLoading, onProgress, null));
+        // Each load keeps its own callback, so overlapping loads each reach their own caller.
+        StartCoroutine(BundleManager.Instance.LoadBundle(name, (bundle) => { OnBundleLoaded(bundle, name, onModelLoaded); }, onModelStartsLoading, onProgress, null));
     }
 
     public void LoadColorModel(ColorPageDefinition colorPage, Action<ColorModel> onModelLoaded, Action onModelStartsLoading = null, Action<float> onProgress = null)
@@ -78,7 +75,7 @@ public class ColorModelManager : MonoBehaviour
             onModelsLoaded();
     }
 
-    private void OnBundleLoaded(UnityEngine.Object bundle)
+    private void OnBundleLoaded(UnityEngine.Object bundle, string bundleName, Action<ColorModel> onModelLoaded)
     {
         if (bundle == null)
         {
@@ -91,7 +88,7 @@ public class ColorModelManager : MonoBehaviour
         // The clone is renamed to the bundle name because UnloadColorModel(ColorModel) unloads by
         // the object's name.
         GameObject go = Instantiate(bundle) as GameObject;
-        go.name = bundle.name;
+        go.name = bundleName;
 
         ColorModel model = go.GetComponent<ColorModel>();
 
@@ -121,9 +118,8 @@ public class ColorModelManager : MonoBehaviour
                 }
             }
         }
-        // Records the model id, while PreloadModels records bundle file names, so this list can
-        // hold both kinds of name.
-        Extended.AddUnique(modelsLoaded, model.ColorModelId);
+        // Records the bundle name, as PreloadModels does, so UnloadAllColorModels can unload it.
+        Extended.AddUnique(modelsLoaded, bundleName);
 
         if (onModelLoaded != null)
             onModelLoaded(model);

@@ -25,7 +25,7 @@ public class ExtractionParams
         get
         {
             // Falls back to a shader lookup by name and caches the result in the field.
-            return this.evmevanShader ?? (this.evmevanShader = Shader.Find("Evmevan/Evmevan_Extract"));
+            return this.evmevanShader != null ? this.evmevanShader : (this.evmevanShader = Shader.Find("Evmevan/Evmevan_Extract"));
         }
     }
 
@@ -34,7 +34,7 @@ public class ExtractionParams
         get
         {
             // Loaded from Resources on first use when nothing is assigned in the inspector.
-            return this.flatTexture ?? (this.flatTexture = Resources.Load("Textures/flat_normal") as Texture2D);
+            return this.flatTexture != null ? this.flatTexture : (this.flatTexture = Resources.Load("Textures/flat_normal") as Texture2D);
         }
     }
 

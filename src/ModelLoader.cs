@@ -7,7 +7,7 @@ public class ModelLoader : MonoBehaviour
     private static ModelLoader instance;
     
     #region Public Properties
-    public static ModelLoader Instance { get; protected set; }
+    public static ModelLoader Instance { get { return instance; } }
     #endregion
 
     BundleLoader bundleLoader;
@@ -21,7 +21,7 @@ public class ModelLoader : MonoBehaviour
 
     void Awake ()
     {
-        instance = instance ?? this;
+        instance = instance != null ? instance : this;
 
         bundleLoader = gameObject.AddComponent<BundleLoader>();
         canvasGizmo = FindObjectOfType<ModelSetter>();

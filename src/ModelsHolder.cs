@@ -47,7 +47,7 @@ public class ModelsHolder : MonoBehaviour
 
     void Start()
     {
-        Instance = Instance ?? this;
+        Instance = Instance != null ? Instance : this;
     }
 
     /// <summary>

@@ -127,8 +127,9 @@ public class ParticlePlacer : MonoBehaviour {
 			}
 		}
 		this.checkCoroutines.Clear();
-		// Assumes the loop is running. If Init was never called this handle is null.
-		StopCoroutine(this.updateParticlesCoroutine);
+		if (this.updateParticlesCoroutine != null) {
+			StopCoroutine(this.updateParticlesCoroutine);
+		}
 		this.updateParticlesCoroutine = null;
 		this.ScannedVerticesCount = 0;
 		this.foundColors.Clear();

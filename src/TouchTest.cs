@@ -9,8 +9,7 @@ public class TouchTest : MonoBehaviour {
 	private bool world3D;
 
 	/// <summary>
-	/// Logs the name of the nearest Animator above whatever the click hits. A collider with no
-	/// Animator parent throws here.
+	/// Logs the name of the nearest Animator above whatever the click hits, if there is one.
 	/// </summary>
 	void Update () {
 		if (Input.GetMouseButtonDown(0))
@@ -19,8 +18,11 @@ public class TouchTest : MonoBehaviour {
 			RaycastHit hit;
 			if (Physics.Raycast(r, out hit))
 			{
-				GameObject target = hit.collider.gameObject.GetComponentInParent<Animator>().gameObject;	
-				Debug.LogError("Nombre: " + target.name);
+				Animator target = hit.collider.gameObject.GetComponentInParent<Animator>();
+				if (target != null)
+				{
+					Debug.LogError("Nombre: " + target.name);
+				}
 			}
 		}
 	}

@@ -223,4 +223,22 @@ public class PlayTests : Session
 		Assert.False(ModelsHolder.IsCharacterOnScreen("Zombies005"));
 		Assert.DoesNotContain("Zombies005", Director.UserSettingsManager.ScannedPages);
 	}
+
+	[Fact]
+	public void J22_ASavedCharacterPickedWhileAScannedOneLoadsGoesToItsSlotAndTheScannedOneToTheOther()
+	{
+		EnterPlay();
+		string page = Page(DataDir);
+		Scan(page, "Zombies002");
+		Assert.True(Use.Tap(Menu + "firstCharacterPanelButton/Remove/RemoveButton"));
+		Assert.True(Use.Tap(Menu + "secondCharacterPanelButton"));
+		Use.Run("camera " + page + " Zombies001");
+		Assert.True(Engine.RunUntil(() => !Use.Shown("Canvas/Play/Content/main"), 1f));
+		Assert.True(Engine.RunUntil(() => Use.Shown("Canvas/Play/Content/main"), 3f));
+		Assert.True(Use.Tap(Slots + "Zombies002"));
+		Use.Run("wait 1");
+		Assert.Equal("Zombies001", ModelsHolder.GetCharacter(1).name);
+		AssertQuarters(ModelsHolder.GetCharacter(1).AppliedTexture);
+		Assert.Equal("Zombies002", ModelsHolder.GetCharacter(2).name);
+	}
 }

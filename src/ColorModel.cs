@@ -120,6 +120,7 @@ public class ColorModel : MonoBehaviour
     {      
         audioSource.Stop();
         touchLocked = false;
+        repositioning = false;
     }
 
     public virtual void PerformTouchAnimation()

@@ -36,6 +36,7 @@ public class EffectBounce : MonoBehaviour {
 		// The shared id lets KillAnimation stop this tween, but DOTween.Kill also stops every
 		// other tween with this id.
 		rt.DOScale (new Vector3 (scale, scale, 1), bounceTime).SetLoops (-1, LoopType.Yoyo).SetEase (Ease.InOutQuad).SetId("EffectBounce");
+		isActive = true;
 	}
 
 	public void KillAnimation ()

@@ -18,7 +18,7 @@ public class EvmevanButton : Vuetton
 	{
 		// Uses the serialized Button if one is assigned, otherwise the Button that
 		// RequireComponent guarantees.
-		button = (button ?? GetComponent<Button>());
+		button = (button != null ? button : GetComponent<Button>());
 		// The built-in transition is turned off because the press feedback is the scale tween
 		// below.
 		button.transition = Selectable.Transition.None;

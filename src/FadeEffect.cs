@@ -33,6 +33,7 @@ public class FadeEffect : MonoBehaviour
 		DOTween.Kill("FadeBounceEffect");
 		DOTween.Kill("FadeInEffect");
 
+		contentElements.RemoveAll(obj => obj == null);
 		foreach (GameObject obj in contentElements)
 		{
 			obj.GetComponent<Image>().color = GreenOff;

@@ -21,6 +21,11 @@ public class LoadingLabelScript : MonoBehaviour
 	{
         label = GetComponent<Text>();
     }
+
+	void OnEnable ()
+	{
+        StartCoroutine(LoadingAnimation());
+	}
 	
     #endregion
 

@@ -41,7 +41,7 @@ public class LoadingScreen : View
         viewName = "Loading";
 
         // A reference set in the inspector is kept; otherwise the first child bar is used.
-        loadingProgressBar = loadingProgressBar ?? GetComponentInChildren<LoadingProgressBar>();
+        loadingProgressBar = loadingProgressBar != null ? loadingProgressBar : GetComponentInChildren<LoadingProgressBar>();
         Message = Localization.GetText("Loading...");
     }
 
@@ -68,9 +68,7 @@ public class LoadingScreen : View
     }
     protected override IEnumerator HideAnimation()
     {
-        // A new iterator instance is passed here, so the running message loop ends only through
-        // its own IsVisible check.
-        StopCoroutine(ShowRamdonMessage());
+        StopCoroutine("ShowRamdonMessage");
         OnHideFinished();
         yield return null;
     }
@@ -79,7 +77,8 @@ public class LoadingScreen : View
     {
         loadingText.gameObject.SetActive(true);
         loadingProgressBar.gameObject.SetActive(true);
-        StartCoroutine(ShowRamdonMessage());
+        StopCoroutine("ShowRamdonMessage");
+        StartCoroutine("ShowRamdonMessage");
     }
 
     /// <summary>

@@ -91,7 +91,7 @@ public class PageSelectScreen : View
 
         // The buttons already under content are reused as a pool, in hierarchy order; the first
         // one is the template that new buttons are cloned from.
-        savedCharsButtons = new List<SavedCharacterButton>(content.GetComponentsInChildren<SavedCharacterButton>());
+        savedCharsButtons = new List<SavedCharacterButton>(content.GetComponentsInChildren<SavedCharacterButton>(true));
 
         bool hasSavedCharacters = false;
 
@@ -248,7 +248,7 @@ public class PageSelectScreen : View
     {
         // Finds the play view again when the reference taken in Start is null, for example after a
         // scene load.
-        pS = pS ?? CanvasManager.GetView(Views.Play) as PlayScreen;
+        pS = pS != null ? pS : CanvasManager.GetView(Views.Play) as PlayScreen;
         pS.LoadSavedModel(targetSavedCharacter.ModelData);
         // Unsubscribes so the model loads once per AR start and not again on later ones.
         ARManager.OnARInitialized -= LoadModelOnPlayScreen;

@@ -31,12 +31,15 @@ public class PopupHolder : MonoBehaviour
     }
 
     /// <summary>
-    /// Destroys popupsHolder on every enable; if it is already destroyed, the next enable throws on
-    /// the access.
+    /// Destroys popupsHolder on the first enable; later enables find it gone and only reload the
+    /// popups and close the current one.
     /// </summary>
     void OnEnable()
     {
-        Destroy(popupsHolder.gameObject);
+        if (popupsHolder != null)
+        {
+            Destroy(popupsHolder.gameObject);
+        }
         LoadPopups();
 
         ClosePopup();

@@ -39,9 +39,10 @@ public class PromptPopup : PopupView {
             }
             else {
                 // When there are more buttons than pooled ones, the first Vuetton is cloned under
-                // the same holder.
+                // the same holder and joins the pool.
                 vuetton = Instantiate(vuettons[0]);
                 vuetton.transform.SetParent(buttonsHolder, false);
+                vuettons.Add(vuetton);
             }
 
             vuetton.GetComponentInChildren<Text>().text = promptButton.Text;

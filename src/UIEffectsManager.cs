@@ -22,11 +22,9 @@ public class UIEffectsManager : MonoBehaviour {
                 break;
             case UIEffect.ComeInFromTop:
                 Vector3 finalTransform = this.transform.localPosition;
-                // The start is set 500 below in local units, but DOMove moves in world space
-                // toward the original local position, so the two match only when the parent has no
-                // offset or scale.
+                // Starts 500 below in local units and moves back to the original local position.
                 this.transform.localPosition -= new Vector3(0, 500, 0);
-                this.transform.DOMove(finalTransform, 1.0f).SetEase(Ease.InOutExpo);
+                this.transform.DOLocalMove(finalTransform, 1.0f).SetEase(Ease.InOutExpo);
                 break;
         }
         

@@ -262,4 +262,17 @@ public class StartTests : Session
 		Assert.True(Use.Tap(Use.Prompt() + "/buttonsHolder/Button1"));
 		Assert.True(Application.quitRequested);
 	}
+
+	[Fact]
+	public void J7_ThePopupHolderEnabledAgainClosesItsPopup()
+	{
+		Use.Menu();
+		Use.Run("tap Canvas/Main/Content/helpButton", "wait 1");
+		GameObject holder = CanvasManager.PopupHolder.gameObject;
+		holder.SetActive(false);
+		holder.SetActive(true);
+		Use.Run("wait 1");
+		Assert.Null(CanvasManager.PopupHolder.CurrentPopup);
+		Assert.False(Use.Shown(Use.Popups + "HelpPopup(Clone)"));
+	}
 }

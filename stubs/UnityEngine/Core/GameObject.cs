@@ -296,7 +296,7 @@ namespace UnityEngine
 
 		public GameObject gameObject
 		{
-			get { return go; }
+			get { return destroyed ? throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.") : go; }
 		}
 
 		public Transform transform

@@ -286,4 +286,17 @@ public class StartTests : Session
 		Use.Run("wait 3");
 		Assert.True(Use.Shown(panel));
 	}
+
+	[Fact]
+	public void J7_ThePopupHolderEnabledAgainClosesItsPopup()
+	{
+		Use.Menu();
+		Use.Run("tap Canvas/Main/Content/helpButton", "wait 1");
+		GameObject holder = CanvasManager.PopupHolder.gameObject;
+		holder.SetActive(false);
+		holder.SetActive(true);
+		Use.Run("wait 1");
+		Assert.Null(CanvasManager.PopupHolder.CurrentPopup);
+		Assert.False(Use.Shown(Use.Popups + "HelpPopup(Clone)"));
+	}
 }

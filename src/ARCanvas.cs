@@ -19,6 +19,7 @@ public class ARCanvas : MonoBehaviour
     {
         Instance = this;
         spriteRenderer = spriteRenderer ?? GetComponent<SpriteRenderer>();
+        defaultRotation = cam.transform.localRotation;
         Clear();
     }
 

@@ -54,9 +54,9 @@ public class ARManager : MonoBehaviour
 			instance = this;
 			DontDestroyOnLoad(this);
 		} else {
-			// A duplicate destroys itself, but the lines below still run on it, so it also
-			// subscribes to view changes and resets the markers path.
+			// A duplicate destroys itself and stops here, so it subscribes to nothing.
 			DestroyImmediate(gameObject);
+			return;
 		}
 
 	    CanvasManager.OnViewChanged += HandleOnViewChanged;

@@ -14,12 +14,6 @@ public class FailsafeController : MonoBehaviour
 	private BookAndPagesPopup bookAndPagesPopup;
 	public BookAndPagesPopup BookAndPagesPopup { get { return bookAndPagesPopup; } }
 
-	private void Awake()
-	{
-		ARMarker.OnMarkerFound += HandleOnMarkerFound;
-		ARMarker.OnMarkerLost += HandleOnMarkerLost;
-	}
-
 	private void Start()
 	{
 		// Initialize variables
@@ -29,6 +23,8 @@ public class FailsafeController : MonoBehaviour
 	private void OnEnable()
 	{
 		// Subscribe to events
+		ARMarker.OnMarkerFound += HandleOnMarkerFound;
+		ARMarker.OnMarkerLost += HandleOnMarkerLost;
 		GameEventManager.OnGameEvent += HandleOnGameEvent;
 	}
 

@@ -26,6 +26,8 @@ public class GyroscopeManager : MonoBehaviour
 	private ScreenOrientation currentOrientation;
 	private CharacterGizmo characterGizmo;
 	private bool isPaused;
+	private Coroutine monitorCoroutine;
+	private Coroutine resetCameraCoroutine;
 
 	public void StartMonitor(Transform camera, float angle, float resetTime = 1f)
 	{
@@ -49,7 +51,7 @@ public class GyroscopeManager : MonoBehaviour
 				resetCameraStarted = false;
 				resetCamera = false;
 				isPaused = false;
-				StartCoroutine(Monitor());
+				monitorCoroutine = StartCoroutine(Monitor());
 			} else {
 				Debug.LogError("There is already a monitor actived. Please stop it using \"StopMonitor()\" function before to start another one.");
 			}
@@ -63,6 +65,14 @@ public class GyroscopeManager : MonoBehaviour
 		monitoring = resetCamera = resetCameraStarted = false;
 		defaultRotationCamera = defaultGyroRotation = currentGyroRotation = previousGyroRotation = currentDifferenceRotation = Quaternion.identity;
 		isPaused = false;
+		// Ends a loop still waiting, so a quick restart does not leave two loops running, and
+		// cancels a pending reset.
+		if (monitorCoroutine != null) {
+			StopCoroutine(monitorCoroutine);
+		}
+		if (resetCameraCoroutine != null) {
+			StopCoroutine(resetCameraCoroutine);
+		}
 	}
 
 	private IEnumerator Monitor()
@@ -74,9 +84,9 @@ public class GyroscopeManager : MonoBehaviour
 				// The screen was rotated: put the camera back to the rotation of the new orientation
 				currentOrientation = Director.LastScreenOrientation;
 				Debug.LogError("Monitor is called...........................................");
-				// StopCoroutine with a fresh enumerator does not stop a running ResetCamera; the
-				// flags below are what cancel its effect.
-				StopCoroutine(ResetCamera());
+				if (resetCameraCoroutine != null) {
+					StopCoroutine(resetCameraCoroutine);
+				}
 				resetCameraStarted = false;
 				resetCamera = false;
 
@@ -103,7 +113,7 @@ public class GyroscopeManager : MonoBehaviour
 				// saved before a reset that already snapped the camera.
 				if (currentDifferenceAngle < maxAngle) {
 					if (resetCameraStarted) {
-						StopCoroutine(ResetCamera());
+						StopCoroutine(resetCameraCoroutine);
 						if (cameraTransform.localRotation == defaultRotationCamera && defaultGyroRotation != currentGyroRotation) {
 							cameraTransform.localRotation = tmpCameraStage;
 						}
@@ -113,7 +123,7 @@ public class GyroscopeManager : MonoBehaviour
 				} else {
 					resetCamera = true;
 					if (!resetCameraStarted) {
-						StartCoroutine(ResetCamera());
+						resetCameraCoroutine = StartCoroutine(ResetCamera());
 					}
 				}
 
@@ -172,11 +182,11 @@ public class GyroscopeManager : MonoBehaviour
 
 	public void PauseMonitor()
 	{
-		if (!isPaused) {
-			// Clearing the static flag ends the Monitor loop; resuming only sets the flag again
-			// and does not restart the coroutine.
+		if (monitoring) {
+			// Only a running monitor pauses: its loop stops here and ResumeMonitor starts a new one.
 			monitoring = false;
 			isPaused = true;
+			StopCoroutine(monitorCoroutine);
 		}
 	}
 
@@ -185,6 +195,7 @@ public class GyroscopeManager : MonoBehaviour
 		if (isPaused) {
 			monitoring = true;
 			isPaused = false;
+			monitorCoroutine = StartCoroutine(Monitor());
 		}
 	}
 

@@ -81,7 +81,7 @@ public class PlayScreen : View {
         // Instantiate only when no live controller exists, so there is never more than one in the
         // scene. The popup starts hidden until the failsafe decides to show it.
         if(this.failsafeController != null && FindObjectOfType<FailsafeController>() == null) {
-            var failsafeController = Instantiate(this.failsafeController);
+            var failsafeController = this.failsafeController = Instantiate(this.failsafeController);
             failsafeController.name = "FailsafeController";
             failsafeController.transform.SetParent(this.transform, false);
             failsafeController.BookAndPagesPopup.gameObject.SetActive(false);
@@ -396,10 +396,6 @@ public class PlayScreen : View {
         Debug.LogError("Play screen hide called.");
         ((ModelGestures)Director.ARCamera.GetComponent("ModelGestures")).enabled = false;
 
-        // Called again below under a null check. This unguarded call already throws if the
-        // background is missing.
-        CanvasManager.CanvasBackground.RestorePreviousLayer();
-
         /* disable Background */
         if(CanvasManager.CanvasBackground != null) {
             CanvasManager.CanvasBackground.RestorePreviousLayer();
@@ -684,7 +680,9 @@ public class PlayScreen : View {
 
             CanvasManager.EnableTopBar();
             CanvasManager.EnableCorners();
-            CanvasManager.CanvasBackground.gameObject.SetActive(true);
+            if(CanvasManager.CanvasBackground != null) {
+                CanvasManager.CanvasBackground.gameObject.SetActive(true);
+            }
         }
 
         // The topmost UI root toggles last, after top bar, corners and background.

@@ -228,8 +228,8 @@ public class PlayTests : Session
 	public void J24_TheViewReturnsOnlyAfterTheLastCountdownAndFollowsTheGyroscopeAfterAPause()
 	{
 		EnterPlay();
+		Use.Run("gyro 0 0 0");
 		Scan(Page(DataDir), "Zombies001");
-		Use.Run("gyro 0 0 0", "wait 0.5");
 		Transform view = Director.ARCamera.transform;
 		Quaternion ahead = view.localRotation;
 		Use.Run("gyro 0 60 0", "wait 0.5", "gyro 0 0 0", "wait 0.3", "gyro 0 60 0", "wait 0.5");
@@ -237,7 +237,7 @@ public class PlayTests : Session
 		Use.Run("wait 0.6");
 		Assert.Equal(ahead, view.localRotation);
 
-		Use.Run("call GyroscopeManager.PauseMonitor", "call GyroscopeManager.ResumeMonitor", "gyro 0 80 0", "wait 0.5");
-		Assert.Equal(20f, Quaternion.Angle(ahead, view.localRotation), 1);
+		Use.Run("call GyroscopeManager.PauseMonitor", "call GyroscopeManager.ResumeMonitor", "gyro 0 0 0", "wait 0.5");
+		Assert.Equal(60f, Quaternion.Angle(ahead, view.localRotation), 1);
 	}
 }

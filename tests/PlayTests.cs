@@ -241,4 +241,21 @@ public class PlayTests : Session
 		AssertQuarters(ModelsHolder.GetCharacter(1).AppliedTexture);
 		Assert.Equal("Zombies002", ModelsHolder.GetCharacter(2).name);
 	}
+
+	[Fact]
+	public void J24_TheViewReturnsOnlyAfterTheLastCountdownAndFollowsTheGyroscopeAfterAPause()
+	{
+		EnterPlay();
+		Use.Run("gyro 0 0 0");
+		Scan(Page(DataDir), "Zombies001");
+		Transform view = Director.ARCamera.transform;
+		Quaternion ahead = view.localRotation;
+		Use.Run("gyro 0 60 0", "wait 0.5", "gyro 0 0 0", "wait 0.3", "gyro 0 60 0", "wait 0.5");
+		Assert.Equal(60f, Quaternion.Angle(ahead, view.localRotation), 1);
+		Use.Run("wait 0.6");
+		Assert.Equal(ahead, view.localRotation);
+
+		Use.Run("call GyroscopeManager.PauseMonitor", "call GyroscopeManager.ResumeMonitor", "gyro 0 0 0", "wait 0.5");
+		Assert.Equal(60f, Quaternion.Angle(ahead, view.localRotation), 1);
+	}
 }

@@ -79,6 +79,7 @@ public class BoughtBook : View
 		{
 			Destroy(buttonsHolder.GetChild(i).gameObject);
 		}
+		pages.Clear();
 
 		for (int i = 0; i < bookPages.Count; i++)
 		{

@@ -85,7 +85,8 @@ public class BoughtPagePopup : PopupView
 
             this.boughtPageImage.sprite = sprite;
             this.boughtPageImage.color = Color.white;
-        }));
+            spinner.gameObject.SetActive(false);
+        }, () => spinner.gameObject.SetActive(false)));
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ public class BundleDownloader : MonoBehaviour
 
 	/// <summary>
 	/// Stops without invoking the callback when the request fails, so manifestUpdated stays false
-	/// and DownloadBundles keeps waiting.
+	/// and DownloadBundles ends without downloading.
 	/// </summary>
 	IEnumerator DownloadRemoteManifest(System.Action callback) 
 	{
@@ -138,12 +138,17 @@ public class BundleDownloader : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Waits on manifestUpdated, which is set only when the main manifest file was found and
-	/// parsed.
+	/// Runs after the manifest step, so manifestUpdated, set only when the main manifest file was
+	/// found and parsed, no longer changes; without it the run ends with assetBundlesUpdated set and
+	/// nothing downloaded.
 	/// </summary>
 	IEnumerator DownloadBundles(BundleManager.OnBundleDownloaded onBundleDownloaded = null) 
 	{
-		while (!manifestUpdated) yield return null;
+		if (!manifestUpdated)
+		{
+			assetBundlesUpdated = true;
+			yield break;
+		}
 
 		// A float, so the progress division below is not integer division.
 		float numWork = bundlesToDL.Count;

@@ -117,6 +117,7 @@ public class BundleLoader : MonoBehaviour {
 		else
 		{
 			Debug.Log("Failed to load Bundle ~> " + selectedBundleName + ". Check bundle for correct name reference...");
+			loadedAssetBundle.Unload(false);
 			return false;
 		}
 		

@@ -519,6 +519,7 @@ public class BundleManager : MonoBehaviour {
 		UnityEngine.Object mainAssetObj = bundleRequest.asset;
 		if (mainAssetObj == null) {
 			Debug.LogErrorFormat("Main asset is null");
+			bundle.Unload(false);
 			if (onError != null) {
 				onError();
 			}

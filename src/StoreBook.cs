@@ -9,6 +9,7 @@ public class StoreBook : StoreItem
 {
     [SerializeField] Image cover;
     ColorBookDefinition book;
+    System.Action onInitializeSuccess;
 
     public ColorBookDefinition BookDefinition
     {
@@ -25,17 +26,24 @@ public class StoreBook : StoreItem
         Director.IAPController.OnPurchaseSuccess += AutoRestorePurchase;
 
         // The locked or unlocked state is decided here in Init, from the unlocked list at that
-        // moment.
+        // moment. A book destroyed before the store answers may never have woken, so it gets no
+        // OnDisable or OnDestroy; its handler detaches itself instead.
         if (!Director.UserSettingsManager.UnlockedBooks.Contains(book.BookId))
-            Director.IAPController.OnInitializeSuccess += () =>
+            Director.IAPController.OnInitializeSuccess += onInitializeSuccess = () =>
             {
-                SetState(StoreScreen.ItemState.locked);
+                if (this == null)
+                    Director.IAPController.OnInitializeSuccess -= onInitializeSuccess;
+                else
+                    SetState(StoreScreen.ItemState.locked);
             };
 
         else
-            Director.IAPController.OnInitializeSuccess += () =>
+            Director.IAPController.OnInitializeSuccess += onInitializeSuccess = () =>
             {
-                SetState(StoreScreen.ItemState.unlocked);
+                if (this == null)
+                    Director.IAPController.OnInitializeSuccess -= onInitializeSuccess;
+                else
+                    SetState(StoreScreen.ItemState.unlocked);
             };
     }
 
@@ -44,7 +52,7 @@ public class StoreBook : StoreItem
         Director.IAPController.OnPurchaseSuccess -= AutoRestorePurchase;
 
         // These lambdas are new delegate instances, so removing them does not detach the handlers
-        // added in Init.
+        // added in Init; those stay while the book is disabled.
         if (!Director.UserSettingsManager.UnlockedBooks.Contains(book.BookId))
             Director.IAPController.OnInitializeSuccess -= () =>
             {

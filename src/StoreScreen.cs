@@ -44,6 +44,8 @@ public class StoreScreen : View
     private int currentShelfDisplayed = 0;
     private bool inTransition = false;
     private Tween activeTween;
+    private Action onInitializeSuccess;
+    private Action<InitializationFailureReason> onInitializeFail;
     //-----------------------------------------------
 
 
@@ -76,6 +78,11 @@ public class StoreScreen : View
     void OnDisable()
     {
         CanvasManager.OnViewChanged -= HandleOnViewChanged;
+    }
+    void OnDestroy()
+    {
+        Director.IAPController.OnInitializeSuccess -= onInitializeSuccess;
+        Director.IAPController.OnInitializeFail -= onInitializeFail;
     }
     void HandleOnViewChanged(View currentView)
     {
@@ -133,9 +140,11 @@ public class StoreScreen : View
                     // and a success or failure completes it early.
                     var barFill = DOTween.To(() => loadingPopup.LoadingProgressBar.FillBarProgress,
                                                       x => loadingPopup.LoadingProgressBar.FillBarProgress = x, 100, 2.8f);
-                    // A handler is added on every Show that reaches this branch and is never
-                    // removed, so later init results run the older handlers too.
-                    Director.IAPController.OnInitializeSuccess += () => {
+                    // The handlers of an earlier Show are replaced, so an init result runs only
+                    // this Show's pair.
+                    Director.IAPController.OnInitializeSuccess -= onInitializeSuccess;
+                    Director.IAPController.OnInitializeFail -= onInitializeFail;
+                    Director.IAPController.OnInitializeSuccess += onInitializeSuccess = () => {
                         if (barFill != null && barFill.IsPlaying())
                         {
                             barFill.Complete();
@@ -144,7 +153,7 @@ public class StoreScreen : View
                         bookShelves[currentShelfDisplayed].gameObject.SetActive(true);
                     };
 
-                    Director.IAPController.OnInitializeFail += (failureReason) => {
+                    Director.IAPController.OnInitializeFail += onInitializeFail = (failureReason) => {
                         if (barFill != null && barFill.IsPlaying())
                         {
                             barFill.Complete();

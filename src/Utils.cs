@@ -181,6 +181,7 @@ public static class Utils
 			yield return www;
 			if (!string.IsNullOrEmpty(www.error)) {
 				Debug.LogErrorFormat("Error downloading image {0}: {1}", www.error, url);
+				www.Dispose();
 				if (onDownloadFail != null) onDownloadFail();
 				yield break;
 			}

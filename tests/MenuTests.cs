@@ -244,9 +244,27 @@ public class MenuTests : Session
 		Use.Run("tap " + Bought + "scrollRect/buttonsHolder/Page(Clone)", "wait 2");
 		Assert.True(File.Exists(file));
 		Assert.Equal(Color.white, Use.Field<Image>(CanvasManager.PopupHolder.CurrentPopup, "boughtPageImage").color);
+		Assert.False(Use.Shown(Use.Popups + "BoughtPagePopup(Clone)/spinner"));
 		Assert.Contains("Android: print " + file, Use.Log(() => Use.Run("tap " + Use.Popups + "BoughtPagePopup(Clone)/printButton", "wait 1")));
 
 		Use.Run("tap " + Bought + "scrollRect/buttonsHolder/Page(Clone)", "wait 2", "tap " + Use.Popups + "BoughtPagePopup(Clone)/sendButton", "wait 1");
 		Assert.Contains("attachment=\"" + file + "\"", Use.Log(() => Assert.True(Age("35"))));
+	}
+
+	[Fact]
+	public void J12_TheStoreOpensOnceOnlineAfterAnOfflineVisitInTheMenuLeftForPlay()
+	{
+		Use.Returning();
+		Boot.Start();
+		Assert.True(Boot.Start(() => Application.internetReachability = NetworkReachability.NotReachable));
+		Use.Run("wait 1", "tap " + Use.Prompt() + "/buttonsHolder/Button1", "wait 1", "tap " + Main + "storeButton", "wait 2", "tap " + Use.Prompt() + "/buttonsHolder/Button1", "wait 2");
+		Use.Run("tap " + Main + "playButton", "wait 2", "tap Canvas/PageSelect/Content/scanNewPageButton");
+		Assert.True(Engine.RunUntil(() => CanvasManager.CurrentView is PlayScreen p && p.IsVisible, 30f));
+		Use.Run("tap Canvas/TopBarPanel/content/backButton");
+		Assert.True(Engine.RunUntil(() => CanvasManager.Instance != null && CanvasManager.CurrentView is PageSelectScreen p && p.IsVisible, 10f));
+		Use.Run("key Escape", "wait 2", "tap " + Use.Prompt() + "/buttonsHolder/Button1", "wait 1", "network wifi");
+		OpenStore();
+		Assert.True(Use.Shown(Shelf + "zombies/priceLabel"));
+		Assert.Null(CanvasManager.PopupHolder.CurrentPopup);
 	}
 }

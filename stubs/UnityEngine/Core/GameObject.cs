@@ -61,6 +61,10 @@ namespace UnityEngine
 
 		public void SetActive(bool value)
 		{
+			if (destroyed)
+			{
+				throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+			}
 			if (activeFlag == value)
 			{
 				return;

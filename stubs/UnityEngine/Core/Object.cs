@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Object (names, instance ids, "destroyed equals null", Destroy, Instantiate,
-// FindObjectOfType), ScriptableObject, TextAsset, UnityException, HideFlags, SendMessageOptions and the inspector attributes.
+// FindObjectOfType), ScriptableObject, TextAsset, UnityException, MissingReferenceException (which
+// SetActive throws on a destroyed GameObject), HideFlags, SendMessageOptions and the inspector attributes.
 using System;
 using System.Collections.Generic;
 using UnityEngine.StandIn;
@@ -168,6 +169,13 @@ namespace UnityEngine
 	public class UnityException : SystemException
 	{
 		public UnityException(string message) : base(message)
+		{
+		}
+	}
+
+	public class MissingReferenceException : SystemException
+	{
+		public MissingReferenceException(string message) : base(message)
 		{
 		}
 	}

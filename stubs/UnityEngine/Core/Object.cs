@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.Object (names, instance ids, "destroyed equals null", Destroy, Instantiate,
-// FindObjectOfType), ScriptableObject, TextAsset, UnityException, MissingReferenceException, HideFlags, SendMessageOptions and the inspector attributes.
+// FindObjectOfType), ScriptableObject, TextAsset, UnityException, MissingReferenceException (which a
+// destroyed GameObject's SetActive and a destroyed component's gameObject throw), HideFlags, SendMessageOptions
+// and the inspector attributes.
 using System;
 using System.Collections.Generic;
 using UnityEngine.StandIn;

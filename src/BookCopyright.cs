@@ -4,10 +4,8 @@ using UnityEngine.UI;
 public class BookCopyright : MonoBehaviour
 {
 
-    void Awake()
+    void OnEnable()
     {
-        // Subscribes in Awake but unsubscribes in OnDisable, so after re-enabling the label no
-        // longer updates.
         GameEventManager.OnGameEvent += HandleOnGameEvent;
     }
 

@@ -59,10 +59,10 @@ public class BookSelectionScroll : MonoBehaviour
         {
             FillScrollButtons();
 
-            // Needs at least one available book: BookButtons[0] throws on an empty list, and Find
-            // returns null if the stored name no longer matches a button.
+            // Needs at least one available book: BookButtons[0] throws on an empty list. A stored
+            // name that no longer matches a button falls back to the first one.
             lastBookSelected = Director.UserSettingsManager.LastBookSelected != null
-                ? BookButtons.Find(x => x.name == Director.UserSettingsManager.LastBookSelected)
+                ? BookButtons.Find(x => x.name == Director.UserSettingsManager.LastBookSelected) ?? BookButtons[0]
                 : BookButtons[0];
 
             SelectBook(lastBookSelected);
@@ -80,7 +80,7 @@ public class BookSelectionScroll : MonoBehaviour
             if (firstRun)
             {
                 lastBookSelected = Director.UserSettingsManager.LastBookSelected != null
-                ? BookButtons.Find(x => x.name == Director.UserSettingsManager.LastBookSelected)
+                ? BookButtons.Find(x => x.name == Director.UserSettingsManager.LastBookSelected) ?? BookButtons[0]
                 : BookButtons[0];
 
                 SelectBook(lastBookSelected);

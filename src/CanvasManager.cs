@@ -286,10 +286,11 @@ public class CanvasManager : MonoBehaviour
     public static View LoadView(View targetView, Action<View> onShown = null)
     {
         // Asking for the view already shown returns at once, with no hide, no show and no change
-        // event.
+        // event, and releases the click blocker that the by-id and by-type loads raised.
         if (targetView == CurrentView)
         {
             Debug.LogFormat("Already on view {0}", CurrentView.name);
+            DisableClickBlocker();
             return CurrentView;
         }
 
@@ -312,9 +313,8 @@ public class CanvasManager : MonoBehaviour
             SwitchView(targetView, onShown);
         }
 
-        // When a hide animation is pending, this still returns the old view, since CurrentView
-        // changes only in the callback.
-        return CurrentView;
+        // CurrentView changes only in the hide callback, so the target is returned.
+        return targetView;
     }
 
     /// <summary>

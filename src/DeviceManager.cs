@@ -7,11 +7,7 @@ public class DeviceManager : MonoBehaviour
     public static bool AllowOrientationChange;
     public static float CheckDelay = 0.25f; 
 
-    /// <summary>
-    /// This flag is static, so once any DeviceManager is destroyed, polling stops for every
-    /// instance, including later ones.
-    /// </summary>
-    static bool isAlive = true;
+    bool isAlive = true;
 
     private static event Action<DeviceOrientation> onDeviceOrientationChange;
     public static event Action<DeviceOrientation> OnDeviceOrientationChange

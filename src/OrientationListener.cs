@@ -16,7 +16,7 @@ public class OrientationListener : MonoBehaviour
         Portrait
     }
 
-    private void Start()
+    private void OnEnable()
     {
         DeviceManager.OnScreenOrientationChange += HandleScreenOrientationChange;
     }

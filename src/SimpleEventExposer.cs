@@ -1,10 +1,11 @@
 /*
  * Fires inspector-configured UnityEvents on the enable, awake, start, disable and destroy
  * callbacks, each optionally after a delay. Every callback goes through Invoke, which either
- * raises the event at once or hands it to a coroutine that waits first.
+ * raises the event at once or waits first (a coroutine, or a delayed call for disable and destroy).
  */
 using System.Collections;
 using System.Collections.Generic;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -58,13 +59,18 @@ public class SimpleEventExposer : MonoBehaviour
     /// <summary>
     /// A Delay of zero or less raises the event synchronously. A positive Delay defers it to a
     /// coroutine on this component, and that coroutine stops if the GameObject is deactivated or
-    /// destroyed before the wait ends.
+    /// destroyed before the wait ends. The disable and destroy hooks run as the object goes
+    /// inactive or away, when it can run no coroutine, so their wait runs on a delayed call.
     /// </summary>
     protected void Invoke(ExposedEvent e)
     {
         if (e.OnEvent == null) return;
         
-        if (e.Delay > 0)
+        if (e.Delay > 0 && (e == onDisable || e == onDestroy))
+        {
+            DOVirtual.DelayedCall(e.Delay, e.OnEvent.Invoke, false);
+        }
+        else if (e.Delay > 0)
         {
             StartCoroutine(InvokeAfterDelay(e, e.Delay));
         }

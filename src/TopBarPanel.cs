@@ -101,11 +101,13 @@ public class TopBarPanel : MonoBehaviour
     {
         Debug.Log(" ++++ Show top bar panel + is visible?" + isVisible);
         // The flag turns true only when the tween finishes, so calls made during the 0.5 second
-        // slide-in start the tween again.
-        if(isVisible)
+        // slide-in start the tween again. A hide still sliding out is stopped and the bar slides
+        // back in.
+        if(isVisible && !DOTween.IsTweening(content))
         {
             return;
         }
+        DOTween.Kill(content);
 
         if(content == null)
         {

@@ -57,6 +57,8 @@ public abstract class View : MonoBehaviour
                     continue;
                 }
                 child.SetParent(content.transform, true);
+                // The next child has moved into this index.
+                i--;
             }
         }
 

@@ -249,4 +249,14 @@ public class MenuTests : Session
 		Use.Run("tap " + Bought + "scrollRect/buttonsHolder/Page(Clone)", "wait 2", "tap " + Use.Popups + "BoughtPagePopup(Clone)/sendButton", "wait 1");
 		Assert.Contains("attachment=\"" + file + "\"", Use.Log(() => Assert.True(Age("35"))));
 	}
+
+	[Fact]
+	public void J8_TheChosenBooksCopyrightShowsAgainWhenTheMainViewComesBack()
+	{
+		Use.Menu();
+		Director.Instance.ColorBooksDatabase.GetColorBookById("avengers").BookCopyright = "Avengers copyright";
+		Use.Run("tap " + Main + "bScroll/scrollRect/contentScroll/avengers", "wait 2", "tap " + Main + "playButton", "wait 2", "key Escape", "wait 2");
+		Assert.Equal(Views.Main, CanvasManager.CurrentView.ViewId);
+		Assert.Equal("Avengers copyright", Use.Text(Main + "bScroll/copyright"));
+	}
 }

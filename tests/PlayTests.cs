@@ -223,4 +223,25 @@ public class PlayTests : Session
 		Assert.False(ModelsHolder.IsCharacterOnScreen("Zombies005"));
 		Assert.DoesNotContain("Zombies005", Director.UserSettingsManager.ScannedPages);
 	}
+
+	[Fact]
+	public void J19_TurningThePhoneInThePlaySceneLaysOutItsPanels()
+	{
+		EnterPlay();
+		try
+		{
+			Input.deviceOrientation = DeviceOrientation.LandscapeLeft;
+			Use.Run("wait 1");
+			Assert.False(Use.Shown("Canvas/Play/Content/main/topPanel"));
+			Input.deviceOrientation = DeviceOrientation.Portrait;
+			Use.Run("wait 1");
+			Assert.True(Use.Shown("Canvas/Play/Content/main/topPanel"));
+		}
+		finally
+		{
+			Input.deviceOrientation = DeviceOrientation.Portrait;
+			Screen.orientation = ScreenOrientation.Portrait;
+			Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+		}
+	}
 }

@@ -262,4 +262,13 @@ public class StartTests : Session
 		Assert.True(Use.Tap(Use.Prompt() + "/buttonsHolder/Button1"));
 		Assert.True(Application.quitRequested);
 	}
+
+	[Fact]
+	public void J7_GoingToTheViewAlreadyShownLeavesNoClickBlockerUp()
+	{
+		Use.Menu();
+		Use.Run("call NativePermissionChecker.GoToMainScreen", "wait 1");
+		Assert.Equal(Views.Main, CanvasManager.CurrentView.ViewId);
+		Assert.False(Use.Shown("Canvas/ClickBlocker"));
+	}
 }

@@ -62,7 +62,7 @@ public class TopBarPanel : MonoBehaviour
             RemoveNewAchievementNotification();
         }
     }
-    protected void Start()
+    protected void OnEnable()
     {
         CanvasManager.OnViewChanged += this.HandleOnViewChanged;
         GameEventManager.OnGameEvent += HandleOnGameEvent;

@@ -225,9 +225,12 @@ public class PlayTests : Session
 	}
 
 	[Fact]
-	public void J19_TurningThePhoneInThePlaySceneLaysOutItsPanels()
+	public void J19_TurningThePhoneInThePlaySceneLaysOutItsPanelsAndTheTopBarStillHearsAchievements()
 	{
 		EnterPlay();
+		Assert.True(Use.Tap("Canvas/TopBarPanel/content/achievementsButton"));
+		Use.Run("key Escape", "wait 1");
+		Assert.False(Use.Shown("Canvas/TopBarPanel/content/achievementsButton/newAchievementNotification"));
 		try
 		{
 			Input.deviceOrientation = DeviceOrientation.LandscapeLeft;
@@ -236,6 +239,8 @@ public class PlayTests : Session
 			Input.deviceOrientation = DeviceOrientation.Portrait;
 			Use.Run("wait 1");
 			Assert.True(Use.Shown("Canvas/Play/Content/main/topPanel"));
+			Scan(Page(DataDir), "Zombies001");
+			Assert.True(Use.Shown("Canvas/TopBarPanel/content/achievementsButton/newAchievementNotification"));
 		}
 		finally
 		{

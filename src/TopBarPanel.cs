@@ -107,12 +107,13 @@ public class TopBarPanel : MonoBehaviour
         {
             return;
         }
-        DOTween.Kill(content);
 
         if(content == null)
         {
             content = GameObject.FindGameObjectWithTag("TopBarPanelContent").GetComponent<RectTransform>();
         }
+
+        DOTween.Kill(content);
 
         content.gameObject.SetActive(true);
         // The bar is put at the hidden y first, so it always slides in from above.

@@ -62,7 +62,7 @@ public class TopBarPanel : MonoBehaviour
             RemoveNewAchievementNotification();
         }
     }
-    protected void Start()
+    protected void OnEnable()
     {
         CanvasManager.OnViewChanged += this.HandleOnViewChanged;
         GameEventManager.OnGameEvent += HandleOnGameEvent;
@@ -101,8 +101,9 @@ public class TopBarPanel : MonoBehaviour
     {
         Debug.Log(" ++++ Show top bar panel + is visible?" + isVisible);
         // The flag turns true only when the tween finishes, so calls made during the 0.5 second
-        // slide-in start the tween again.
-        if(isVisible)
+        // slide-in start the tween again. A hide still sliding out is stopped and the bar slides
+        // back in.
+        if(isVisible && !DOTween.IsTweening(content))
         {
             return;
         }
@@ -111,6 +112,8 @@ public class TopBarPanel : MonoBehaviour
         {
             content = GameObject.FindGameObjectWithTag("TopBarPanelContent").GetComponent<RectTransform>();
         }
+
+        DOTween.Kill(content);
 
         content.gameObject.SetActive(true);
         // The bar is put at the hidden y first, so it always slides in from above.

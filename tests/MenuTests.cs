@@ -267,4 +267,14 @@ public class MenuTests : Session
 		Assert.True(Use.Shown(Shelf + "zombies/priceLabel"));
 		Assert.Null(CanvasManager.PopupHolder.CurrentPopup);
 	}
+
+	[Fact]
+	public void J8_TheChosenBooksCopyrightShowsAgainWhenTheMainViewComesBack()
+	{
+		Use.Menu();
+		Director.Instance.ColorBooksDatabase.GetColorBookById("avengers").BookCopyright = "Avengers copyright";
+		Use.Run("tap " + Main + "bScroll/scrollRect/contentScroll/avengers", "wait 2", "tap " + Main + "playButton", "wait 2", "key Escape", "wait 2");
+		Assert.Equal(Views.Main, CanvasManager.CurrentView.ViewId);
+		Assert.Equal("Avengers copyright", Use.Text(Main + "bScroll/copyright"));
+	}
 }

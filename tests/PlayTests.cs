@@ -258,4 +258,30 @@ public class PlayTests : Session
 		Use.Run("call GyroscopeManager.PauseMonitor", "call GyroscopeManager.ResumeMonitor", "gyro 0 0 0", "wait 0.5");
 		Assert.Equal(60f, Quaternion.Angle(ahead, view.localRotation), 1);
 	}
+
+	[Fact]
+	public void J19_TurningThePhoneInThePlaySceneLaysOutItsPanelsAndTheTopBarStillHearsAchievements()
+	{
+		EnterPlay();
+		Assert.True(Use.Tap("Canvas/TopBarPanel/content/achievementsButton"));
+		Use.Run("key Escape", "wait 1");
+		Assert.False(Use.Shown("Canvas/TopBarPanel/content/achievementsButton/newAchievementNotification"));
+		try
+		{
+			Input.deviceOrientation = DeviceOrientation.LandscapeLeft;
+			Use.Run("wait 1");
+			Assert.False(Use.Shown("Canvas/Play/Content/main/topPanel"));
+			Input.deviceOrientation = DeviceOrientation.Portrait;
+			Use.Run("wait 1");
+			Assert.True(Use.Shown("Canvas/Play/Content/main/topPanel"));
+			Scan(Page(DataDir), "Zombies001");
+			Assert.True(Use.Shown("Canvas/TopBarPanel/content/achievementsButton/newAchievementNotification"));
+		}
+		finally
+		{
+			Input.deviceOrientation = DeviceOrientation.Portrait;
+			Screen.orientation = ScreenOrientation.Portrait;
+			Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+		}
+	}
 }

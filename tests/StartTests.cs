@@ -299,4 +299,13 @@ public class StartTests : Session
 		Assert.Null(CanvasManager.PopupHolder.CurrentPopup);
 		Assert.False(Use.Shown(Use.Popups + "HelpPopup(Clone)"));
 	}
+
+	[Fact]
+	public void J7_GoingToTheViewAlreadyShownLeavesNoClickBlockerUp()
+	{
+		Use.Menu();
+		Use.Run("call NativePermissionChecker.GoToMainScreen", "wait 1");
+		Assert.Equal(Views.Main, CanvasManager.CurrentView.ViewId);
+		Assert.False(Use.Shown("Canvas/ClickBlocker"));
+	}
 }

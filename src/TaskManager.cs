@@ -16,11 +16,11 @@ public class Process
 	public Action job;				//DoWork (in backgroundworker)
 	public Action onJobDone;	//RunWorkerCompleted (in background worker)
 
-	public Process(ProcessArea area, Action a, Action ojd)
+	public Process(ProcessArea area, Action job, Action onJobDone)
 	{
 		workArea = area;
-		job = a;
-		onJobDone = ojd;
+		this.job = job;
+		this.onJobDone = onJobDone;
 	}
 }
 
@@ -30,8 +30,8 @@ public class TaskManager : MonoBehaviour
 	private static TaskManager _instance = null;
 	public static TaskManager Instance { get{ return _instance; } }
 	
-	private List<Process> APs = new List<Process>();	// Work waitlist buffer
-	private Dictionary<ProcessArea, AWorkerS> eWorkers = new Dictionary<ProcessArea, AWorkerS>();	// Work dictionary					
+	private List<Process> waitingProcesses = new List<Process>();	// Work waitlist buffer
+	private Dictionary<ProcessArea, AWorkerS> workers = new Dictionary<ProcessArea, AWorkerS>();	// Work dictionary					
 	
 	void Awake()
 	{
@@ -46,17 +46,17 @@ public class TaskManager : MonoBehaviour
 	void Update()
 	{
 		// Iteration makes sure no one left behind...
-		for(int i = APs.Count - 1; i > -1; i--)
+		for(int i = waitingProcesses.Count - 1; i > -1; i--)
 		{
-			Process process = APs[i];
-			AWorkerS worker = eWorkers[process.workArea];
+			Process process = waitingProcesses[i];
+			AWorkerS worker = workers[process.workArea];
 			
 			if(!worker.IsWorking)
 			{
 				worker.OnJobDone = process.onJobDone;
 				worker.AddWork(process.job);
 				worker.StartWork();
-				APs.Remove(process);	
+				waitingProcesses.Remove(process);	
 			}
 		}
 
@@ -71,30 +71,30 @@ public class TaskManager : MonoBehaviour
 		{
 			worker.Init();	
 			// Two workers with the same area make Add throw.
-			eWorkers.Add (worker.Area, worker);
+			workers.Add (worker.Area, worker);
 		}
 	}
 
 	public void QueueWork(ProcessArea area, Action work, Action onWorkFinished)
 	{
-		APs.Add(new Process(area, work, onWorkFinished));
+		waitingProcesses.Add(new Process(area, work, onWorkFinished));
 	}
 	
 	public void EndTask(ProcessArea area)
 	{
-		eWorkers[area].CancelWork();
+		workers[area].CancelWork();
 	}
 
 	public void ResumeWork(ProcessArea area)
 	{
-		AWorkerS worker = eWorkers[area];
+		AWorkerS worker = workers[area];
 		if(!worker.IsWorking)
 			worker.StartWork();
 	}
 
 	public ProcessStatus CheckProcessStatus(ProcessArea area)
 	{
-		AWorkerS worker = eWorkers[area];
+		AWorkerS worker = workers[area];
 		
 		// JobDone needs both flags, because finished work keeps IsWorking true until Synchronize
 		// resets it.
@@ -115,7 +115,7 @@ public class TaskManager : MonoBehaviour
 	public void Sync(ProcessArea area)
 	{
 		if(CheckProcessStatus(area) == ProcessStatus.JobDone){
-			eWorkers[area].Synchronize();	
+			workers[area].Synchronize();	
 		}
 	}
 }

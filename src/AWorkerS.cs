@@ -28,7 +28,7 @@ public class AWorkerS : MonoBehaviour
 	protected ProcessArea _area;
 	[SerializeField]
 	protected int _threadID;
-    protected DoWorkEventHandler eHandler;
+    protected DoWorkEventHandler doWorkHandler;
 
 	private Action _onJobDone;
 	public bool continuous;
@@ -64,12 +64,12 @@ public class AWorkerS : MonoBehaviour
 
         // Detaching the previous handler leaves only the latest job attached, so one run never
         // executes two jobs.
-        if (eHandler != null)
+        if (doWorkHandler != null)
         {
-            _worker.DoWork -= eHandler;
+            _worker.DoWork -= doWorkHandler;
         }
 
-        eHandler = delegate (object x, DoWorkEventArgs e) {
+        doWorkHandler = delegate (object x, DoWorkEventArgs e) {
             BackgroundWorker bw = x as BackgroundWorker;
             // A cancel requested before the thread starts skips the job and reports the run as
             // cancelled.
@@ -84,7 +84,7 @@ public class AWorkerS : MonoBehaviour
             }
         };
 
-        _worker.DoWork += eHandler;
+        _worker.DoWork += doWorkHandler;
 
 		SetupEvents ();
 	}

@@ -34,7 +34,7 @@ public class PhotoResultsPopup : PopupView {
         
         closeButton.OnPointerClickAction = () => Close();
 
-        screenshotWithEffectInstance = Instantiate(screenshotWithEffectPrefab) as GameObject;
+        screenshotWithEffectInstance = Instantiate(screenshotWithEffectPrefab);
         screenshotWithEffectPreview = screenshotWithEffectInstance.GetComponentInChildren<Image>();
         screenshotWithEffectCamera = screenshotWithEffectInstance.GetComponentInChildren<Camera>();
 
@@ -121,8 +121,8 @@ public class PhotoResultsPopup : PopupView {
 
             // The no-filter entry is added first, so it takes the template button slot in the
             // scroll.
-            AddElementScroll.ButtonData gazingUp = new AddElementScroll.ButtonData(screenshotPreview.sprite, b => ApplyFilter(null), true, "noFilterButton");
-            addFilterScroll.AddButton(gazingUp);
+            AddElementScroll.ButtonData noFilterButton = new AddElementScroll.ButtonData(screenshotPreview.sprite, b => ApplyFilter(null), true, "noFilterButton");
+            addFilterScroll.AddButton(noFilterButton);
 
             List<PhotoFilterDefinition> photoFiltersList = Director.FiltersDatabase.PhotoFilters;
 

@@ -12,8 +12,8 @@ public class SelfieModeController : MonoBehaviour
     #region Webcam and rendering info
     WebCamTexture webcamTexture = null;
     WebCamDevice? frontCamera = null;
-    GameObject videoBackgroundTexture = null;
-    Renderer videoRender = null;
+    GameObject videoBackground = null;
+    Renderer videoRenderer = null;
     #endregion
 
     bool appPaused = false;
@@ -68,8 +68,8 @@ public class SelfieModeController : MonoBehaviour
     /// </summary>
     public void UpdateTexture()
     {
-        videoBackgroundTexture = ARController.Instance.VideoSource0;
-        if(videoBackgroundTexture == null)
+        videoBackground = ARController.Instance.VideoSource0;
+        if(videoBackground == null)
         {
             StopUpdateTexture();
             return;
@@ -92,8 +92,8 @@ public class SelfieModeController : MonoBehaviour
         // The material is only rebound on frames with a new webcam image.
         if (webcamTexture.isPlaying && webcamTexture.didUpdateThisFrame)
         {
-            videoRender = videoRender ?? videoBackgroundTexture.GetComponent<Renderer>();
-            videoRender.material.mainTexture = webcamTexture;
+            videoRenderer = videoRenderer ?? videoBackground.GetComponent<Renderer>();
+            videoRenderer.material.mainTexture = webcamTexture;
         }
     }
 
@@ -110,13 +110,13 @@ public class SelfieModeController : MonoBehaviour
         // renderer.
         ARController.Instance.UpdateCameraTexture = true;
         if(webcamTexture != null) webcamTexture.Stop(); 
-        if(videoRender != null) videoRender.material.mainTexture = ARController.Instance.VideoTexture0;
+        if(videoRenderer != null) videoRenderer.material.mainTexture = ARController.Instance.VideoTexture0;
 
         if(clean)
         {
             webcamTexture = null;
-            videoBackgroundTexture = null;
-            videoRender = null;
+            videoBackground = null;
+            videoRenderer = null;
         }
     }
 

@@ -44,9 +44,7 @@ public static class Utils
 	public static int GetEpochTime()
 	{
 		DateTime epochStart = new DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-		int currentEpochTime = (int)(DateTime.UtcNow - epochStart).TotalSeconds;
-
-		return currentEpochTime;
+		return (int)(DateTime.UtcNow - epochStart).TotalSeconds;
 	}
 
 	/// <summary>
@@ -209,7 +207,7 @@ public static class Utils
     /// ThreeByFour.
     /// </summary>
     public static DeviceAspectRatio GetDeviceAspectRatio () {
-        float aspectRatio = (float)Screen.width / (float)Screen.height;
+        float aspectRatio = (float)Screen.width / Screen.height;
         if (aspectRatio >= 3f / 4f) {
             return DeviceAspectRatio.ThreeByFour;
         } else if (aspectRatio >= 0.6f) {
@@ -226,8 +224,8 @@ public static class Utils
 	/// up to 0.1 apart.
 	/// </summary>
 	public static bool V3Equal(Vector3 a, Vector3 b, float limit) {
-		float areEqual = Vector3.SqrMagnitude(a - b);
-		return areEqual < limit;
+		float sqrDistance = Vector3.SqrMagnitude(a - b);
+		return sqrDistance < limit;
 	}
 
 	/// <summary>

@@ -34,7 +34,7 @@ public class AdjustCaptureAspectRatio : MonoBehaviour
             // For example, 1080x1920 gives 0.5625; a 4:3 image gives 1.333, so width controls
             // height and the image fits the screen width.
             tmpScreenAspectRatio = (float)Screen.width / Screen.height;
-            imageAspectRatio = (float)image.sprite.texture.width / (float)image.sprite.texture.height;
+            imageAspectRatio = (float)image.sprite.texture.width / image.sprite.texture.height;
             if (screenAspectRatio != tmpScreenAspectRatio)
             {
                 screenAspectRatio = tmpScreenAspectRatio;

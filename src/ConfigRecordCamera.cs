@@ -269,9 +269,7 @@ public class ConfigRecordCamera : MonoBehaviour
             }
             else if (Director.LastScreenOrientation == ScreenOrientation.LandscapeLeft || Director.LastScreenOrientation == ScreenOrientation.LandscapeRight)
             {
-                Vector3 lTransformPos = transform.localPosition;
-
-                zoomFactor = (lTransformPos.z * (videoTextureAspectRatio * 5)) * Mathf.Sign(transform.localPosition.z);
+                zoomFactor = (transform.localPosition.z * (videoTextureAspectRatio * 5)) * Mathf.Sign(transform.localPosition.z);
 
                 androidWatermark.transform.localPosition = videoSourceGO.transform.localPosition = new Vector3(0, 0, zoomFactor);
 

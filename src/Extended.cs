@@ -123,9 +123,7 @@ public static class Extended
     public static T RandomEnumValue<T>()
     {
         var v = Enum.GetValues(typeof(T));
-        T value = (T)v.GetValue(UnityEngine.Random.Range(0, v.Length));
-
-        return value;
+        return (T)v.GetValue(UnityEngine.Random.Range(0, v.Length));
     }
 
     public static IEnumerable<T> GetValues<T>()

@@ -136,10 +136,9 @@ public class RecordVideoButton : MonoBehaviour
 
 				TimeSpan t = TimeSpan.FromSeconds(seconds);        
 				// TimeSpan.Minutes wraps at 60, so 3600 seconds shows as 00:00.
-				string answer = string.Format("{0:D2}:{1:D2}", 
+				recordTime.text = string.Format("{0:D2}:{1:D2}", 
 					t.Minutes, 
 					t.Seconds);
-				recordTime.text = answer;
 			}
 			else
 			{
@@ -153,15 +152,13 @@ public class RecordVideoButton : MonoBehaviour
 	}
 
 	IEnumerator SaveVideoPreview(){
-		Sprite sp = null;
 		RecordCamera.grab = true;
 		// This waits until RecordCamera clears grab, checking every 0.05 s. If grab stays true,
 		// the preview is never set.
 		while (RecordCamera.grab){
 			yield return new WaitForSeconds(0.05f);
 		}
-		sp = Sprite.Create(RecordCamera.grabTexture, new Rect(0.0f, 0.0f, RecordCamera.grabTexture.width, RecordCamera.grabTexture.height), new Vector2(0.5f,0.5f));
-		VideoPreview.sprite = sp;
+		VideoPreview.sprite = Sprite.Create(RecordCamera.grabTexture, new Rect(0.0f, 0.0f, RecordCamera.grabTexture.width, RecordCamera.grabTexture.height), new Vector2(0.5f,0.5f));
 		ApplyEffect(VideoEffController.ActualEffect, true);
 		yield return null;
 	}

@@ -133,7 +133,7 @@ public class VideoRecordingPanel : MonoBehaviour
             // at "00:30", reads "00:29" after one second and "00:00" after thirty seconds. The
             // next tick stops recording and shows the results, so a run lasts about 31 seconds.
             float seconds = VideoRecorderController.MaxVideoLength;
-			recordTime.text = string.Format (string.Format("00:{0}", seconds));
+			recordTime.text = string.Format("00:{0}", seconds);
 
         while (true)
 		{
@@ -144,8 +144,7 @@ public class VideoRecordingPanel : MonoBehaviour
                     seconds--;
 				
 					TimeSpan time = TimeSpan.FromSeconds (seconds);
-					string timeString = string.Format ("{0:D2}:{1:D2}", time.Minutes, time.Seconds);
-					recordTime.text = timeString;
+					recordTime.text = string.Format ("{0:D2}:{1:D2}", time.Minutes, time.Seconds);
 			}
 			else
 			{

@@ -115,10 +115,9 @@ public class VideoResultsPopup : PopupView
             return;
         }
 
-		string finalPathWithExtension = null;
 		// For a VideoName of "VideoA" and a VideoExt of ".mp4", this gives persistentDataPath +
 		// "/Movies/VideoA.mp4", the same file the recorder deletes on save or discard.
-		finalPathWithExtension = string.Format("{0}/Movies/{1}{2}", Application.persistentDataPath, VideoRecorder.VideoRecorderController.VideoName, VideoRecorder.VideoRecorderController.VideoExt);
+		string finalPathWithExtension = string.Format("{0}/Movies/{1}{2}", Application.persistentDataPath, VideoRecorder.VideoRecorderController.VideoName, VideoRecorder.VideoRecorderController.VideoExt);
 
         StartCoroutine (PlayStreamingVideo (finalPathWithExtension));
     }

@@ -74,7 +74,7 @@ public class AchievementsDatabase : ScriptableObject
 	/// </summary>
 	public void Initialize()
 	{
-		Debug.Log((object)"_____AchievementDatabase initialize called____");
+		Debug.Log("_____AchievementDatabase initialize called____");
 		List<ColorBookDefinition> colorBooks = Director.Instance.ColorBooksDatabase.ColorBooks;
 		achievementList.Clear();
 		achievementList.AddRange(coreAchievements);
@@ -95,8 +95,7 @@ public class AchievementsDatabase : ScriptableObject
 			// Only the first achievement of each book gets BookName. A book with an empty
 			// BookAchievements list throws here.
 			achievementGroup.Achievements[0].BookName = colorBookDefinition.BookName;
-			AchievementGroup item = achievementGroup;
-			AchievementsGroups.Add(item);
+			AchievementsGroups.Add(achievementGroup);
 		}
 		for (int j = 0; j < achievementList.Count; j++)
 		{
@@ -176,7 +175,7 @@ public class AchievementsDatabase : ScriptableObject
 		});
 		// Page-count milestones, each producing an id such as "scan8Pages" and the text "Scanned 8
 		// Pages". A count of 1 uses the singular "Page".
-		int[] array = new int[5]
+		int[] pageCounts = new int[5]
 		{
 			1,
 			8,
@@ -184,15 +183,14 @@ public class AchievementsDatabase : ScriptableObject
 			48,
 			96
 		};
-		foreach (int num in array)
+		foreach (int pageCount in pageCounts)
 		{
 			AchievementDefinition achievementDefinition = new AchievementDefinition();
-			achievementDefinition.AchievementId = string.Format("scan{0}Pages", num);
+			achievementDefinition.AchievementId = string.Format("scan{0}Pages", pageCount);
 			achievementDefinition.GameEvent = GameEventType.PageScanned;
-			achievementDefinition.TargetValue = num;
-			achievementDefinition.Text = string.Format("Scanned {0} {1}", num, (num > 1) ? "Pages" : "Page");
-			AchievementDefinition achievementDefinition2 = achievementDefinition;
-			coreAchievements.Add(achievementDefinition2);
+			achievementDefinition.TargetValue = pageCount;
+			achievementDefinition.Text = string.Format("Scanned {0} {1}", pageCount, (pageCount > 1) ? "Pages" : "Page");
+			coreAchievements.Add(achievementDefinition);
 		}
 	}
 }

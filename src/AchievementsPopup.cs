@@ -39,7 +39,7 @@ public class AchievementsPopup : PopupView {
 
 	void Start() {
 		prevButton.onClick.AddListener (() => PreviousAchievementGroup ());
-		nextButton.onClick.AddListener (() => NextAchievmentGroup ());
+		nextButton.onClick.AddListener (() => NextAchievementGroup ());
 
 		// Throws if the database has no groups.
 		currentGroup = Director.AchievementsDatabase.AchievementsGroups [0];
@@ -101,7 +101,7 @@ public class AchievementsPopup : PopupView {
 		LoadAchievementGroup ();
 	}
 
-	void NextAchievmentGroup () {
+	void NextAchievementGroup () {
 		var i = Director.AchievementsDatabase.AchievementsGroups.IndexOf (currentGroup);
 
 		if (i + 1 > Director.AchievementsDatabase.AchievementsGroups.Count - 1) {
@@ -111,7 +111,7 @@ public class AchievementsPopup : PopupView {
 		}
 
 		if (currentGroup.Book != null && !Director.AppConfig.GetBookAvailability (currentGroup.Book.BookId))
-			NextAchievmentGroup ();
+			NextAchievementGroup ();
 
 		LoadAchievementGroup ();
 	}

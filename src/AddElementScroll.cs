@@ -71,7 +71,7 @@ public class AddElementScroll : MonoBehaviour {
             {
                 // Extra buttons are cloned from the first one, so the template's layout and
                 // references carry over.
-                btn = Instantiate(buttons[0]) as AddElementScrollButton;
+                btn = Instantiate(buttons[0]);
                 btn.transform.SetParent(content, false);
                 buttons.Add(btn);
             }
@@ -114,7 +114,7 @@ public class AddElementScroll : MonoBehaviour {
         }
         else
         {
-            btn = Instantiate(buttons[0]) as AddElementScrollButton;
+            btn = Instantiate(buttons[0]);
             btn.transform.SetParent(content, false);
             buttons.Add(btn);
         }

@@ -386,16 +386,16 @@ public class AddElementsMenu : MonoBehaviour
     private List<AddElementScroll.ButtonData> LoadSavedModelButtons(int buttonNumber)
     {
         List<AddElementScroll.ButtonData> result = new List<AddElementScroll.ButtonData>();
-        var colorBooks = Director.Instance.ColorBooksDatabase.CurrentColorBook.ColorPages;
+        var colorPages = Director.Instance.ColorBooksDatabase.CurrentColorBook.ColorPages;
         AddElementScroll.ButtonData tutorialButton = null;
         var savedModels = Director.SavedModelsManager.LoadCurrentBookSavedModels();
         ColorPageDefinition tutorialModel = buttonNumber == 1 ?
             Director.Instance.ColorBooksDatabase.CurrentColorBook.FirstModelForTutorial :
             Director.Instance.ColorBooksDatabase.CurrentColorBook.SecondModelForTutorial;
 
-        for (int i = 0; i < colorBooks.Count; i++)
+        for (int i = 0; i < colorPages.Count; i++)
         {
-            ColorPageDefinition definition = colorBooks[i];
+            ColorPageDefinition definition = colorPages[i];
             var savedModel = savedModels.Find(m => m.ColorModelId == definition.BundleFilename);
             bool showDefinitionTexture = false;
             if (savedModel == null
@@ -577,7 +577,7 @@ public class AddElementsMenu : MonoBehaviour
             BackgroundDefinition background = allBackgrounds[i];
             // Free backgrounds are always unlocked; premium ones need their id in
             // UnlockedBackgrounds.
-            bool status = !background.IsPremium || Director.UserSettingsManager.UnlockedBackgrounds.Contains(background.BackgroundId);
+            bool unlocked = !background.IsPremium || Director.UserSettingsManager.UnlockedBackgrounds.Contains(background.BackgroundId);
             AddElementScroll.ButtonData newButtonData = new AddElementScroll.ButtonData(
                 background.Image,
                 (b) => 
@@ -585,7 +585,7 @@ public class AddElementsMenu : MonoBehaviour
                     OnBackgroundButtonClick(background);
                     addElementMenu.HighlightButton(b);
                 },
-                status, background.BackgroundId);
+                unlocked, background.BackgroundId);
             newButtonData.Highlight = background == currentBackground;
             result.Add(newButtonData);
         }
@@ -719,7 +719,7 @@ public class AddElementsMenu : MonoBehaviour
         for (int i = 0; i < particleEffects.Count; i++)
         {
             ParticleEffectDefinition fx = particleEffects[i];
-            bool status = !fx.IsPremium || Director.UserSettingsManager.UnlockedParticles.Contains(fx.EffectParticleId);
+            bool unlocked = !fx.IsPremium || Director.UserSettingsManager.UnlockedParticles.Contains(fx.EffectParticleId);
             AddElementScroll.ButtonData newButtonData = new AddElementScroll.ButtonData(
                 fx.Preview,
                 (b) => 
@@ -727,7 +727,7 @@ public class AddElementsMenu : MonoBehaviour
                     OnEffectButtonClick(fx);
                     doubleAddElemenMenuSecondScroll.HighlightButton(b);
                 },
-                status, fx.EffectParticleId);
+                unlocked, fx.EffectParticleId);
             newButtonData.Highlight = currentFX == fx;
             result.Add(newButtonData);
         }
@@ -786,14 +786,13 @@ public class AddElementsMenu : MonoBehaviour
         /// </summary>
         public void Init(Action showMenu, Action removeAction)
         {
-            mainButton.OnPointerClickAction = new Action(
+            mainButton.OnPointerClickAction =
                 () => { 
                     showMenu();
-                });
+                };
             addFrame.SetActive(true);
-            removeButton.OnPointerClickAction = new Action(
-                () => { removeAction(); }
-                );
+            removeButton.OnPointerClickAction =
+                () => { removeAction(); };
             removeButton.gameObject.SetActive(false);
             removeFrame.SetActive(false);
             originalScale = gameObject.transform.localScale;

@@ -67,8 +67,8 @@ public class AddElementsTutorials : MonoBehaviour
     private MenuTutorial currentTutorial = null;
     private TutorialStep currentStep = null;
     private int stepIndex = 0;
-    private GraphicRaycaster firstChild = null;
-    private Canvas firstChildCanvas = null;
+    private GraphicRaycaster targetButtonRaycaster = null;
+    private Canvas targetButtonCanvas = null;
     private Tween nextButtonTween = null;
     private Tween targetButtonTween = null;
 
@@ -80,32 +80,32 @@ public class AddElementsTutorials : MonoBehaviour
     /// </summary>
     void Start()
     {
-        MenuTutorial tutorial1 = new MenuTutorial();
-        tutorial1.targetMenu = AddElementsMenu.AddMenu.FirstModel;
-        tutorial1.steps.Add(new TutorialStep(Localization.GetText("Add character 1 tutorial. Step 1.")));
+        MenuTutorial firstModelTutorial = new MenuTutorial();
+        firstModelTutorial.targetMenu = AddElementsMenu.AddMenu.FirstModel;
+        firstModelTutorial.steps.Add(new TutorialStep(Localization.GetText("Add character 1 tutorial. Step 1.")));
         // Only the buttons that exist under the scroll content when the step runs can be targeted;
         // index 0 is the first Button found in hierarchy order.
-        tutorial1.steps.Add(new TutorialStep(Localization.GetText("Add character tutorial step 2."), addElementScrollContent, 0));
-        menuTutorials.Add(tutorial1);
+        firstModelTutorial.steps.Add(new TutorialStep(Localization.GetText("Add character tutorial step 2."), addElementScrollContent, 0));
+        menuTutorials.Add(firstModelTutorial);
 
-        MenuTutorial tutorial2 = new MenuTutorial();
-        tutorial2.targetMenu = AddElementsMenu.AddMenu.SecondModel;
-        tutorial2.steps.Add(new TutorialStep(Localization.GetText("Add character 2 tutorial. Step 2.")));
-        tutorial2.steps.Add(new TutorialStep(Localization.GetText("Add character tutorial step 2."), addElementScrollContent, 0));
-        menuTutorials.Add(tutorial2);
+        MenuTutorial secondModelTutorial = new MenuTutorial();
+        secondModelTutorial.targetMenu = AddElementsMenu.AddMenu.SecondModel;
+        secondModelTutorial.steps.Add(new TutorialStep(Localization.GetText("Add character 2 tutorial. Step 2.")));
+        secondModelTutorial.steps.Add(new TutorialStep(Localization.GetText("Add character tutorial step 2."), addElementScrollContent, 0));
+        menuTutorials.Add(secondModelTutorial);
 
-        MenuTutorial tutorial3 = new MenuTutorial();
-        tutorial3.targetMenu = AddElementsMenu.AddMenu.Background;
-        tutorial3.steps.Add(new TutorialStep(Localization.GetText("Add Background tutorial step 1")));
-        tutorial3.steps.Add(new TutorialStep(Localization.GetText("Add Background tutorial step 2"), addElementScrollContent, 1));
-        menuTutorials.Add(tutorial3);
+        MenuTutorial backgroundTutorial = new MenuTutorial();
+        backgroundTutorial.targetMenu = AddElementsMenu.AddMenu.Background;
+        backgroundTutorial.steps.Add(new TutorialStep(Localization.GetText("Add Background tutorial step 1")));
+        backgroundTutorial.steps.Add(new TutorialStep(Localization.GetText("Add Background tutorial step 2"), addElementScrollContent, 1));
+        menuTutorials.Add(backgroundTutorial);
 
-        MenuTutorial tutorial4 = new MenuTutorial();
-        tutorial4.targetMenu = AddElementsMenu.AddMenu.EffectParticles;
-        tutorial4.steps.Add(new TutorialStep(Localization.GetText("Add effect tutorial step 1")));
-        tutorial4.steps.Add(new TutorialStep(Localization.GetText("Add effect tutorial step 2"), addElementDoubleScrollFirstContent, 2));
-        tutorial4.steps.Add(new TutorialStep(Localization.GetText("Add effect tutorial step 3"), addElementDoubleScrollSecondContent, 0));
-        menuTutorials.Add(tutorial4);
+        MenuTutorial effectTutorial = new MenuTutorial();
+        effectTutorial.targetMenu = AddElementsMenu.AddMenu.EffectParticles;
+        effectTutorial.steps.Add(new TutorialStep(Localization.GetText("Add effect tutorial step 1")));
+        effectTutorial.steps.Add(new TutorialStep(Localization.GetText("Add effect tutorial step 2"), addElementDoubleScrollFirstContent, 2));
+        effectTutorial.steps.Add(new TutorialStep(Localization.GetText("Add effect tutorial step 3"), addElementDoubleScrollSecondContent, 0));
+        menuTutorials.Add(effectTutorial);
 
         nextButton.OnPointerClickAction = () =>
         {
@@ -236,12 +236,12 @@ public class AddElementsTutorials : MonoBehaviour
 
         // Undo the previous step's highlight before setting up the new one, so only one button is
         // drawn above the overlay.
-        if (firstChildCanvas != null)
+        if (targetButtonCanvas != null)
         {
-            firstChildCanvas.GetComponent<Button>().onClick.RemoveListener(NextStep);
-            firstChildCanvas.overrideSorting = false;
-            firstChildCanvas.sortingOrder = 0;
-            firstChildCanvas = null;
+            targetButtonCanvas.GetComponent<Button>().onClick.RemoveListener(NextStep);
+            targetButtonCanvas.overrideSorting = false;
+            targetButtonCanvas.sortingOrder = 0;
+            targetButtonCanvas = null;
         }
         if (targetButtonTween != null)
         {
@@ -278,11 +278,11 @@ public class AddElementsTutorials : MonoBehaviour
 
             // A nested Canvas with overrideSorting draws the button above the overlay, and the
             // GraphicRaycaster lets it keep receiving clicks there.
-            firstChildCanvas = targetButton.GetOrAddComponent<Canvas>();
-            firstChild = targetButton.GetOrAddComponent<GraphicRaycaster>();
+            targetButtonCanvas = targetButton.GetOrAddComponent<Canvas>();
+            targetButtonRaycaster = targetButton.GetOrAddComponent<GraphicRaycaster>();
 
-            firstChildCanvas.overrideSorting = true;
-            firstChildCanvas.sortingOrder = 3;
+            targetButtonCanvas.overrideSorting = true;
+            targetButtonCanvas.sortingOrder = 3;
 
             // While a target button is highlighted, only that button can advance the step.
             nextButton.gameObject.SetActive(false);
@@ -298,18 +298,18 @@ public class AddElementsTutorials : MonoBehaviour
     {
         bottomPanelExplanationFTUE.SetActive(false);
 
-        if (firstChildCanvas != null)
+        if (targetButtonCanvas != null)
         {
-            firstChildCanvas.GetComponent<Button>().onClick.RemoveListener(NextStep);
-            firstChildCanvas.overrideSorting = false;
+            targetButtonCanvas.GetComponent<Button>().onClick.RemoveListener(NextStep);
+            targetButtonCanvas.overrideSorting = false;
         }
-        if (firstChild != null)
+        if (targetButtonRaycaster != null)
         {
-            Destroy(firstChild.GetComponent<GraphicRaycaster>());
+            Destroy(targetButtonRaycaster.GetComponent<GraphicRaycaster>());
         }
-        if (firstChildCanvas != null)
+        if (targetButtonCanvas != null)
         {
-            Destroy(firstChildCanvas);
+            Destroy(targetButtonCanvas);
         }
         if (targetButtonTween != null)
         {

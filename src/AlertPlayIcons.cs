@@ -181,7 +181,7 @@ public class AlertPlayIcons : MonoBehaviour
                 yield break;
             }
 
-            firstChild.GetComponent<Button>().onClick.AddListener(() => onElementSelected());
+            firstChild.GetComponent<Button>().onClick.AddListener(() => OnElementSelected());
 
             firstChildCanvas = firstChild.GetOrAddComponent<Canvas>();
             firstChild.GetOrAddComponent<GraphicRaycaster>();
@@ -205,7 +205,7 @@ public class AlertPlayIcons : MonoBehaviour
         yield return null;
     }
 
-    private void onElementSelected()
+    private void OnElementSelected()
     {
         // Acts only once, so later clicks on the same element do nothing here.
         if (onFirstAlertSelected)

@@ -46,7 +46,7 @@ public class ElementPickerPopup : PopupView
             this.pages[i].transform.SetParent(null);
             Destroy(this.pages[i].gameObject);
         }
-        LayoutElement page = default(LayoutElement);
+        LayoutElement page = null;
         int count = 0;
         for (int i = 0; i < totalNeededPages; i++)
         {

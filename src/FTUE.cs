@@ -384,8 +384,8 @@ public class FTUE : View
             yield return null;
         }
 
-        trackedPage.transform.GetChild(0).GetComponent<Image>().enabled = (true);
-        ModelGestures.EnabledGestures = (true);
+        trackedPage.transform.GetChild(0).GetComponent<Image>().enabled = true;
+        ModelGestures.EnabledGestures = true;
         succeed.SetActive(false);
         Director.Instance.ColorBooksDatabase.SelectColorBook(ZombiesBookId);
         ARController.Instance.StartAR();
@@ -459,12 +459,12 @@ public class FTUE : View
 
 		    // Emits the scan and saves the page the same way the skip path does, so both routes
 		    // leave the page saved.
-		    ColorPageDefinition cPageDef = Director.Instance.ColorBooksDatabase.GetPageByName("Zombies005");
+		    ColorPageDefinition practicePage = Director.Instance.ColorBooksDatabase.GetPageByName("Zombies005");
 
 		    //emit page scanned event
-			GameEventManager.Emit(GameEventType.PageScanned, cPageDef);
+			GameEventManager.Emit(GameEventType.PageScanned, practicePage);
 		    //save model
-		    Director.SavedModelsManager.SaveColorModel(cPageDef.name, cPageDef.BundleFilename, cPageDef.ColoredPageSample);
+		    Director.SavedModelsManager.SaveColorModel(practicePage.name, practicePage.BundleFilename, practicePage.ColoredPageSample);
             //removing  [ Page pivot ]
             page.GetComponent<Image>().DOFade(0, effectTime);
 
@@ -560,8 +560,8 @@ public class FTUE : View
         // that the Unity null check is true again, so the next photo loads a new one.
         if (waterMark == null)
         {
-            var obj = Resources.Load<WaterMarker>("Prefabs/WaterMarkHolder");
-            waterMark = Instantiate<WaterMarker>(obj); 
+            var waterMarkPrefab = Resources.Load<WaterMarker>("Prefabs/WaterMarkHolder");
+            waterMark = Instantiate(waterMarkPrefab); 
             waterMark.transform.SetParent(content.transform);
         }
         else
@@ -614,10 +614,10 @@ public class FTUE : View
         takeSelfieBackground.SetActive(false);
         postSelfie.SetActive(true);
         Director.SoundManager.PlayVoiceOver("AWESOME");
-        var awseomePanel = postSelfie.transform.GetChild(0);
-        awseomePanel.DOPunchScale(postSelfie.transform.localScale * .2f, .5f);
+        var awesomePanel = postSelfie.transform.GetChild(0);
+        awesomePanel.DOPunchScale(postSelfie.transform.localScale * .2f, .5f);
         // The "awesome" text fades over 3.5 s. The tutorial ends only when the fade completes.
-        awseomePanel.GetComponent<Text>().DOFade(0, 3.5f).SetEase(Ease.InQuint).OnComplete(() =>
+        awesomePanel.GetComponent<Text>().DOFade(0, 3.5f).SetEase(Ease.InQuint).OnComplete(() =>
         {
             takeSelfie.SetActive(false);
             EndTutorial();
@@ -840,8 +840,8 @@ public class FTUE : View
         GameEventManager.Emit(GameEventType.TutorialSkipped, "FTUE");
 
         // The practice page is saved even when skipping, matching the scan path.
-        var page = Director.Instance.ColorBooksDatabase.GetPageByName("Zombies005");
-        Director.SavedModelsManager.SaveColorModel(page.name, page.BundleFilename, page.ColoredPageSample);
+        var practicePage = Director.Instance.ColorBooksDatabase.GetPageByName("Zombies005");
+        Director.SavedModelsManager.SaveColorModel(practicePage.name, practicePage.BundleFilename, practicePage.ColoredPageSample);
 
         ARController.Instance.StopTrackingMarkers();
         ARController.Instance.StopTracking();
@@ -908,7 +908,7 @@ public class FTUE : View
     /// <summary>
     /// Sets screenshotPrepared after a 0.25 s delay.
     /// </summary>
-    IEnumerator toogleScreenshotPrepared(bool value)
+    IEnumerator ToggleScreenshotPrepared(bool value)
     {
         yield return new WaitForSeconds(.25f);
         screenshotPrepared = value;

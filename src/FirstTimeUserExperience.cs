@@ -27,9 +27,9 @@ public class FirstTimeUserExperience : MonoBehaviour
 		GameEventManager.OnGameEvent += HandleOnGameEvent;
 		CanvasManager.OnViewChanged += HandleOnViewChange; 
 
-		foreach (GameObject obj in elements)
+		foreach (GameObject element in elements)
 		{
-			Button btn = obj.GetComponent<Button>();
+			Button btn = element.GetComponent<Button>();
 
 			if (btn != null)
 			{
@@ -82,10 +82,10 @@ public class FirstTimeUserExperience : MonoBehaviour
 				yield return new WaitForSeconds(0.25f);
 			}
 
-			Canvas c = elements[currentElementShown].AddComponent<Canvas>();
+			Canvas elementCanvas = elements[currentElementShown].AddComponent<Canvas>();
 
-			c.overrideSorting = true;
-			c.sortingOrder = 3;
+			elementCanvas.overrideSorting = true;
+			elementCanvas.sortingOrder = 3;
 			elements[currentElementShown].AddComponent<GraphicRaycaster>();
 
 			mainScrollInit = true;
@@ -114,10 +114,10 @@ public class FirstTimeUserExperience : MonoBehaviour
 				yield return new WaitForSeconds(0.25f);
 			}
 
-			Canvas c = elements[currentElementShown].AddComponent<Canvas>();
+			Canvas elementCanvas = elements[currentElementShown].AddComponent<Canvas>();
 
-			c.overrideSorting = true;
-			c.sortingOrder = 3;
+			elementCanvas.overrideSorting = true;
+			elementCanvas.sortingOrder = 3;
 
 			elements[currentElementShown].AddComponent<GraphicRaycaster>();
 

@@ -24,7 +24,7 @@ public class NativePermissionChecker : MonoBehaviour
     /// </summary>
     private static bool requestingPermission;
 
-    private Transform nxtBttnTransform;
+    private Transform nextButtonTransform;
     private Tween activeTween;
 
     /// <summary>
@@ -104,22 +104,22 @@ public class NativePermissionChecker : MonoBehaviour
         activeMsg.SetActive(true);
         msgToClose = activeMsg;
 		if (activeTween != null) activeTween.Kill();
-		nxtBttnTransform = null;
-		nxtBttnTransform = activeMsg.transform.Find("NextButton");
+		nextButtonTransform = null;
+		nextButtonTransform = activeMsg.transform.Find("NextButton");
         if(onCheckContinued != null)
         {
-			var vuetton = nxtBttnTransform.GetComponent<Vuetton>();
+			var vuetton = nextButtonTransform.GetComponent<Vuetton>();
 			if (vuetton != null)
 			{
 				vuetton.OnPointerClickAction = null;
 				vuetton.OnPointerClickAction = onCheckContinued;
 			}
 		}
-		if (nxtBttnTransform != null)
+		if (nextButtonTransform != null)
 		{
 			DOTween.Init();
-			nxtBttnTransform.localScale = Vector3.one;
-			activeTween = nxtBttnTransform.DOScale(nxtBttnTransform.localScale * 1.2f, 0.4f)
+			nextButtonTransform.localScale = Vector3.one;
+			activeTween = nextButtonTransform.DOScale(nextButtonTransform.localScale * 1.2f, 0.4f)
 				.SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
 		}
 	}

@@ -20,11 +20,11 @@ public class PrintPageFTUE : MonoBehaviour {
     private string minimapPagesDir;
     private string highQualityPagesDir;
 
-    private string bookid; 
+    private string bookId; 
 
     private void Start()
     {
-        bookid = "zombies";
+        bookId = "zombies";
         minimapsDownloaded = new bool[images.Count];
 
         // printButtons must have at least as many entries as images, since both lists are indexed
@@ -92,8 +92,8 @@ public class PrintPageFTUE : MonoBehaviour {
         if (!File.Exists(fullPathToFile)) {
             // The URL folder is picked by whether the local directory path contains "HQ".
             var url = directory.Contains("HQ") ? 
-                $"{Director.BookImagesURL}/HQ/{bookid}/{filename}" :
-                $"{Director.BookImagesURL}/Minimaps/{bookid}/{filename}";
+                $"{Director.BookImagesURL}/HQ/{bookId}/{filename}" :
+                $"{Director.BookImagesURL}/Minimaps/{bookId}/{filename}";
             WWW www = new WWW(url);
             yield return www;
 

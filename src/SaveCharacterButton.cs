@@ -21,12 +21,12 @@ public class SaveCharacterButton : MonoBehaviour
         cameraThumb.clearFlags = CameraClearFlags.Skybox;
         cameraThumb.backgroundColor = Color.gray;
 
-        RenderTexture rt = new RenderTexture(265, 265, 24);
-        cameraThumb.targetTexture = rt;
+        RenderTexture renderTexture = new RenderTexture(265, 265, 24);
+        cameraThumb.targetTexture = renderTexture;
         cameraThumb.Render();
-        // ReadPixels copies from whichever RenderTexture is active, so rt must be made active
-        // after rendering and before the read.
-        RenderTexture.active = rt;
+        // ReadPixels copies from whichever RenderTexture is active, so renderTexture must be made
+        // active after rendering and before the read.
+        RenderTexture.active = renderTexture;
         Texture2D screenShot = new Texture2D(256, 256, TextureFormat.RGB24, false);
         screenShot.ReadPixels(new Rect(0, 0, 256, 256), 0, 0);
 
@@ -40,7 +40,7 @@ public class SaveCharacterButton : MonoBehaviour
         cameraThumb.targetTexture = null;
         screenShot.Apply();
         Destroy(cameraThumb.gameObject);
-        Destroy(rt);
+        Destroy(renderTexture);
         Destroy(screenShot);
     }
 }

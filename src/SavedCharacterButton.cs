@@ -45,7 +45,7 @@ public class SavedCharacterButton : MonoBehaviour {
         if (modelData == null) {
             return;
         }
-        PlayScreen playS = CanvasManager.LoadView(Views.Play, null) as PlayScreen;
-        playS.LoadSavedModel(modelData);
+        PlayScreen playScreen = CanvasManager.LoadView(Views.Play, null) as PlayScreen;
+        playScreen.LoadSavedModel(modelData);
     }
 }

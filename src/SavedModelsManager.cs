@@ -247,18 +247,18 @@ public class SavedModelsManager {
         
         try
         {
-            string pathModel = Path.Combine(SavedModelsPath, data.FileName);
+            string modelPath = Path.Combine(SavedModelsPath, data.FileName);
 
-            if (!Directory.Exists(pathModel))
+            if (!Directory.Exists(modelPath))
             {
-                Directory.CreateDirectory(pathModel);
+                Directory.CreateDirectory(modelPath);
             }
 
             byte[] bytes = texture.EncodeToPNG();
-            File.WriteAllBytes(Path.Combine(pathModel, TEXTURE_FILENAME), bytes);
+            File.WriteAllBytes(Path.Combine(modelPath, TEXTURE_FILENAME), bytes);
 
             bytes = data.ThumbnailTexture.EncodeToPNG();
-            File.WriteAllBytes(Path.Combine(pathModel, THUMBNAIL_FILENAME), bytes);
+            File.WriteAllBytes(Path.Combine(modelPath, THUMBNAIL_FILENAME), bytes);
 
             // A new entry joins the manifest only after both PNGs are written. If writing throws,
             // the entry is left out and the manifest is not rewritten, although the returned data
@@ -299,14 +299,14 @@ public class SavedModelsManager {
 
         try
         {
-            string pathModel = Path.Combine(SavedModelsPath, localName);
-            if (!Directory.Exists(pathModel))
+            string modelPath = Path.Combine(SavedModelsPath, localName);
+            if (!Directory.Exists(modelPath))
             {
-                Debug.LogWarningFormat("Model to delete {0} does not exists.", pathModel);
+                Debug.LogWarningFormat("Model to delete {0} does not exists.", modelPath);
                 return;
             }
 
-            Directory.Delete(pathModel, true);
+            Directory.Delete(modelPath, true);
         }
         catch (Exception ex)
         {

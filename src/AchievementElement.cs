@@ -44,7 +44,7 @@ public class AchievementElement : MonoBehaviour
 		}
 
 		// The bonus icon is shown only when the achievement unlocks something.
-		bonus.gameObject.SetActive((achievement.Unlockables.Length > 0));
+		bonus.gameObject.SetActive(achievement.Unlockables.Length > 0);
         bonusDescription.gameObject.SetActive(false);
 		bonusDescription.text = string.Format(Localization.GetText("You have unlocked"), achievement.BonusDescription);
 		gameObject.name = achievement.AchievementId;

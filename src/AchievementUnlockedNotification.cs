@@ -69,7 +69,7 @@ public class AchievementUnlockedNotification : MonoBehaviour
 			var achievement = gameEvent.Context as AchievementDefinition;
 			// An achievement unlocked twice before it is shown is queued only once.
 			if (!achievementsQueue.Contains (achievement)) {
-				achievementsQueue.Add (gameEvent.Context as AchievementDefinition);
+				achievementsQueue.Add (achievement);
 			}
 		} else if (gameEvent.Type == GameEventType.AchievementConfirmed) {
 			if (panel != null)

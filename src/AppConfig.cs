@@ -99,19 +99,19 @@ public class AppConfig : ScriptableObject {
 	/// enumerating Keys would invalidate the enumerator.
 	/// </summary>
 	private void UpdateConfigurations(JsonData data) {
-		bool[] oldAvailabilities = new bool[bookAvailability.Count];
-		string[] availableBooks = new string[bookAvailability.Count];
+		bool[] newAvailabilities = new bool[bookAvailability.Count];
+		string[] bookIds = new string[bookAvailability.Count];
 		int i = 0;
 		foreach (string bookId in bookAvailability.Keys) {
-			availableBooks[i] = bookId;
+			bookIds[i] = bookId;
 			// Every known book ID must appear in the JSON, with 1 meaning available; a missing ID
 			// throws.
-			oldAvailabilities[i] = ((int)data["AppConfig"]["BookAvailability"][bookId] == 1);
+			newAvailabilities[i] = ((int)data["AppConfig"]["BookAvailability"][bookId] == 1);
 			i++;
 		}
 		
-		for (int j = 0; j < availableBooks.Length; j++) {
-			bookAvailability[availableBooks[j]] = oldAvailabilities[j];
+		for (int j = 0; j < bookIds.Length; j++) {
+			bookAvailability[bookIds[j]] = newAvailabilities[j];
 		}
 		
 		string newURL = (string)data["AppConfig"]["CDNServerURL"];

@@ -134,13 +134,13 @@ public class BookBundle : StoreItem
                 }
                 // Setting this only triggers a refresh, which now sees every book unlocked.
                 IsUnlocked = true;
-                var v = CanvasManager.PopupHolder.ShowPopup<UnlockBookPopup>();
-                v.Message.text = string.Format("Congratulations, you have unlocked the {0} Bundle", bundleName);
+                var successPopup = CanvasManager.PopupHolder.ShowPopup<UnlockBookPopup>();
+                successPopup.Message.text = string.Format("Congratulations, you have unlocked the {0} Bundle", bundleName);
 
                 break;
             case StoreScreen.EventCases.OnPurchaseFail:
-                var v2 = CanvasManager.PopupHolder.ShowPopup<UnlockBookPopup>();
-                v2.Message.text = string.Format("Error, you have not unlocked the {0} Bundle, please try again.", bundleName);
+                var failPopup = CanvasManager.PopupHolder.ShowPopup<UnlockBookPopup>();
+                failPopup.Message.text = string.Format("Error, you have not unlocked the {0} Bundle, please try again.", bundleName);
                 break;
             case StoreScreen.EventCases.OnRestorePurchasesSuccess:
                 break;

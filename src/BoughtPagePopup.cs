@@ -63,14 +63,12 @@ public class BoughtPagePopup : PopupView
 
     private void DownloadImage(Sprite failsafeImage)
     {
-        string performIfSuccessPath = string.Empty;
-
         spinner.gameObject.SetActive(true);
 
         // Without a book id, the id of BoughtBook.book is used, giving a folder path like
         // "/HQ/<id>/".
-        string bookId = "/HQ/" + (!String.IsNullOrEmpty(this.bookid) ? this.bookid : BoughtBook.book.BookId) + "/";
-        StartCoroutine(Utils.DownloadImage(bookId, this.filename, filepath =>
+        string folderPath = "/HQ/" + (!String.IsNullOrEmpty(this.bookid) ? this.bookid : BoughtBook.book.BookId) + "/";
+        StartCoroutine(Utils.DownloadImage(folderPath, this.filename, filepath =>
         {
             this.HQFilePath = filepath;
             sendButton.GetComponent<Button>().interactable = true;

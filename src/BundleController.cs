@@ -8,7 +8,7 @@ using UnityEngine.Networking;
 /// </summary>
 public class BundleController : MonoBehaviour
 {	
-	BundleDownloader BDL;
+	BundleDownloader bundleDownloader;
 	#region Bundle download
 	public delegate void OnBundleDownloaded(int totalToDownload, int downloaded);
 	#endregion 
@@ -29,7 +29,7 @@ public class BundleController : MonoBehaviour
 	#endregion
 	
 	private void Awake() {
-		BDL = gameObject.GetOrAddComponent<BundleDownloader>();
+		bundleDownloader = gameObject.GetOrAddComponent<BundleDownloader>();
 		
 		if (progressBar != null) progressBar.gameObject.SetActive(false);
 	}
@@ -66,7 +66,7 @@ public class BundleController : MonoBehaviour
 			Utils.internetConnection = true;
 			Debug.LogWarningFormat("Internet Connection established");
 
-			// Only waits for BDL.assetBundlesUpdated; no download is started here.
+			// Only waits for bundleDownloader.assetBundlesUpdated; no download is started here.
 			yield return StartCoroutine (DLCInitialization(string.Empty, onBundleDownloaded));
 		} 
 		else 
@@ -91,7 +91,7 @@ public class BundleController : MonoBehaviour
 	
 	{
 		Debug.Log("Downloading bundles.");
-		while (!BDL.assetBundlesUpdated)
+		while (!bundleDownloader.assetBundlesUpdated)
 		{
 			yield return null;
 		}

@@ -129,11 +129,11 @@ public class BundleDownloader : MonoBehaviour
 	/// </summary>
 	void GetData(JsonData bundleList, List<string> IDs) 
 	{
-		JsonData bundleID = bundleList[dataLookupKey];
+		JsonData bundleIDs = bundleList[dataLookupKey];
 
-		for (int i = 0; i < bundleID.Count; i++) {
-			string kvp = (string) bundleID[i];
-			IDs.Add(kvp);
+		for (int i = 0; i < bundleIDs.Count; i++) {
+			string bundleID = (string) bundleIDs[i];
+			IDs.Add(bundleID);
 		}
 	}
 	
@@ -187,12 +187,12 @@ public class BundleDownloader : MonoBehaviour
 			
 			Debug.Log("Remote Path = " + remoteBundlePath);
 
-			WWW copyPath = new WWW(remoteBundlePath);
-			yield return copyPath;
+			WWW bundleRequest = new WWW(remoteBundlePath);
+			yield return bundleRequest;
 			
-			if (!string.IsNullOrEmpty(copyPath.error)) 
+			if (!string.IsNullOrEmpty(bundleRequest.error)) 
 			{
-				Debug.LogErrorFormat("Error downloading {0} bundle: {1}", remoteBundlePath, copyPath.error);
+				Debug.LogErrorFormat("Error downloading {0} bundle: {1}", remoteBundlePath, bundleRequest.error);
 				// If it fails to download we add it to the fail list
 				failedBundleDLs.Add(currBundleID);
 				bundlesToDL.RemoveAt(0);
@@ -204,7 +204,7 @@ public class BundleDownloader : MonoBehaviour
 			localBundlePath = config.LocalBundlesDirectory + "/" + currBundleID + config.BundleFileExtension;
 			
 			// Overwrites any earlier copy of the same bundle.
-			File.WriteAllBytes(localBundlePath, copyPath.bytes);
+			File.WriteAllBytes(localBundlePath, bundleRequest.bytes);
 
 			//Bundle has been downloaded and replaced local data - add to successful list
 			successfulBundleDLs.Add(currBundleID);
@@ -269,9 +269,9 @@ public class BundleDownloader : MonoBehaviour
 	{
 		//We still use the persistent data directory even though we will only be using it for the Josn since it writes to localdata.
 		config = AssetBundlesConfig.Instance;
-		DirectoryInfo LocalBundlesDirectoryInfo = new DirectoryInfo(config.LocalBundlesDirectory);
+		DirectoryInfo localBundlesDirectoryInfo = new DirectoryInfo(config.LocalBundlesDirectory);
 		// Create builds any missing parent directories as well.
-		if (!LocalBundlesDirectoryInfo.Exists) LocalBundlesDirectoryInfo.Create();
+		if (!localBundlesDirectoryInfo.Exists) localBundlesDirectoryInfo.Create();
 			
 		Debug.Log("BundleDownloader Initialized.");
 

@@ -142,7 +142,7 @@ public class BundleManager : MonoBehaviour {
 	/// True only when the main list holds at least one entry. It reads Instance, so an instance
 	/// must have woken first.
 	/// </summary>
-	public static bool BundlesManifesExists {
+	public static bool BundlesManifestExists {
 		get { return Instance.bundlesManifest != null && Instance.bundlesManifest.AssetBundles != null && Instance.bundlesManifest.AssetBundles.Count > 0; }
 	}
 
@@ -279,14 +279,14 @@ public class BundleManager : MonoBehaviour {
 		for (int i = 0; i < Instance.bundlesManifest.AssetBundles.Count; i++) {
 			var assetBundle = Instance.bundlesManifest.AssetBundles[i];
 			
-			var asset = Instance.downloadedBundlesManifest.DownloadedBundles.Find(d => d.Name == assetBundle.Name);
-			if (asset == null) {
-				asset = new DownloadedAssetBundle() { Name = assetBundle.Name, Version = assetBundle.Version, Downloaded = false };
-				Instance.downloadedBundlesManifest.DownloadedBundles.Add(asset);
+			var downloadedBundle = Instance.downloadedBundlesManifest.DownloadedBundles.Find(d => d.Name == assetBundle.Name);
+			if (downloadedBundle == null) {
+				downloadedBundle = new DownloadedAssetBundle() { Name = assetBundle.Name, Version = assetBundle.Version, Downloaded = false };
+				Instance.downloadedBundlesManifest.DownloadedBundles.Add(downloadedBundle);
 				hasChanges = true;
-			} else if (asset.Version != assetBundle.Version) {
-				asset.Version = assetBundle.Version;
-				asset.Downloaded = false;
+			} else if (downloadedBundle.Version != assetBundle.Version) {
+				downloadedBundle.Version = assetBundle.Version;
+				downloadedBundle.Downloaded = false;
 				hasChanges = true;
 			}
 		}

@@ -491,7 +491,7 @@ public class Director : MonoBehaviour
 			Instance.bundles.Init();
 
 			// The first launch needs a connection to get the bundles manifest
-			if (!BundleManager.BundlesManifesExists) {
+			if (!BundleManager.BundlesManifestExists) {
 				// Repeats the prompt until a network is reachable; each dismissal waits 1 second
 				// before checking again.
 				while (Application.internetReachability == NetworkReachability.NotReachable) {

@@ -17,7 +17,7 @@ public class BundleTracker : MonoBehaviour {
 	}
 
 	private string
-	__manifestPath = string.Empty;
+	manifestPath = string.Empty;
 
 	[Serializable]
 	private class PersistentData {
@@ -32,7 +32,7 @@ public class BundleTracker : MonoBehaviour {
 	}
 
 	void Start () {
-		__manifestPath = Path.Combine(Application.streamingAssetsPath, "AssetBundles/LoadedBundles/Android");
+		manifestPath = Path.Combine(Application.streamingAssetsPath, "AssetBundles/LoadedBundles/Android");
 	}
 
 	/// <summary>
@@ -53,7 +53,7 @@ public class BundleTracker : MonoBehaviour {
 			}
 		}
 
-		var path = Path.Combine(__manifestPath, AssetBundlesConfig.Instance.ManifestFilename);
+		var path = Path.Combine(manifestPath, AssetBundlesConfig.Instance.ManifestFilename);
 		var content = JsonUtility.ToJson(persistentData, true);
 		File.WriteAllText(path, content);
 		Debug.Log(content);

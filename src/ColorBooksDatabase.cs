@@ -57,7 +57,7 @@ public class ColorBooksDatabase : ScriptableObject
 		}
 		catch (Exception ex)
 		{
-			Debug.LogError((object)ex.Message);
+			Debug.LogError(ex.Message);
 		}
 	}
 
@@ -69,7 +69,7 @@ public class ColorBooksDatabase : ScriptableObject
 	public void LoadBook(string bookID)
 	{
 		UnloadBook();
-		Debug.Log((object)("666 Book ID = " + bookID + " tempcurrentbook bookID =  " + currentColorBook));
+		Debug.Log("666 Book ID = " + bookID + " tempcurrentbook bookID =  " + currentColorBook);
 		if (bookID != null)
 		{
 			if (bookID == "avengers")
@@ -92,7 +92,7 @@ public class ColorBooksDatabase : ScriptableObject
 			{
 				books.Add(Resources.Load<ColorBookDefinition>("[ColorBooks]/Zombies/Zombies"));
 			}
-			currentColorBook = books.Find((ColorBookDefinition x) => x.BookId == bookID);
+			currentColorBook = books.Find(x => x.BookId == bookID);
 		}
 		else if (SceneController.Instance.SceneName == "PageSelect")
 		{
@@ -135,33 +135,30 @@ public class ColorBooksDatabase : ScriptableObject
 
 	public void UnloadBook()
 	{
-		for (int num = books.Count - 1; num > -1; num--)
+		for (int i = books.Count - 1; i > -1; i--)
 		{
 			// Releases each asset's memory. Any code still holding one of these references is left
 			// pointing at an unloaded asset.
-			Resources.UnloadAsset(books[num]);
-			books[num] = null;
+			Resources.UnloadAsset(books[i]);
+			books[i] = null;
 		}
 		books.Clear();
 	}
 
 	public ColorBookDefinition GetColorBookById(string bookId)
 	{
-		ColorBookDefinition colorBookDefinition = books.Find((ColorBookDefinition b) => b.BookId == bookId);
+		ColorBookDefinition colorBookDefinition = books.Find(b => b.BookId == bookId);
 		if (colorBookDefinition == null)
 		{
-			Debug.LogErrorFormat("The book {0} doesn't exists. Checkout this.", new object[1]
-			{
-				bookId
-			});
+			Debug.LogErrorFormat("The book {0} doesn't exists. Checkout this.", bookId);
 		}
 		return colorBookDefinition;
 	}
 
 	public List<ColorPageDefinition> GetBookPages(string bookId)
 	{
-		ColorBookDefinition colorBookDefinition = books.Find((ColorBookDefinition b) => b.BookId == bookId);
-		return (!(colorBookDefinition != null)) ? null : colorBookDefinition.ColorPages;
+		ColorBookDefinition colorBookDefinition = books.Find(b => b.BookId == bookId);
+		return (colorBookDefinition == null) ? null : colorBookDefinition.ColorPages;
 	}
 
 	public ColorPageDefinition GetPageByBundleFilename(string bundleFilename)
@@ -203,7 +200,7 @@ public class ColorBooksDatabase : ScriptableObject
 	public string GetBookNameById(string bookId)
 	{
 		ColorBookDefinition colorBookById = GetColorBookById(bookId);
-		return (!(colorBookById != null)) ? "Unkown" : colorBookById.BookName;
+		return (colorBookById == null) ? "Unkown" : colorBookById.BookName;
 	}
 
 	public ColorBookDefinition SelectColorBook(string bookId)

@@ -50,7 +50,7 @@ public class Director : MonoBehaviour
 	private UserSettingsManager userSettingsManager;
 	[SerializeField]
 	private SoundManager soundManager;
-	private ARManager ARmanager;
+	private ARManager arManager;
 	[SerializeField]
 	private IAPController iapController;
 
@@ -318,15 +318,14 @@ public class Director : MonoBehaviour
 		// Scale the drag threshold with the screen density
 		int dragFactor = 6;
 		int referenceDpi = 180;
-		int dragThreshold = 0;
 		// Integer maths: at 180 dpi the threshold is 6 pixels, at 480 dpi it is 6*480/180 = 16; a
 		// dpi of 0 gives a threshold of 0.
-		dragThreshold = dragFactor * (int)Screen.dpi / referenceDpi;
+		int dragThreshold = dragFactor * (int)Screen.dpi / referenceDpi;
 		if (es) {
 			es.pixelDragThreshold = dragThreshold;
 		}
 
-		ARmanager = ARManager.Instance;
+		arManager = ARManager.Instance;
 	}
 
 	private void OnEnable()
@@ -456,16 +455,16 @@ public class Director : MonoBehaviour
 			Debug.Log("Transfering book markers");
 			for (int i = 0; i < Instance.colorBooksDatabase.ColorBooks.Count; i++) {
 				ColorBookDefinition book = Instance.colorBooksDatabase.ColorBooks[i];
-				if (Instance.ARmanager == null) {
-					Instance.ARmanager = FindObjectOfType<ARManager>();
+				if (Instance.arManager == null) {
+					Instance.arManager = FindObjectOfType<ARManager>();
 				}
-				yield return Instance.StartCoroutine(Instance.ARmanager.TransferBookMarkers(book));
+				yield return Instance.StartCoroutine(Instance.arManager.TransferBookMarkers(book));
 			}
 		}
 
 		Instance.appconfig = Instance.appconfig ?? global::AppConfig.Instance;
 		// With no network, the config update is told not to fetch remotely.
-		Instance.appconfig.updateConfigFromRemote = !(Application.internetReachability == NetworkReachability.NotReachable);
+		Instance.appconfig.updateConfigFromRemote = Application.internetReachability != NetworkReachability.NotReachable;
 		yield return Instance.StartCoroutine(Instance.appconfig.UpdateConfig());
 
 		if (Instance.extractionParams == null) {
@@ -545,12 +544,12 @@ public class Director : MonoBehaviour
 					yield return new WaitForSeconds(2.5f);
 
 					if (downloadBundles) {
-						yield return Instance.StartCoroutine(Instance.bundles.DownloadBundleSet(toDownload, new BundleManager.OnBundleDownloaded((int totalToDownload, int downloaded) => {
+						yield return Instance.StartCoroutine(Instance.bundles.DownloadBundleSet(toDownload, (int totalToDownload, int downloaded) => {
 							// Maps download progress onto the bar range 20-100: 3 of 4 bundles is
 							// 75%, giving 20 + 0.8*75 = 80.
-							float percent = (float)downloaded / (float)totalToDownload * 100f;
+							float percent = (float)downloaded / totalToDownload * 100f;
 							loadingScreen.LoadingProgressBar.FillBarProgress = 20f + 0.8f * percent;
-						})));
+						}));
 
 						// Marked complete only after the download coroutine returns, and saved
 						// through the event bus.
@@ -665,9 +664,9 @@ public class Director : MonoBehaviour
 		}
 
 		Debug.Log("********* AR started");
-		Instance.ARmanager.BuildBookMarkers(Instance.ColorBooksDatabase.CurrentColorBook, false);
-		Instance.ARmanager.LoadMarkers(() => {
-			Instance.ARmanager.ToggleTracking(true);
+		Instance.arManager.BuildBookMarkers(Instance.ColorBooksDatabase.CurrentColorBook, false);
+		Instance.arManager.LoadMarkers(() => {
+			Instance.arManager.ToggleTracking(true);
 		});
 	}
 	#endregion AR and orientation

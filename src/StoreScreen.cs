@@ -217,13 +217,13 @@ public class StoreScreen : View
         if (bookCount > 3)
         {
 
-            var find = colorBookDefinitions.Find(x => x.BookId == "avengers");
-            if (find)
+            var avengersBook = colorBookDefinitions.Find(x => x.BookId == "avengers");
+            if (avengersBook)
             {
-                var six = colorBookDefinitions[2];
-                var others = colorBookDefinitions[3];
-                colorBookDefinitions[2] = others;
-                colorBookDefinitions[3] = six; 
+                var thirdBook = colorBookDefinitions[2];
+                var fourthBook = colorBookDefinitions[3];
+                colorBookDefinitions[2] = fourthBook;
+                colorBookDefinitions[3] = thirdBook; 
             }
            
         }
@@ -314,15 +314,15 @@ public class StoreScreen : View
             }
 
             //Shelf that's getting into the screen
-            Transform tnext = bookShelves[currentShelfDisplayed].transform;
+            Transform next = bookShelves[currentShelfDisplayed].transform;
             Vector3 nextLocalPosition = bookShelves[currentShelfDisplayed].gameObject.transform.localPosition;
 
             // The incoming shelf starts off-screen on the right, at the outgoing shelf's y and z,
             // and slides to x = -5.
-            tnext.localPosition = new Vector3(1000, previousLocalPosition.y, previousLocalPosition.z);
+            next.localPosition = new Vector3(1000, previousLocalPosition.y, previousLocalPosition.z);
 
-            tnext.gameObject.SetActive(true);
-            tnext.transform.DOLocalMoveX(-5, 0.5f, true).OnComplete(() => { inTransition = false; });
+            next.gameObject.SetActive(true);
+            next.transform.DOLocalMoveX(-5, 0.5f, true).OnComplete(() => { inTransition = false; });
 
         }
     }
@@ -351,14 +351,14 @@ public class StoreScreen : View
             }
 
             //Shelf that's getting into the screen
-            Transform tnext = bookShelves[currentShelfDisplayed].transform;
+            Transform next = bookShelves[currentShelfDisplayed].transform;
             Vector3 nextLocalPosition = bookShelves[currentShelfDisplayed].gameObject.transform.localPosition;
 
             // Mirrors GoToNextShelf: the incoming shelf enters from the left.
-            tnext.localPosition = new Vector3(-1000, previousLocalPosition.y, previousLocalPosition.z);
+            next.localPosition = new Vector3(-1000, previousLocalPosition.y, previousLocalPosition.z);
 
-            tnext.gameObject.SetActive(true);
-            tnext.transform.DOLocalMoveX(-5, 0.5f, true).OnComplete(() => { inTransition = false; });
+            next.gameObject.SetActive(true);
+            next.transform.DOLocalMoveX(-5, 0.5f, true).OnComplete(() => { inTransition = false; });
 
         }
     }

@@ -115,7 +115,7 @@ public class UserSettingsManager
     {
         if (gameEvent.Type == GameEventType.PageScanned)
         { 
-            HandleOnPageScaned(gameEvent.Context as ColorPageDefinition);
+            HandleOnPageScanned(gameEvent.Context as ColorPageDefinition);
         }
         else if (gameEvent.Type == GameEventType.CharacterInteraction)
         {
@@ -224,7 +224,7 @@ public class UserSettingsManager
     /// unlock and 5 waits. Re-testing achievements that are already unlocked on every scan costs
     /// nothing, because UnlockAchievement returns early for them.
     /// </summary>
-    void HandleOnPageScaned(ColorPageDefinition page)
+    void HandleOnPageScanned(ColorPageDefinition page)
     {
         if (CanvasManager.CurrentView.ViewId == Views.FTUE)
         {

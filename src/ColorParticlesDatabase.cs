@@ -86,20 +86,20 @@ public class ColorParticlesDatabase : ScriptableObject
 
 	public RecognizableColor GetRecognizableColor(Color32 color)
 	{
-		HSBColor hSBColor = HSBColor.FromColor(color);
-		float num = hSBColor.s * 100f;
-		float num2 = hSBColor.b * 100f;
+		HSBColor hsbColor = HSBColor.FromColor(color);
+		float saturation = hsbColor.s * 100f;
+		float brightness = hsbColor.b * 100f;
 		// Pixels that are dark (brightness below 15%) or greyish (saturation below 22%) count as
 		// black or white and match nothing. Otherwise the first range in list order that matches
 		// wins.
-		if (num2 < 15f || num < 22f)
+		if (brightness < 15f || saturation < 22f)
 		{
 			return null;
 		}
 		for (int i = 0; i < recognizableColors.Count; i++)
 		{
 			RecognizableColor recognizableColor = recognizableColors[i];
-			if (CheckIfColorIsInRange(hSBColor, recognizableColor))
+			if (CheckIfColorIsInRange(hsbColor, recognizableColor))
 			{
 				return recognizableColor;
 			}
@@ -109,27 +109,27 @@ public class ColorParticlesDatabase : ScriptableObject
 
 	public bool CheckIfColorIsInRange(HSBColor hsbColor, RecognizableColor colorRange)
 	{
-		float num = hsbColor.s * 100f;
-		float num2 = hsbColor.b * 100f;
-		float num3 = hsbColor.h * 360f;
-		float num4 = HSBColor.FromColor(colorRange.StartRangeColor).h * 360f;
-		float num5 = HSBColor.FromColor(colorRange.FinishRangeColor).h * 360f;
-		if (num > saturationMin && num2 > brightnessMin)
+		float saturation = hsbColor.s * 100f;
+		float brightness = hsbColor.b * 100f;
+		float hue = hsbColor.h * 360f;
+		float startHue = HSBColor.FromColor(colorRange.StartRangeColor).h * 360f;
+		float finishHue = HSBColor.FromColor(colorRange.FinishRangeColor).h * 360f;
+		if (saturation > saturationMin && brightness > brightnessMin)
 		{
 			// When the end hue is lower than the start hue, the range wraps past 0°. For example,
 			// a start of 340 and an end of 20 accepts 350 and 10.
-			if (num5 < num4)
+			if (finishHue < startHue)
 			{
-				if (num3 >= num4 && num3 < 360f)
+				if (hue >= startHue && hue < 360f)
 				{
 					return true;
 				}
-				if (num3 >= 0f && num3 <= num5)
+				if (hue >= 0f && hue <= finishHue)
 				{
 					return true;
 				}
 			}
-			else if (num3 >= num4 && num3 <= num5)
+			else if (hue >= startHue && hue <= finishHue)
 			{
 				return true;
 			}
@@ -139,19 +139,19 @@ public class ColorParticlesDatabase : ScriptableObject
 
 	public bool CompareColor(Color32 colorInTexture, Color32 colorToFind, bool skipBlackWhite = true)
 	{
-		float num = HSBColor.FromColor(colorInTexture).h * 360f;
-		float num2 = HSBColor.FromColor(colorInTexture).s * 100f;
-		float num3 = HSBColor.FromColor(colorInTexture).b * 100f;
-		if (skipBlackWhite && (num3 < 15f || num2 < 22f))
+		float hue = HSBColor.FromColor(colorInTexture).h * 360f;
+		float saturation = HSBColor.FromColor(colorInTexture).s * 100f;
+		float brightness = HSBColor.FromColor(colorInTexture).b * 100f;
+		if (skipBlackWhite && (brightness < 15f || saturation < 22f))
 		{
 			return false;
 		}
-		float num4 = HSBColor.FromColor(colorToFind).h * 360f;
+		float hueToFind = HSBColor.FromColor(colorToFind).h * 360f;
 		// The second test shifts both hues by 180°, so pairs near the 0/360 seam still match. For
 		// example, 355 and 5 become 175 and 185, a difference of 10.
-		if (Mathf.Abs(num - num4) < hueTolerance || Mathf.Abs(Mathf.Repeat(num + 180f, 360f) - Mathf.Repeat(num4 + 180f, 360f)) < hueTolerance)
+		if (Mathf.Abs(hue - hueToFind) < hueTolerance || Mathf.Abs(Mathf.Repeat(hue + 180f, 360f) - Mathf.Repeat(hueToFind + 180f, 360f)) < hueTolerance)
 		{
-			return num2 > saturationMin && num3 > brightnessMin;
+			return saturation > saturationMin && brightness > brightnessMin;
 		}
 		return false;
 	}

@@ -72,7 +72,7 @@ public class BookAndPagesPopup : PopupView
 
     private ARMarker currentTrackedMarker;
 
-    private PlayScreen pS;
+    private PlayScreen playScreen;
 
     /// <summary>
     /// Only written by GetTexture; capture goes through TargetExtractor instead.
@@ -90,7 +90,7 @@ public class BookAndPagesPopup : PopupView
             Localization.GetText("Line up your page to the picture and press Capture"),
         };
 
-        pS = (PlayScreen)CanvasManager.GetView(Views.Play);
+        playScreen = (PlayScreen)CanvasManager.GetView(Views.Play);
 
         // Subscribed here and removed in Close; if Close is skipped, the static ARMarker events
         // keep holding this popup.
@@ -374,10 +374,10 @@ public class BookAndPagesPopup : PopupView
                     
                     var textureRect = new Rect(0, 0, texture.width, texture.height);
                     // Pivot at the centre, 100 pixels per unit.
-                    Sprite Sprite = Sprite.Create(texture, textureRect, new Vector2(0.5f, 0.5f), 100.0f);
+                    Sprite sprite = Sprite.Create(texture, textureRect, new Vector2(0.5f, 0.5f), 100.0f);
 
                     imagePreview.gameObject.SetActive(true);
-                    imagePreview.sprite = Sprite;
+                    imagePreview.sprite = sprite;
                     texture = null;
                     spinner.gameObject.SetActive(false);
                 },
@@ -415,7 +415,7 @@ public class BookAndPagesPopup : PopupView
             else if (i >= buttons.Count)
             {
                 
-                newButton = (PreviewButton)Instantiate(buttons[0]);
+                newButton = Instantiate(buttons[0]);
                 newButton.transform.SetParent(previewGrid.transform, false);
                 buttons.Add(newButton);
             }
@@ -499,7 +499,7 @@ public class BookAndPagesPopup : PopupView
             else if (i >= buttons.Count)
             {
                 
-                newButton = (PreviewButton)Instantiate(buttons[0]);
+                newButton = Instantiate(buttons[0]);
                 newButton.transform.SetParent(previewGrid.transform, false);
                 buttons.Add(newButton);
             }
@@ -560,10 +560,10 @@ public class BookAndPagesPopup : PopupView
 
         // The page is looked up by NFTDataName, not the BundleFilename used for matching, so the
         // two names must refer to the same page.
-        ColorPageDefinition cp = (ColorPageDefinition)Director.Instance.ColorBooksDatabase.GetPageByName(currentTrackedMarker.NFTDataName);
+        ColorPageDefinition cp = Director.Instance.ColorBooksDatabase.GetPageByName(currentTrackedMarker.NFTDataName);
         if (cp != null)
         {
-            pS.LoadModel(cp.BundleFilename, tex);
+            playScreen.LoadModel(cp.BundleFilename, tex);
         }
         else
         {
@@ -587,9 +587,9 @@ public class BookAndPagesPopup : PopupView
 
     void ResetTrackingToNormal()
     {
-        pS.ToggleUI(true);
+        playScreen.ToggleUI(true);
         ARManager.Instance.SubscribeMarkersToARUpdate();
-        pS.ToggleMarkerTrackerUpdate(true);
+        playScreen.ToggleMarkerTrackerUpdate(true);
         ARManager.Instance.ToggleTracking(true);
         FindObjectOfType<FailsafeController>().WaitToShowFailsafe();
     }

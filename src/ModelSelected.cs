@@ -143,12 +143,11 @@ public class ModelSelected
 
     public override string ToString()
     {
-        string s = "Model: " + name +
+        return "Model: " + name +
             "\nDefaultPosition: " + defaultPosition +
         "\nDefaultRotation: " + defaultRotation +
         "\nDefaultScale: " + defaultScale +
         "\nUID: " + uid;
-        return s;
     }
 
     // add a new model(ModelSelected) to the list and avoid duplicates

@@ -56,9 +56,7 @@ public class ModelsHolder : MonoBehaviour
     /// <returns></returns>
     public static bool IsCharacterOnScreen()
     {
-        bool result = firstModel != null && secondModel != null;
-
-        return result;
+        return firstModel != null && secondModel != null;
     }
 
     public static bool IsCharacterOnScreen(string charName)
@@ -279,8 +277,8 @@ public class ModelsHolder : MonoBehaviour
             cameraPositionToSet = CameraPositionSingleModelSecondPivot;
         }
 
-        var camPos = Director.ARCamera.transform;
-        var lastCamPos = camPos.localPosition;
+        var cameraTransform = Director.ARCamera.transform;
+        var lastCamPos = cameraTransform.localPosition;
 
         Vector3 cameraTargetPosition = new Vector3(cameraPositionToSet.x, lastCamPos.y, cameraPositionToSet.z);
 
@@ -290,7 +288,7 @@ public class ModelsHolder : MonoBehaviour
             cameraTween.Kill();
         }
 
-        cameraTween = camPos.DOLocalMove(cameraTargetPosition, moveTime).SetDelay(0.5f);
+        cameraTween = cameraTransform.DOLocalMove(cameraTargetPosition, moveTime).SetDelay(0.5f);
     }
 
     /// <summary>

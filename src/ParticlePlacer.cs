@@ -20,7 +20,7 @@ public class ParticlePlacer : MonoBehaviour {
 		public Coroutine Coroutine;
 		public ColorModel ColorModel;
 		public ColorModelMeshRenderer ColorModelMesh;
-		public ParticlePlacer.ColorModelCheckCorotine.CheckMeshesStatus Status;
+		public CheckMeshesStatus Status;
 
 		public ColorModelCheckCorotine(ColorModel colorModel, ColorModelMeshRenderer colorModelMesh)
 		{
@@ -149,17 +149,17 @@ public class ParticlePlacer : MonoBehaviour {
 				// With no linked colour or effect the model is skipped, and existing particles are
 				// left where they are.
 				if (currentColorWithParticle == null || currentColorWithParticle.Color == null || currentColorWithParticle.Particle == null) continue;
-				List<MeshParticles> lc = colorModelMeshParticles[i].MeshParticles;
+				List<MeshParticles> modelMeshParticles = colorModelMeshParticles[i].MeshParticles;
 
 				List<MeshParticles.VertexParticle> selectableVertices = new List<MeshParticles.VertexParticle>();
 				List<MeshParticles.VertexParticle> foundVertices = new List<MeshParticles.VertexParticle>();
 
-				for (int j = 0; j < lc.Count; j++)
+				for (int j = 0; j < modelMeshParticles.Count; j++)
 				{
-					MeshParticles i_mp = lc[j];
-					for (int k = 0; k < i_mp.VerticesParticles.Count; k++)
+					MeshParticles meshParticles = modelMeshParticles[j];
+					for (int k = 0; k < meshParticles.VerticesParticles.Count; k++)
 					{
-						MeshParticles.VertexParticle v = i_mp.VerticesParticles[k];
+						MeshParticles.VertexParticle v = meshParticles.VerticesParticles[k];
 						// This vertex no longer matches the linked colour, so its effect goes back
 						// to the pool straight away.
 						if (v.Color != this.currentColorWithParticle.Color)
@@ -196,40 +196,40 @@ public class ParticlePlacer : MonoBehaviour {
 				for (int j = 0; j < neededParticles; ++j)
 				{
 					if (selectableVertices.Count == 0) break;
-					MeshParticles.VertexParticle sv = selectableVertices.Random();
-                    sv.ParticlesAtVertex = GetParticles(currentColorWithParticle.Particle.EffectParticleId);
-                    if (sv.ParticlesAtVertex != null)
+					MeshParticles.VertexParticle selectedVertex = selectableVertices.Random();
+                    selectedVertex.ParticlesAtVertex = GetParticles(currentColorWithParticle.Particle.EffectParticleId);
+                    if (selectedVertex.ParticlesAtVertex != null)
 					{
-						sv.ParticlesAtVertex.Play();
-						sv.ParticlesAtVertex.startColor = currentColorWithParticle.Color.MainColor;
-						foundVertices.Add(sv);
+						selectedVertex.ParticlesAtVertex.Play();
+						selectedVertex.ParticlesAtVertex.startColor = currentColorWithParticle.Color.MainColor;
+						foundVertices.Add(selectedVertex);
 					}
 					// Removed even when GetParticles returned null, so a vertex that failed is not
 					// picked again in this frame.
-					selectableVertices.Remove(sv);
+					selectableVertices.Remove(selectedVertex);
 				}
 
-				for (int j = 0; j < lc.Count; j++)
+				for (int j = 0; j < modelMeshParticles.Count; j++)
 				{
-					MeshParticles mp = lc[j];
+					MeshParticles mp = modelMeshParticles[j];
 					Mesh mesh = mp.ColorModelMesh.Mesh;
 					Renderer r = mp.ColorModelMesh.Renderer;
 					Vector3[] vertex = mesh.vertices;
 
 					for (int k = 0; k < mp.VerticesParticles.Count; k++)
 					{
-						MeshParticles.VertexParticle i_vp = mp.VerticesParticles[k];
-						if (i_vp.ParticlesAtVertex != null && i_vp.ParticlesAtVertex.IsAlive())
+						MeshParticles.VertexParticle vertexParticle = mp.VerticesParticles[k];
+						if (vertexParticle.ParticlesAtVertex != null && vertexParticle.ParticlesAtVertex.IsAlive())
 						{
-							Vector3 p = vertex[i_vp.VertexIndex];
+							Vector3 p = vertex[vertexParticle.VertexIndex];
 							// The mesh vertex is scaled by RelativeScale.x only, so this assumes a
 							// uniform scale. When the parent is inactive the effect is parked far
 							// off screen, at 1000,1000,1000, instead of being stopped.
 							Vector3 pos = mp.ColorModelMesh.Parent.gameObject.activeSelf ? r.transform.TransformPoint(p * mp.ColorModelMesh.RelativeScale.x) : new Vector3(1000, 1000, 1000);
-							i_vp.ParticlesAtVertex.gameObject.transform.position = pos;
+							vertexParticle.ParticlesAtVertex.gameObject.transform.position = pos;
 							// Copies the renderer's layer so the effect is drawn by the same
 							// camera culling mask as the model.
-							i_vp.ParticlesAtVertex.gameObject.layer = r.gameObject.layer;
+							vertexParticle.ParticlesAtVertex.gameObject.layer = r.gameObject.layer;
 						}
 					}
 				}
@@ -304,14 +304,14 @@ public class ParticlePlacer : MonoBehaviour {
 		}
 
 		// One record per model. Calling this again for the same model reuses the record.
-		ColorModelMeshParticles _cp = this.colorModelMeshParticles.Find(o => o.ColorModel == targetModel);
-		if (_cp == null)
+		ColorModelMeshParticles modelParticles = this.colorModelMeshParticles.Find(o => o.ColorModel == targetModel);
+		if (modelParticles == null)
 		{
-			_cp = new ColorModelMeshParticles()
+			modelParticles = new ColorModelMeshParticles()
 			{
 				ColorModel = targetModel
 			};
-			this.colorModelMeshParticles.Add(_cp);
+			this.colorModelMeshParticles.Add(modelParticles);
 		}
 
 		foreach (ColorModelMeshRenderer modelMesh in targetModel.ColorModelMeshes)
@@ -321,11 +321,11 @@ public class ParticlePlacer : MonoBehaviour {
 				Debug.LogWarningFormat("Model mesh {0} is checked or being checked", modelMesh.name);
 				continue;
 			}
-			MeshParticles meshParticle = _cp.MeshParticles.Find(o => o.ColorModelMesh == modelMesh);
+			MeshParticles meshParticle = modelParticles.MeshParticles.Find(o => o.ColorModelMesh == modelMesh);
 			if (meshParticle == null)
 			{
 				meshParticle = new MeshParticles(modelMesh);
-				_cp.MeshParticles.Add(meshParticle);
+				modelParticles.MeshParticles.Add(meshParticle);
 			}
 
 			ColorModelCheckCorotine coroutine = new ColorModelCheckCorotine(targetModel, modelMesh);

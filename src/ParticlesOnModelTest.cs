@@ -21,21 +21,21 @@ using UnityEngine;
     void Start() {
         // The database is initialized before its particle and colour lists are read.
         Director.ColorParticlesDatabase.Initialize();
-        foreach (var FX in Director.ColorParticlesDatabase.Particles)
+        foreach (var effect in Director.ColorParticlesDatabase.Particles)
         {
             Image d_FXImage = new GameObject().AddComponent<Image>();
-            d_FXImage.sprite = (FX as ParticleEffectDefinition).Preview;
+            d_FXImage.sprite = effect.Preview;
             Button fxButton = d_FXImage.gameObject.AddComponent<Button>();
-            fxButton.onClick.AddListener(() => { SelectEffect(FX); });
+            fxButton.onClick.AddListener(() => { SelectEffect(effect); });
             d_FXImage.transform.SetParent(FXScroll,false);
         }
-        foreach (var ColorRecognition in Director.ColorParticlesDatabase.RecognizableColors)
+        foreach (var recognizableColor in Director.ColorParticlesDatabase.RecognizableColors)
         {
             Image d_MatImage = new GameObject().AddComponent<Image>();
             Button d_matButton = d_MatImage.gameObject.AddComponent<Button>();
-            d_matButton.onClick.AddListener(() => { SelectColor(ColorRecognition); });
+            d_matButton.onClick.AddListener(() => { SelectColor(recognizableColor); });
             d_MatImage.transform.SetParent(ColorsFoundScroll,false);
-            d_MatImage.GetComponent<Image>().color = ColorRecognition.MainColor;
+            d_MatImage.GetComponent<Image>().color = recognizableColor.MainColor;
         }
         scanButton.onClick.AddListener(RecognizeMeshes);
     }

@@ -309,7 +309,7 @@ public class PlayScreen : View {
         // Resolution order: field, then own children including inactive ones, then anywhere in the
         // scene. A new GameObject is created as the last resort, so particlePlacer is never null
         // after this.
-        this.particlePlacer = this.particlePlacer ?? base.GetComponentInChildren<ParticlePlacer>(true) ?? FindObjectOfType<ParticlePlacer>() ?? new GameObject("ParticlePlacer").AddComponent<ParticlePlacer>();
+        this.particlePlacer = this.particlePlacer ?? GetComponentInChildren<ParticlePlacer>(true) ?? FindObjectOfType<ParticlePlacer>() ?? new GameObject("ParticlePlacer").AddComponent<ParticlePlacer>();
         this.particlePlacer.Init();
 
         if(ARController.Instance == null) {
@@ -334,12 +334,12 @@ public class PlayScreen : View {
 
     protected override IEnumerator ShowAnimation() {
         this.canvasGroup.alpha = 0;
-        yield return base.canvasGroup.DOFade(1, 0.3f).WaitForCompletion();
+        yield return this.canvasGroup.DOFade(1, 0.3f).WaitForCompletion();
         this.OnShowFinished();
     }
 
     protected override IEnumerator HideAnimation() {
-        yield return base.canvasGroup.DOFade(0, 0.3f).WaitForCompletion();
+        yield return this.canvasGroup.DOFade(0, 0.3f).WaitForCompletion();
         this.OnHideFinished();
     }
     
@@ -488,7 +488,7 @@ public class PlayScreen : View {
 
         // Created lazily by the start or progress callback, so fast loads from cache may never
         // show a popup.
-        var loadingPopup = (LoadingPopup)null;
+        LoadingPopup loadingPopup = null;
 
         Debug.LogError("Play screen Load model called.");
 

@@ -18,7 +18,7 @@ public class TestModel : MonoBehaviour {
 	IEnumerator TestModelLoop(){
 
 		while(true){
-			GameObject modelInstance = Instantiate(model) as GameObject;
+			GameObject modelInstance = Instantiate(model);
 
 			modelInstance.transform.localPosition = this.transform.localPosition;
 

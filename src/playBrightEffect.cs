@@ -8,6 +8,6 @@ public class playBrightEffect : MonoBehaviour
 
 	private void Start()
 	{
-		base.transform.DOLocalMove(new Vector3(100f, -200f, 0f), 5f).SetLoops(-1).SetEase<Tweener>(animationCurve);
+		transform.DOLocalMove(new Vector3(100f, -200f, 0f), 5f).SetLoops(-1).SetEase(animationCurve);
 	}
 }

@@ -22,7 +22,7 @@ public class EvmevanButton : Vuetton
 		// The built-in transition is turned off because the press feedback is the scale tween
 		// below.
 		button.transition = Selectable.Transition.None;
-		prevScale = base.transform.localScale;
+		prevScale = transform.localScale;
 	}
 
 	public override void OnPointerClick(PointerEventData pData)
@@ -39,7 +39,7 @@ public class EvmevanButton : Vuetton
 		// Shrinks to 95% and yoyos back over two 0.1 s loops. The button is non-interactable for
 		// that time, so repeated taps during the tween are ignored. The action runs when the tween
 		// starts, not when it ends.
-		base.gameObject.transform.DOScale(base.transform.localScale * 0.95f, 0.1f).SetLoops(2, LoopType.Yoyo).SetEase(Ease.Linear)
+		gameObject.transform.DOScale(transform.localScale * 0.95f, 0.1f).SetLoops(2, LoopType.Yoyo).SetEase(Ease.Linear)
 			.OnStart(delegate
 			{
 				button.interactable = false;
@@ -51,7 +51,7 @@ public class EvmevanButton : Vuetton
 			.OnComplete(delegate
 			{
 				// Restores the scale captured in Start rather than the scale at click time.
-				base.transform.localScale = prevScale;
+				transform.localScale = prevScale;
 				button.interactable = true;
 			});
 	}

@@ -5,14 +5,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Has no behaviour of its own; the constructor and Start are empty.
+/// Has no behaviour of its own; Start is empty.
 /// </summary>
 public class PumpingEffect : MonoBehaviour
 {
-    public PumpingEffect()
-    {
-    }
-
     private void Start()
     {
     }

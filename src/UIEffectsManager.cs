@@ -21,10 +21,10 @@ public class UIEffectsManager : MonoBehaviour {
                 this.transform.DOScale(0.9f, 0.5f).SetEase(curve).SetLoops(-1, LoopType.Yoyo);
                 break;
             case UIEffect.ComeInFromTop:
-                Vector3 finalTransform = this.transform.localPosition;
+                Vector3 finalPosition = this.transform.localPosition;
                 // Starts 500 below in local units and moves back to the original local position.
                 this.transform.localPosition -= new Vector3(0, 500, 0);
-                this.transform.DOLocalMove(finalTransform, 1.0f).SetEase(Ease.InOutExpo);
+                this.transform.DOLocalMove(finalPosition, 1.0f).SetEase(Ease.InOutExpo);
                 break;
         }
         

@@ -24,9 +24,9 @@ public class ButtonSound : MonoBehaviour
 
     public void RemoveScanHelper() {
         // Looks the helper up by its instantiated clone name; nothing happens when none exists.
-        var o = GameObject.Find("ScanHelper(Clone)");
+        var scanHelper = GameObject.Find("ScanHelper(Clone)");
 
-        if (o != null) { Destroy(o); }
+        if (scanHelper != null) { Destroy(scanHelper); }
 
     }
 }

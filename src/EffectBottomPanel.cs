@@ -23,10 +23,10 @@ public class EffectBottomPanel : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
 	{
-		StartCoroutine (AnimateTitle ());
+		StartCoroutine (AnimatePanel ());
 	}
 
-	IEnumerator AnimateTitle ()
+	IEnumerator AnimatePanel ()
 	{
 		yield return new WaitForSeconds(delayTime);
 		rectTransform.DOAnchorPos(startPosition, 1.2f).SetEase(Ease.OutQuart);

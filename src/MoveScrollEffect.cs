@@ -33,7 +33,7 @@ public class MoveScrollEffect : MonoBehaviour
 
         StopCoroutine("Counter");
 
-        DG.Tweening.DOTween.Kill("MainScrollMovement");
+        DOTween.Kill("MainScrollMovement");
         rt = GetComponent<RectTransform>();
         // A zero-duration tween resets the strip to x = 0 at once. The running scroll is killed
         // first so it cannot overwrite the reset.
@@ -79,7 +79,7 @@ public class MoveScrollEffect : MonoBehaviour
         if (gameEvent.Type == GameEventType.OnButtonPress && CanvasManager.CurrentView.ViewId == Views.Main)
         {
             StopCoroutine("MoveScroll");
-            DG.Tweening.DOTween.Kill("MainScrollMovement");
+            DOTween.Kill("MainScrollMovement");
             isMoving = false;
             StartCounter();
         }
@@ -88,7 +88,7 @@ public class MoveScrollEffect : MonoBehaviour
     public void StopMovingScroll()
     {
         StopCoroutine("MoveScroll");
-        DG.Tweening.DOTween.Kill("MainScrollMovement");
+        DOTween.Kill("MainScrollMovement");
         isMoving = false;
         StartCounter();
     }

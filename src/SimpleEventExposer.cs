@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// Basic calls to certatin events.
+/// Basic calls to certain events.
 /// </summary>
 public class SimpleEventExposer : MonoBehaviour
 {

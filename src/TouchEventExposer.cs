@@ -5,7 +5,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Basic calls to certatin events.
+/// Basic calls to certain events.
 /// </summary>
 [RequireComponent(typeof(Collider))]
 public class TouchEventExposer : SimpleEventExposer

@@ -11,7 +11,7 @@ public class HelpPopup : PopupView
     Vector2 v2_ScrollviewOffsetMin;
     Vector2 v2_ScrollviewOffsetMax;
 
-    private CanvasGroup[] instruccionPages;
+    private CanvasGroup[] instructionPages;
     private void Start()
     {
         closeButton.OnPointerClickAction = () =>
@@ -26,11 +26,11 @@ public class HelpPopup : PopupView
 
     void OnEnable()
     {
-        instruccionPages = instruccionPages ?? GetComponentsInChildren<CanvasGroup>();
-        foreach (CanvasGroup g in instruccionPages)
+        instructionPages = instructionPages ?? GetComponentsInChildren<CanvasGroup>();
+        foreach (CanvasGroup page in instructionPages)
         {
-            g.alpha = 0;
-            g.DOFade(1.0f, 1f);
+            page.alpha = 0;
+            page.DOFade(1.0f, 1f);
         }
         Debug.LogError("Size: " + Screen.width + "x" + Screen.height);
 

@@ -5,10 +5,10 @@ using UnityEngine;
 
 public class Scene2 : MonoBehaviour {
 
-	FadeSceneTransition fST;
+	FadeSceneTransition fadeTransition;
 	// Use this for initialization
 	void Start () {
-		fST = GameObject.FindGameObjectWithTag("SceneTransitionPanel").GetComponent<FadeSceneTransition>();	
-		fST.MoveToScene (null);
+		fadeTransition = GameObject.FindGameObjectWithTag("SceneTransitionPanel").GetComponent<FadeSceneTransition>();	
+		fadeTransition.MoveToScene (null);
 	}		
 }

@@ -15,7 +15,7 @@ public class SelectionBttn : MonoBehaviour {
 	lastSelectedBttn;
 
 	private BundleLoader
-	bL;
+	bundleLoader;
 
 	/// <summary>
 	/// Before applying the value, the last toggled button's flag and fill are flipped. For example,
@@ -39,7 +39,7 @@ public class SelectionBttn : MonoBehaviour {
 	}
 
 	void Start () {
-		bL = FindObjectOfType<BundleLoader> ();
+		bundleLoader = FindObjectOfType<BundleLoader> ();
 	}
 
 	public void Toggle() {

@@ -22,7 +22,7 @@ public class PageSelectScreen : View
     private List<SavedCharacterButton> savedCharsButtons = new List<SavedCharacterButton>();
     private ColorBookDefinition currentBook;
     private SavedCharacterButton targetSavedCharacter;
-    private PlayScreen pS;
+    private PlayScreen playScreen;
 
     Tween activeTween;
 
@@ -30,7 +30,7 @@ public class PageSelectScreen : View
     {
         base.Start();
 
-        pS = (PlayScreen)CanvasManager.GetView(Views.Play);
+        playScreen = (PlayScreen)CanvasManager.GetView(Views.Play);
 
         // Without camera permission the click only asks for it again, so the user has to click a
         // second time after granting it.
@@ -248,8 +248,8 @@ public class PageSelectScreen : View
     {
         // Finds the play view again when the reference taken in Start is null, for example after a
         // scene load.
-        pS = pS != null ? pS : CanvasManager.GetView(Views.Play) as PlayScreen;
-        pS.LoadSavedModel(targetSavedCharacter.ModelData);
+        playScreen = playScreen != null ? playScreen : CanvasManager.GetView(Views.Play) as PlayScreen;
+        playScreen.LoadSavedModel(targetSavedCharacter.ModelData);
         // Unsubscribes so the model loads once per AR start and not again on later ones.
         ARManager.OnARInitialized -= LoadModelOnPlayScreen;
     }

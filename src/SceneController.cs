@@ -8,7 +8,7 @@ public class SceneController : MonoBehaviour {
     /// A single instance survives scene loads, and any later copy destroys itself in Awake.
     /// </summary>
     public static SceneController Instance = null;
-    private PlayScreen pS;
+    private PlayScreen playScreen;
     public SavedColorModelData savedTarget;
     private string ColorModelID;
     public bool isGameStart = true; 
@@ -112,9 +112,9 @@ public class SceneController : MonoBehaviour {
 
     public void LoadModel() {
         Debug.Log("Loading Model");
-        pS = FindObjectOfType<PlayScreen>();
+        playScreen = FindObjectOfType<PlayScreen>();
         savedTarget = Director.SavedModelsManager.LoadSavedColorModelData(ColorModelID);
-        pS.LoadSavedModel(savedTarget);
+        playScreen.LoadSavedModel(savedTarget);
         // LoadModel unsubscribes itself, so each request loads the model only once.
         ARManager.OnARInitialized -= LoadModel;
     }

@@ -78,19 +78,19 @@ public class DeviceManager : MonoBehaviour
          if (AllowOrientationChange)
         {
            
-            DeviceOrientation dOrientation = Input.deviceOrientation;
-            ScreenOrientation sOrientation = Screen.orientation;
+            DeviceOrientation deviceOrientation = Input.deviceOrientation;
+            ScreenOrientation screenOrientation = Screen.orientation;
 
-            if (currentDeviceOrientation != dOrientation)
+            if (currentDeviceOrientation != deviceOrientation)
             {
-                currentDeviceOrientation = dOrientation;
+                currentDeviceOrientation = deviceOrientation;
                 if (onDeviceOrientationChange != null)
                     onDeviceOrientationChange(currentDeviceOrientation);
             }
 
-            if (currentScreenOrientation != sOrientation)
+            if (currentScreenOrientation != screenOrientation)
             {
-                currentScreenOrientation = sOrientation;
+                currentScreenOrientation = screenOrientation;
                 if (onScreenOrientationChange != null)
                     onScreenOrientationChange(currentScreenOrientation);
             }  

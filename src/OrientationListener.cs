@@ -26,13 +26,13 @@ public class OrientationListener : MonoBehaviour
         DeviceManager.OnScreenOrientationChange -= HandleScreenOrientationChange;
     }
 
-    private void HandleOnResolutionChange(Vector2 obj)
+    private void HandleOnResolutionChange(Vector2 resolution)
     {
-        if (obj.x > obj.y)
+        if (resolution.x > resolution.y)
         {
             InvokeEvent(Orientation.Landscape);
         }
-        else if (obj.x < obj.y)
+        else if (resolution.x < resolution.y)
         {
             InvokeEvent(Orientation.Portrait);
         }

@@ -22,7 +22,7 @@ public class BookSelectionScroll : MonoBehaviour
 
     private MainScreen mainScreen;
 
-    private bool tripleThreat;
+    private bool fewBooks;
     private bool firstRun = true;
 
     public List<Button> BookButtons { get; private set; }
@@ -39,7 +39,7 @@ public class BookSelectionScroll : MonoBehaviour
 
         mainScreen = CanvasManager.GetView(Views.Main) as MainScreen;
 
-        var available = 0;
+        var availableBooks = 0;
         for (int i = 0; i < colorBooks.Count; ++i)
         {
             ColorBookDefinition colorBook = colorBooks[i];
@@ -47,15 +47,15 @@ public class BookSelectionScroll : MonoBehaviour
 
             if (isAvailable)
             {
-                available++;
+                availableBooks++;
             }
         }
 
         // With three books or fewer the list is filled in OnEnable and torn down in OnDisable;
         // with more, it is built once here.
-        tripleThreat = available <= 3;
+        fewBooks = availableBooks <= 3;
 
-        if (!tripleThreat)
+        if (!fewBooks)
         {
             FillScrollButtons();
 
@@ -72,7 +72,7 @@ public class BookSelectionScroll : MonoBehaviour
     {
         GameEventManager.OnGameEvent += HandleOnEnterBookSelectionState;
 
-        if (tripleThreat)
+        if (fewBooks)
         {
             FillScrollButtons();
             // The saved book is restored only the first time; later enables rebuild the buttons
@@ -95,7 +95,7 @@ public class BookSelectionScroll : MonoBehaviour
     {
         GameEventManager.OnGameEvent -= HandleOnEnterBookSelectionState;
 
-        if (tripleThreat)
+        if (fewBooks)
         {
             // The infinite scroll is reset before its children are destroyed, so that it does not
             // keep destroyed buttons.
@@ -119,11 +119,11 @@ public class BookSelectionScroll : MonoBehaviour
 
         List<ColorBookDefinition> colorBooks = Director.Instance.ColorBooksDatabase.ColorBooks;
 
-        if (tripleThreat)
+        if (fewBooks)
         {
-            HorizontalLayoutGroup layoutElement = contentScroll.GetComponent<HorizontalLayoutGroup>();
-            layoutElement.enabled = true;
-            layoutElement.spacing = 100;
+            HorizontalLayoutGroup layoutGroup = contentScroll.GetComponent<HorizontalLayoutGroup>();
+            layoutGroup.enabled = true;
+            layoutGroup.spacing = 100;
             contentScroll.GetComponent<LayoutElement>().enabled = true;
             contentScroll.GetComponent<ContentSizeFitter>().enabled = true;
         }
@@ -139,14 +139,14 @@ public class BookSelectionScroll : MonoBehaviour
             }
 
             var buttonObj = Instantiate(Resources.Load("Prefabs/UI/ExampleButton")) as GameObject;
-            Button bttnComp = buttonObj.GetComponent<Button>();
+            Button button = buttonObj.GetComponent<Button>();
 
             // The button's name is the book id, which is how selections are matched and stored.
-            bttnComp.name = colorBooks[i].BookId;
-            bttnComp.GetComponent<Vuetton>().OnPointerDownAction = () =>
+            button.name = colorBooks[i].BookId;
+            button.GetComponent<Vuetton>().OnPointerDownAction = () =>
             {
-                SelectBook(bttnComp);
-                lastBookSelected = bttnComp;
+                SelectBook(button);
+                lastBookSelected = button;
 
                 copyright.text = string.Empty;
 
@@ -154,17 +154,17 @@ public class BookSelectionScroll : MonoBehaviour
 
             };
 
-            if (tripleThreat)
+            if (fewBooks)
             {
                 buttonObj.transform.GetChild(0).GetComponent<AspectRatioFitter>().aspectMode = AspectRatioFitter.AspectMode.EnvelopeParent;
             }
 
-            bttnComp.interactable = isAvailable;
-            bttnComp.image.sprite = colorBooks[i].Cover;
+            button.interactable = isAvailable;
+            button.image.sprite = colorBooks[i].Cover;
 
             buttonObj.transform.SetParent(contentScroll.transform, false);
 
-            BookButtons.Add(bttnComp);
+            BookButtons.Add(button);
         }
         float space = 10;
         float scale = 1.2f;
@@ -176,14 +176,13 @@ public class BookSelectionScroll : MonoBehaviour
 
     }
 
-    private void HandleOnEnterBookSelectionState(GameEvent gEvent)
+    private void HandleOnEnterBookSelectionState(GameEvent gameEvent)
     {
-        if (gEvent.Type == GameEventType.InitProgress)
+        if (gameEvent.Type == GameEventType.InitProgress)
         {
             // Resyncs the remembered button with the database's current book when progress is
             // initialised.
-            Button lastBook = BookButtons.Find(x => x.name == Director.Instance.ColorBooksDatabase.CurrentColorBook.BookId);
-            lastBookSelected = lastBook;
+            lastBookSelected = BookButtons.Find(x => x.name == Director.Instance.ColorBooksDatabase.CurrentColorBook.BookId);
         }
     }
 

@@ -41,17 +41,15 @@ public class TopBarPanel : MonoBehaviour
         // zero.
         hiddenPositionY = 200f;
 
-        List<Views> allowedViews = new List<Views>();
+        allowedViews = new List<Views>();
         allowedViews.Add(Views.PageSelect);
         allowedViews.Add(Views.Play);
         allowedViews.Add(Views.Store);
         allowedViews.Add(Views.BoughtBook);
-        this.allowedViews = allowedViews;
-        List<DeviceOrientation> allowedOrientations = new List<DeviceOrientation>();
+        allowedOrientations = new List<DeviceOrientation>();
 
         allowedOrientations.Add(DeviceOrientation.Portrait);            
         allowedOrientations.Add(DeviceOrientation.PortraitUpsideDown);
-        this.allowedOrientations = allowedOrientations;
     }
 
     protected void Awake()
@@ -86,7 +84,7 @@ public class TopBarPanel : MonoBehaviour
         }
     }
 
-    private void HandleOnOrientationChange(DeviceOrientation obj)
+    private void HandleOnOrientationChange(DeviceOrientation orientation)
     {
         CheckVisibility();
     }
@@ -97,7 +95,7 @@ public class TopBarPanel : MonoBehaviour
     }
 
     //Managing visibility of TopBarPanel
-    public void Show(bool inmediate = false)
+    public void Show(bool immediate = false)
     {
         Debug.Log(" ++++ Show top bar panel + is visible?" + isVisible);
         // The flag turns true only when the tween finishes, so calls made during the 0.5 second
@@ -119,7 +117,7 @@ public class TopBarPanel : MonoBehaviour
         // The bar is put at the hidden y first, so it always slides in from above.
         content.localPosition = new Vector3(0f,hiddenPositionY);
 
-        content.DOAnchorPosY(shownPositionY, inmediate ? 0f : 0.5f)
+        content.DOAnchorPosY(shownPositionY, immediate ? 0f : 0.5f)
             .SetEase(Ease.OutBack).OnComplete(() => {
                 isVisible = true;
             });
@@ -135,11 +133,11 @@ public class TopBarPanel : MonoBehaviour
         isVisible = true;
     }
 
-    public void Hide(bool inmediate = false)
+    public void Hide(bool immediate = false)
     {
         Debug.Log(" ++++ Hide top bar panel");
         // The bar is deactivated only after it has slid out, and isVisible stays true until then.
-        content.DOAnchorPosY(hiddenPositionY, inmediate ? 0f : 0.5f)
+        content.DOAnchorPosY(hiddenPositionY, immediate ? 0f : 0.5f)
             .SetEase(Ease.InBack).OnComplete(() => {
                 isVisible = false;
                 content.gameObject.SetActive(false);
@@ -226,9 +224,9 @@ public class TopBarPanel : MonoBehaviour
 
     void OnFade()
     {
-        PlayScreen currentPlayScreneView = (CanvasManager.GetView(Views.Play) as PlayScreen);
+        PlayScreen playScreen = CanvasManager.GetView(Views.Play) as PlayScreen;
 
-        currentPlayScreneView.Clean();
+        playScreen.Clean();
 
         Director.GyroscopeManager.StopMonitor();
 

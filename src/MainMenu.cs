@@ -73,10 +73,10 @@ public class MainMenu : MonoBehaviour
         // that range are ignored.
         if (index != currentPosition && index >=0 && index < 6) {          
             
-            var backgroundImage = leftButtonImages[currentPosition];
+            var leftButtonImage = leftButtonImages[currentPosition];
              var color = new Color(1, 1, 1, 1);
              rightButtonImages[currentPosition].color = color;
-                backgroundImage.color = color;
+                leftButtonImage.color = color;
 
             playButtonImages[currentPosition].DOFade (0, fadeOutInSpeed);
             playButtonImages[index].DOFade (1, fadeOutInSpeed);
@@ -118,9 +118,9 @@ public class MainMenu : MonoBehaviour
 
     public void TestBundles(bool activate){
         // Bundle mode hides the normal backgrounds and buttons and shows only the bundle canvas.
-        CanvasBackgrounds.SetActive(activate? false : true);
-        CanvasButtons.SetActive(activate? false : true);
-        CanvasBundle.SetActive(activate? true : false);
+        CanvasBackgrounds.SetActive(!activate);
+        CanvasButtons.SetActive(!activate);
+        CanvasBundle.SetActive(activate);
     }
 }
 

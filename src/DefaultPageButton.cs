@@ -62,7 +62,7 @@ public class DefaultPageButton : MonoBehaviour
             }
             else
             {
-                PromptPopup myPopup = CanvasManager.PopupHolder.ShowPrompt("A Wi-Fi Internet connection is required to download content.\nConnect via Wi-Fi to continue.", null);
+                CanvasManager.PopupHolder.ShowPrompt("A Wi-Fi Internet connection is required to download content.\nConnect via Wi-Fi to continue.", null);
             }
         }
     }

@@ -85,17 +85,17 @@ public class MainScreen : View  {
         // The parents panel opens only after the age gate succeeds; on failure the error is shown
         // as a prompt.
         CanvasManager.PopupHolder.ShowAgeGate(
-			(page) => {
+			(popup) => {
 				forParentsPanel.gameObject.SetActive(true);
 				forParentsPanel.DOFade(1f, 0.3f).OnComplete(() => {
 					// Input is enabled only after the fade ends, so taps during the fade-in are
 					// ignored.
 					forParentsPanel.interactable = true;
 				});
-				page.Close();
+				popup.Close();
 			},
-			(page, error) => {
-				page.Close();
+			(popup, error) => {
+				popup.Close();
 				CanvasManager.PopupHolder.ShowPrompt(error);
 			}
 		);

@@ -174,7 +174,7 @@ public class CanvasManager : MonoBehaviour
             }
         }
 
-        // FadeOnly with a first argument of 0 fades the blocker to fully transparent and then
+        // fadeOnly with a first argument of 0 fades the blocker to fully transparent and then
         // releases it.
         FadeInSceneTransition(0f, 0.5f,null,null,null,true);
 
@@ -387,9 +387,9 @@ public class CanvasManager : MonoBehaviour
         Instance.clickBlocker.SetActive(true);
     }
 
-    public static void FadeInSceneTransition(float fadeInDuration = 0.5f, float fadeOutDuration = 0.5f, Action onSceneFadeStarted = null, Action onSceneFadeTransition = null, Action onSceneFadeEnded = null, bool FadeOnly = false)
+    public static void FadeInSceneTransition(float fadeInDuration = 0.5f, float fadeOutDuration = 0.5f, Action onSceneFadeStarted = null, Action onSceneFadeTransition = null, Action onSceneFadeEnded = null, bool fadeOnly = false)
     {
-        if(!FadeOnly)
+        if(!fadeOnly)
             Instance.StartCoroutine(Instance.RollInScene(fadeInDuration, fadeOutDuration, onSceneFadeStarted, onSceneFadeTransition, onSceneFadeEnded));
         else
             Instance.StartCoroutine(Instance.FadeOutScene(fadeInDuration, fadeOutDuration, onSceneFadeStarted, onSceneFadeTransition, onSceneFadeEnded));

@@ -63,16 +63,16 @@ public class CodePopup : PopupView
 
     public void GenerateCode()
     {
-        System.Random rnd = new System.Random();
+        System.Random random = new System.Random();
 
-        int value1 = rnd.Next(0, 10);
-        int value2 = rnd.Next(0, 10);
-        int value3 = rnd.Next(0, 10);
+        int firstDigit = random.Next(0, 10);
+        int secondDigit = random.Next(0, 10);
+        int thirdDigit = random.Next(0, 10);
 
         // Digits 0, 4 and 7 give 47 here, but the label reads "ZERO-FOUR-SEVEN"; int.Parse("047")
         // is also 47, so a leading zero still matches.
-        codeGenerated = (value1 * 100) + (value2 * 10) + value3;
-        codeLabel.text = numNames[value1] + "-" + numNames[value2] + "-" + numNames[value3];
+        codeGenerated = (firstDigit * 100) + (secondDigit * 10) + thirdDigit;
+        codeLabel.text = numNames[firstDigit] + "-" + numNames[secondDigit] + "-" + numNames[thirdDigit];
         codeInserted.text = string.Empty;
         wrongCode.SetActive(false);
         codePanel.SetActive(true);

@@ -24,8 +24,8 @@ public class LoadingPopup : PopupView
     [SerializeField]
     private Transform msg2;
 
-    private Tweener msg1MoveXTween;
-    private Tweener msg2MoveXTween;
+    private Tweener msg1ScaleTween;
+    private Tweener msg2ScaleTween;
 
     private bool startTimer;
     private float loadTime;
@@ -66,9 +66,9 @@ public class LoadingPopup : PopupView
                 DOTween.Init();
                 // The two messages scale in one after the other, each over 0.8 seconds; the timer
                 // starts only once both are fully shown.
-                msg1MoveXTween = msg1.DOScale(1f, 0.8f).SetEase(Ease.Linear).OnComplete(() =>
+                msg1ScaleTween = msg1.DOScale(1f, 0.8f).SetEase(Ease.Linear).OnComplete(() =>
                 {
-                    msg2MoveXTween = msg2.DOScale(1f, 0.8f).SetEase(Ease.Linear).OnComplete(() => startTimer = true);
+                    msg2ScaleTween = msg2.DOScale(1f, 0.8f).SetEase(Ease.Linear).OnComplete(() => startTimer = true);
                 });
             }
             else if (!ARController.Instance.TrackerActive && CanvasManager.CurrentView.ViewId == Views.Play && SetCameraParams.Instance().isFront)
@@ -113,12 +113,12 @@ public class LoadingPopup : PopupView
 
         // A tween exists only if the portrait back-camera reminder was started, so only then are
         // the messages animated out.
-        if (msg1MoveXTween != null || msg2MoveXTween != null)
+        if (msg1ScaleTween != null || msg2ScaleTween != null)
         {
             // Killing with completion snaps a half-played scale to its end before the messages
             // move away.
-            if (msg1MoveXTween != null && msg1MoveXTween.IsPlaying()) DOTween.Kill(msg1MoveXTween, true);
-            if (msg2MoveXTween != null && msg2MoveXTween.IsPlaying()) DOTween.Kill(msg2MoveXTween, true);
+            if (msg1ScaleTween != null && msg1ScaleTween.IsPlaying()) DOTween.Kill(msg1ScaleTween, true);
+            if (msg2ScaleTween != null && msg2ScaleTween.IsPlaying()) DOTween.Kill(msg2ScaleTween, true);
 
             StartCoroutine(DelayedClose(onReady, onUpdate));
         }

@@ -191,7 +191,7 @@ public class BookSelectionScroll : MonoBehaviour
         Director.Instance.ColorBooksDatabase.SelectColorBook(book.name);
         mainScreen.PunchScalePlayButton();
         book.GetComponent<Image>().color = Color.white;
-        book.gameObject.GetComponent<HighLightMainScrollElement>().HightLightElement();
+        book.gameObject.GetComponent<HighLightMainScrollElement>().HighLightElement();
 
 
         Director.SoundManager.PlayCurrentIPMusic();

@@ -30,7 +30,7 @@ public class HighLightMainScrollElement : MonoBehaviour
 		highlightImage.DOColor(whiteClear, 0);
 	}
 
-	public void HightLightElement()
+	public void HighLightElement()
 	{
 		DOTween.Kill("HighLightImageEffect");
 

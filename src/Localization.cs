@@ -12,17 +12,17 @@ public static class Localization
 	/// <summary>
 	/// Returns the localized text for the key, or the key itself when none is found.
 	/// </summary>
-	public static string GetText(string text)
+	public static string GetText(string key)
 	{
-		string localized = I2.Loc.ScriptLocalization.Get(text);
+		string localized = I2.Loc.ScriptLocalization.Get(key);
 		// Null and empty results both fall back to the key itself, so a missing translation shows
 		// the key text.
 		if (localized == null || localized == string.Empty) {
-			Debug.Log("Could not find localized text for : " + text);
+			Debug.Log("Could not find localized text for : " + key);
 		}
 
-		localized = localized ?? text;
-		localized = localized == string.Empty ? text : localized;
+		localized = localized ?? key;
+		localized = localized == string.Empty ? key : localized;
 		return localized;
 	}
 

@@ -235,13 +235,13 @@ public class AddElementsMenu : MonoBehaviour
     #region Public functionality
     /// <summary>
     /// The menu slides up by offset, or by doubleScrollOffset for the double scroll, from the Y
-    /// stored in Awake. With inmediate the tween lasts 0 seconds.
+    /// stored in Awake. With immediate the tween lasts 0 seconds.
     /// </summary>
-    public void ShowAddElementMenu(bool inmediate = false, bool doubleMenu = false)
+    public void ShowAddElementMenu(bool immediate = false, bool doubleMenu = false)
     {
         this.transform.DOLocalMoveY(originalPositionY
             + (!doubleMenu ? offset : doubleScrollOffset)
-            , inmediate ? 0 : appearTime).SetEase(Ease.InBack);
+            , immediate ? 0 : appearTime).SetEase(Ease.InBack);
         addElementGroup.gameObject.SetActive(true);
         singleScrollContainerObject.SetActive(!doubleMenu);
         doubleScrollContainerObject.SetActive(doubleMenu);
@@ -253,14 +253,14 @@ public class AddElementsMenu : MonoBehaviour
     /// isDown is set and currentMenu is reset to None here, so the next ShowMenu call opens a menu
     /// instead of closing one. Model gestures, turned off while a menu is open, are turned back on.
     /// </summary>
-    public void HideAddElementMenu(bool inmediate = false)
+    public void HideAddElementMenu(bool immediate = false)
     {
         isDown = true;
         Debug.Log("Hide Menu");
         // The move back is skipped when the menu is already at its resting Y.
         if (transform.localPosition.y != originalPositionY)
         {
-            this.transform.DOLocalMoveY(originalPositionY, inmediate ? 0 : appearTime).SetEase(Ease.OutBack);
+            this.transform.DOLocalMoveY(originalPositionY, immediate ? 0 : appearTime).SetEase(Ease.OutBack);
         }
         addElementGroup.gameObject.SetActive(false);
         scanToUnlock.SetActive(false);
@@ -268,7 +268,7 @@ public class AddElementsMenu : MonoBehaviour
         doubleScrollContainerObject.SetActive(false);
         currentMenu = AddMenu.None;
         currentPanelButton = null;
-        NormalizePanelButtons(inmediate);
+        NormalizePanelButtons(immediate);
         ModelGestures.EnabledGestures = true;
     }
 
@@ -350,9 +350,9 @@ public class AddElementsMenu : MonoBehaviour
 
     /// <summary>
     /// Buttons go back to the scale stored in PanelButton.Init. The scale tween always takes
-    /// appearTime; only the colour tween honours inmediate.
+    /// appearTime; only the colour tween honours immediate.
     /// </summary>
-    private void NormalizePanelButtons(bool inmediate = false)
+    private void NormalizePanelButtons(bool immediate = false)
     {
         for (int i = 0; i < panelButtons.Count; i++)
         {
@@ -360,7 +360,7 @@ public class AddElementsMenu : MonoBehaviour
             panelButton.gameObject.transform.DOScale(panelButton.originalScale, appearTime);
             for (int j = 0; j < panelButton.imagesInButton.Length; j++)
             {
-                panelButton.imagesInButton[j].DOColor(Color.white, inmediate ? 0 : appearTime);
+                panelButton.imagesInButton[j].DOColor(Color.white, immediate ? 0 : appearTime);
             }
         }
     }

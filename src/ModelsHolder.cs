@@ -257,10 +257,10 @@ public class ModelsHolder : MonoBehaviour
     /// <summary>
     /// Set the camera on center view
     /// </summary>
-    public static void ResetCameraPosition(bool inmediate = false)
+    public static void ResetCameraPosition(bool immediate = false)
     {
-        Utils.ChangeARCameraOrientation(inmediate);
-        float moveTime = inmediate ? 0 : 0.5f;
+        Utils.ChangeARCameraOrientation(immediate);
+        float moveTime = immediate ? 0 : 0.5f;
 
         Vector3 cameraPositionToSet;
 

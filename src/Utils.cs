@@ -73,17 +73,17 @@ public static class Utils
 		return null;
     }
 
-	public static void ChangeARCamera(bool inmediate = false) {
-		ChangeARCameraOrientation(inmediate);
+	public static void ChangeARCamera(bool immediate = false) {
+		ChangeARCameraOrientation(immediate);
 	}
 
     /// <summary>
     /// InitialARCameraRotation is indexed by orientation: 0 LandscapeLeft, 1 PortraitUpsideDown, 2
     /// LandscapeRight, 3 Portrait. Any other orientation, such as face up, leaves the camera
-    /// unchanged. Setting inmediate gives a zero-length tween instead of a half-second one.
+    /// unchanged. Setting immediate gives a zero-length tween instead of a half-second one.
     /// </summary>
-    public static void ChangeARCameraOrientation(bool inmediate = false) {
-        float rotTime = inmediate ? 0f : 0.5f;
+    public static void ChangeARCameraOrientation(bool immediate = false) {
+        float rotTime = immediate ? 0f : 0.5f;
         
         if (Director.LastScreenOrientation == ScreenOrientation.LandscapeLeft) {
             Director.ARCamera.transform.DOLocalRotate(Director.InitialARCameraRotation[0], rotTime);
